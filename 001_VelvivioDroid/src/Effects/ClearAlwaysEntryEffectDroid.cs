@@ -1,0 +1,59 @@
+using Android.Views;
+using Android.Widget;
+using System;
+using Xamarin.Forms.Platform.Android;
+
+namespace Velvivio.Droid.Effects
+{
+    public class ClearAlwaysEntryEffectDroid : PlatformEffect
+    {
+        protected override void OnAttached()
+        {
+            ConfigureControl();
+        }
+
+        protected override void OnDetached()
+        {
+            if (!(Control is EditText editText))
+                return;
+
+            editText.SetOnTouchListener(null);
+            editText.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, 0, 0);
+        }
+
+        private void ConfigureControl()
+        {
+            if (!(Control is EditText editText))
+                return;
+
+            // The numeric value is a compiled resource id; it can change whenever resources are
+            // regenerated. Only the end drawable is set.
+            editText.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, 2131165433, 0);
+            editText.SetOnTouchListener(new OnDrawableTouchListener());
+        }
+
+        private class OnDrawableTouchListener : Java.Lang.Object, Android.Views.View.IOnTouchListener
+        {
+            public bool OnTouch(Android.Views.View v, MotionEvent e)
+            {
+                EditText editText = v as EditText;
+
+                // Only the finger-up event is handled; returning false lets the EditText process
+                // all other touches normally.
+                if (editText == null || e.Action != MotionEventActions.Up)
+                    return false;
+
+                // RawX is screen-relative while Right is relative to the parent, so the hit test
+                // matches only when the parent starts at the screen's left edge.
+                if (e.RawX >= editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width())
+                {
+                    editText.Text = string.Empty;
+
+                    return true;
+                }
+
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Threading.Tasks;
+using Velvivio.Model;
+using Velvivio.Model.Customer.Equipment;
+using Velvivio.Model.Customer.Raw;
+using Velvivio.Toolkit;
+
+namespace Velvivio.DataSource.Customer.Equipment
+{
+    /// <summary>
+    /// Requests for equipment categories. Get pages through categories changed after fromDate; New
+    /// posts a category.
+    /// </summary>
+    public interface ICustomerEquipmentCategoryRequest
+    {
+        /// <summary>
+        /// Return customer equipment category based on the Corvette IUser
+        /// using AsyncEx library (see IAsyncEx).
+        ///
+        /// Aggreed useful for paralallel requests.
+        /// </summary>
+        /// <param name="serverUri">Corvette server uri</param>
+        /// <param name="page">Asked Response Page</param>
+        /// <param name="fromDate">Retrieve only data where the creation date or last update
+        /// date is later than the one specified in this property</param>
+        /// <returns>All updated customer equipment category from after date</returns>
+        Task<IRight<PaginateData<CustomerEquipmentCategoryInfoRaw>>> Get(Uri serverUri, int page, DateTime fromDate);
+
+        /// <summary>
+        /// Post a new category info to Corvette remote server
+        /// </summary>
+        /// <param name="serverUri">Corvette server uri</param>
+        /// <param name="category">Category info</param>
+        Task<bool> New(Uri serverUri, ICustomerEquipmentCategoryInfo category);
+    }
+}

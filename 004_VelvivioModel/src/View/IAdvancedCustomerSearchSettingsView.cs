@@ -1,0 +1,7 @@
+namespace Velvivio.Model.View
+{
+    public interface IAdvancedCustomerSearchSettingsView : IView
+    {
+        void Initialize();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Velvivio.Model.View
+{
+    public interface IAdvancedSettingsView : IView
+    {
+        void Initialize();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velvivio.Model.View
+{
+    /// <summary>
+    /// Called to release view resources.
+    /// </summary>
+    public interface ICleanupView
+    {
+        void Cleanup();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velvivio.Model.View
+{
+    /// <summary>
+    /// Parameterless setup.
+    /// </summary>
+    public interface ICustomerEquipmentMarkView : IView
+    {
+        void Initialize();
+    }
+}

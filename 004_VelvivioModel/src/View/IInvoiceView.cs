@@ -1,0 +1,13 @@
+using System;
+using Velvivio.Model.Document;
+
+namespace Velvivio.Model.View
+{
+    /// <summary>
+    /// viewSource records which screen opened this one.
+    /// </summary>
+    public interface IInvoiceView : IView
+    {
+        CustomInitialization Initialization(Guid invoiceId, ViewSourceEnum viewSource);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Velvivio.Service.Application
+{
+	public interface IApplicationStoreManager
+	{
+		bool Open();
+	}
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Velvivio.Model.Version;
+
+namespace Velvivio.Service.Application
+{
+	public interface IApplicationUpdaterService
+	{
+		Task<UpdateTypeEnum> CheckIfNewVersionAvailable();
+	}
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Velvivio.Service.Cache
+{
+	public interface ICacheManagerService
+	{
+		Task UpdateAll(bool withReset = false);
+		Task Vacuum();
+	}
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Velvivio.Service.Cache.Metadata
+{
+	public interface IMetadataCacheService
+	{
+		Task<bool> IsNewEnvironment();
+		Task UpdateMetadataCache();
+	}
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Velvivio.Model.Data;
+
+namespace Velvivio.Service.Data
+{
+	public interface IOutdatedDataService
+	{
+		Task<IOutdatedData> Get();
+	}
+}

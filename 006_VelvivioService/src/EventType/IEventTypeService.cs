@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Velvivio.Model.EventType;
+
+namespace Velvivio.Service.EventType
+{
+	public interface IEventTypeService
+	{
+		Task<IList<IEventType>> GetAll();
+	}
+}

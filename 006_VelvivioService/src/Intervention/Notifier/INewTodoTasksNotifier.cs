@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Velvivio.Service.Intervention.Notifier
+{
+	public interface INewTodoTasksNotifier
+	{
+		Task Notify();
+	}
+}

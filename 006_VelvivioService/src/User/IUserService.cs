@@ -1,0 +1,22 @@
+using Velvivio.Model.User;
+using Velvivio.Toolkit;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Velvivio.Service.User
+{
+  /// <summary>
+  /// Resolves the signed-in user; SetConnectedUser must run before GetConnectedUser can succeed.
+  /// </summary>
+  public interface IUserService
+  {
+    Task<IEither<string, IUser>> GetConnectedUser();
+
+    Task SetConnectedUser();
+
+    Task<IList<IUser>> GetUsers();    
+
+    Task<IUser> Get(Guid id);
+  }
+}

@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Velvivio.View.Controls
+{
+    public partial class CustomerThumbnailView : ContentView
+    {
+        /// <summary>
+        /// Sets no BindingContext; bindings use the one inherited or assigned.
+        /// </summary>
+        public CustomerThumbnailView()
+        {
+            InitializeComponent();
+        }
+    }
+}

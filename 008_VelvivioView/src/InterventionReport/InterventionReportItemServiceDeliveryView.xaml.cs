@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Velvivio.View.InterventionReport
+{
+    public partial class InterventionReportItemServiceDeliveryView
+    {
+        /// <summary>
+        /// Only loads the XAML, where the layout and bindings live.
+        /// </summary>
+        public InterventionReportItemServiceDeliveryView()
+        {
+            InitializeComponent();
+        }
+    }
+}
