@@ -3,6 +3,8 @@ using Android.Widget;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velvivio.Droid.Effects.ClearAlwaysEntryEffectDroid), "ClearAlwaysEntryEffect")]
+
 namespace Velvivio.Droid.Effects
 {
     public class ClearAlwaysEntryEffectDroid : PlatformEffect
@@ -26,9 +28,8 @@ namespace Velvivio.Droid.Effects
             if (!(Control is EditText editText))
                 return;
 
-            // The numeric value is a compiled resource id; it can change whenever resources are
-            // regenerated. Only the end drawable is set.
-            editText.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, 2131165433, 0);
+            // Only the end drawable is set.
+            editText.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, Resource.Drawable.ic_clear, 0);
             editText.SetOnTouchListener(new OnDrawableTouchListener());
         }
 

@@ -6,6 +6,8 @@ using Android.Widget;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velvivio.Droid.Effects.EditTextPaddingEffectDroid), "EditTextPaddingEffect")]
+
 namespace Velvivio.Droid.Effects
 {
     public class EditTextPaddingEffectDroid : PlatformEffect

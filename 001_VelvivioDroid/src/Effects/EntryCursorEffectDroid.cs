@@ -3,6 +3,8 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velvivio.Droid.Effects.EntryCursorEffectDroid), "EntryCursorEffect")]
+
 namespace Velvivio.Droid.Effects
 {
     public class EntryCursorEffectDroid : PlatformEffect

@@ -2,6 +2,8 @@ using Android.Text;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velvivio.Droid.Effects.EntryDisableAutoCorrectDroid), "EntryDisableAutoCorrect")]
+
 namespace Velvivio.Droid.Effects
 {
     public class EntryDisableAutoCorrectDroid : PlatformEffect

@@ -8,6 +8,8 @@ using System;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(Velvivio.Droid.Effects.ShowHidePasswordEffectDroid), "ShowHidePasswordEffect")]
+
 namespace Velvivio.Droid.Effects
 {
     public class ShowHidePasswordEffectDroid : PlatformEffect
@@ -34,10 +36,10 @@ namespace Velvivio.Droid.Effects
         {
             // SrcAtop tints only the opaque pixels of the icons with the single grey.
             var colorFilter = new PorterDuffColorFilter(Android.Graphics.Color.ParseColor("#676A6C"), PorterDuff.Mode.SrcAtop);
-            _eyeDrawable = ((Activity)Xamarin.Essentials.Platform.CurrentActivity).GetDrawable(2131165406);
+            _eyeDrawable = ((Activity)Xamarin.Essentials.Platform.CurrentActivity).GetDrawable(Resource.Drawable.eye);
             _eyeDrawable.SetColorFilter(colorFilter);
 
-            _eyeSlashDrawable = ((Activity)Xamarin.Essentials.Platform.CurrentActivity).GetDrawable(2131165407);
+            _eyeSlashDrawable = ((Activity)Xamarin.Essentials.Platform.CurrentActivity).GetDrawable(Resource.Drawable.eye_slash);
             _eyeSlashDrawable.SetColorFilter(colorFilter);
 
             _empty = new ColorDrawable(Android.Graphics.Color.Transparent);

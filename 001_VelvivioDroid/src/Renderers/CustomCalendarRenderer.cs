@@ -5,6 +5,8 @@ using Telerik.XamarinForms.InputRenderer.Android;
 using Xamarin.Forms.Platform.Android;
 using static Com.Telerik.Widget.Calendar.RadCalendarView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RadCalendar), typeof(Velvivio.Droid.Renderers.CustomCalendarRenderer))]
+
 namespace Velvivio.Droid.Renderers
 {
     public class CustomCalendarRenderer : CalendarRenderer

@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedButton), typeof(Velvivio.Droid.Renderers.ExtendedButtonRenderer))]
+
 namespace Velvivio.Droid.Renderers
 {
     public class ExtendedButtonRenderer : Xamarin.Forms.Platform.Android.AppCompat.ButtonRenderer

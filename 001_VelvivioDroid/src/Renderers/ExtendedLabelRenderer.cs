@@ -5,6 +5,8 @@ using Velvivio.View.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedLabel), typeof(Velvivio.Droid.Renderers.ExtendedLabelRenderer))]
+
 namespace Velvivio.Droid.Renderers
 {
     public class ExtendedLabelRenderer : LabelRenderer

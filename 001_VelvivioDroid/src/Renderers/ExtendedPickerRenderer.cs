@@ -6,6 +6,8 @@ using Velvivio.View.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedPicker), typeof(Velvivio.Droid.Renderers.ExtendedPickerRenderer))]
+
 namespace Velvivio.Droid.Renderers
 {
     public class ExtendedPickerRenderer : global::Xamarin.Forms.Platform.Android.AppCompat.PickerRenderer

@@ -58,9 +58,9 @@ namespace Velvivio.Droid.Services
                     }
                     catch (Exception)
                     {
-                        // A single failed attachment aborts the whole mail with Error; files
+                        // A single failed attachment aborts the whole mail with CannotSend; files
                         // already written stay on disk.
-                        return MailResult.Error;
+                        return MailResult.CannotSend;
                     }
                 }
 
@@ -76,7 +76,7 @@ namespace Velvivio.Droid.Services
 
                 Platform.CurrentActivity.StartActivity(email);
 
-                return MailResult.Opened;
+                return MailResult.Sent;
             }
             catch (Exception)
             {
