@@ -98,7 +98,7 @@ namespace Velvivio.DataSource.Appointment
         {
             var requestRequestUri = $"command/v1/mobile/intervention/{interventionId}/appointment";
             // The trailing flag is true for every command except Cancel.
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Post, serverUri, requestRequestUri, NewAppointmentJson.ToJson(appointment),
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Create, serverUri, requestRequestUri, NewAppointmentJson.ToJson(appointment),
                 interventionId, appointment.Id, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
@@ -107,7 +107,7 @@ namespace Velvivio.DataSource.Appointment
         {
             var requestRequestUri = $"command/v1/mobile/intervention/{interventionId}/appointment/{appointmentId}/start";
 
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, AppointmentToStartJson.ToJson(repairmanId, startDateTime), 
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, AppointmentToStartJson.ToJson(repairmanId, startDateTime), 
                 interventionId, appointmentId, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
@@ -118,7 +118,7 @@ namespace Velvivio.DataSource.Appointment
             // Suspend, Resume and End send a single Value holding the date from ToZeroUtc.
             var jsonPostContent = JsonConvert.SerializeObject(new ValueJson { Value = dateTime.ToZeroUtc() });
 
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
 
@@ -127,7 +127,7 @@ namespace Velvivio.DataSource.Appointment
             var requestRequestUri = $"command/v1/mobile/intervention/{interventionId}/appointment/{appointmentId}/resume";
             var jsonPostContent = JsonConvert.SerializeObject(new ValueJson { Value = dateTime.ToZeroUtc() });
 
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
 
@@ -136,7 +136,7 @@ namespace Velvivio.DataSource.Appointment
             var requestRequestUri = $"command/v1/mobile/intervention/{interventionId}/appointment/{appointmentId}/end";
             var jsonPostContent = JsonConvert.SerializeObject(new ValueJson { Value = endDate.ToZeroUtc() });
 
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, jsonPostContent, interventionId, appointmentId, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
 
@@ -144,7 +144,7 @@ namespace Velvivio.DataSource.Appointment
         {
             var requestRequestUri = $"command/v1/mobile/intervention/{interventionId}/appointment/{appointmentId}/cancel";
             // Cancel sends an empty body and is the only command built with the flag set to false.
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, string.Empty, interventionId, appointmentId, false);
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, string.Empty, interventionId, appointmentId, false);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
 
@@ -156,7 +156,7 @@ namespace Velvivio.DataSource.Appointment
 
             // The path names the appointment being replaced, while the request records the id of
             // the new appointment.
-            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Put, serverUri, requestRequestUri, jsonPostContent, interventionId, appointment.Id, true);
+            var request = HttpRequestFactory.CreateAppointment(RequestTypeEnum.Update, serverUri, requestRequestUri, jsonPostContent, interventionId, appointment.Id, true);
             return await TryExecute<InterventionConflictJson>(request).ConfigureAwait(false);
         }
     }

@@ -645,7 +645,6 @@ namespace Velvivio.DataSource
             {
                 case RequestTypeEnum.Update:
                 case RequestTypeEnum.Delete:
-                case RequestTypeEnum.AddParticipant:
 
                     var httpEventRequestIsSkipped = httpRequestFailed as IHttpEventRequest;
 
@@ -674,7 +673,6 @@ namespace Velvivio.DataSource
                            && httpRequestFailed.Type == RequestTypeEnum.Create;
 
                 case RequestTypeEnum.Update:
-                case RequestTypeEnum.AddParticipant:
 
                     var httpAppointmentRequestIsSkipped = httpRequestFailed as IHttpAppointmentRequest;
 
@@ -694,7 +692,6 @@ namespace Velvivio.DataSource
             switch (httpRequestToExecute.Type)
             {
                 case RequestTypeEnum.Update:
-                case RequestTypeEnum.AddParticipant:
 
                     var httpCustomerRequestIsSkipped = httpRequestFailed as IHttpCustomerRequest;
 
@@ -723,7 +720,6 @@ namespace Velvivio.DataSource
                            && httpRequestFailed.Type == RequestTypeEnum.Create;
 
                 case RequestTypeEnum.Update:
-                case RequestTypeEnum.AddParticipant:
 
                     var httpInterventionRequestIsSkipped = httpRequestFailed as IHttpInterventionRequest;
 

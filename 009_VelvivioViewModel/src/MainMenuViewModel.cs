@@ -115,9 +115,9 @@ namespace Velvivio.ViewModel
         public ImageSource SynchronizationStatus =>
             _synchronizationStatus switch
             {
-                SynchronizationStatusEnum.HasWarning => ImageSource.FromResource("Velvivio.Resource.Orange.png", typeof(AppResources)),
+                SynchronizationStatusEnum.Incomplete => ImageSource.FromResource("Velvivio.Resource.Orange.png", typeof(AppResources)),
                 SynchronizationStatusEnum.Success => ImageSource.FromResource("Velvivio.Resource.Green.png", typeof(AppResources)),
-                SynchronizationStatusEnum.Failed => ImageSource.FromResource("Velvivio.Resource.Red.png", typeof(AppResources)),
+                SynchronizationStatusEnum.Error => ImageSource.FromResource("Velvivio.Resource.Red.png", typeof(AppResources)),
                 _ => ImageSource.FromResource("Velvivio.Resource.Red.png", typeof(AppResources))
             };
 
@@ -209,7 +209,7 @@ namespace Velvivio.ViewModel
 
             if (userIdentityOrException.IsRight)
             {
-                _canShowCustomers = userIdentityOrException.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.CUSTOMERS_SEARCH);
+                _canShowCustomers = userIdentityOrException.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowClientsMobile);
                 Username = userIdentityOrException.R.Username;
                 RaisePropertyChanged(nameof(Username));
             }
@@ -279,7 +279,7 @@ namespace Velvivio.ViewModel
                     break;
                 case MenuItemIdentifierEnum.Changelog:
                     // Shown as a popup without awaiting, so the current page stays underneath.
-                    _navigationManager.ShowChangelogPopup(Model.Version.UpdateTypeEnum.General);
+                    _navigationManager.ShowChangelogPopup(Model.Version.UpdateTypeEnum.NoUpdate);
                     break;
                 case MenuItemIdentifierEnum.Logout:
                     await Logout();

@@ -151,13 +151,13 @@ namespace Velvivio.DataSource.Customer
         }
 
         /// <summary>
-        /// A customer of type None is refused here, before GetUrl, which would throw for that type.
+        /// A customer of type Unknown is refused here, before GetUrl, which would throw for that type.
         /// </summary>
         public async Task<bool> New(Uri serverUri, ICustomerInfo customerInfo)
         {
             // Company and Regular use different command endpoints, so the type has to be known
             // before a URL can be built.
-            if (customerInfo.Type == CustomerTypeEnum.None)
+            if (customerInfo.Type == CustomerTypeEnum.Unknown)
             {
                 return false;
             }
@@ -174,12 +174,12 @@ namespace Velvivio.DataSource.Customer
         }
 
         /// <summary>
-        /// Sends the whole customer as a Replace; a customer of type None returns false with
+        /// Sends the whole customer as an Update (PUT); a customer of type Unknown returns false with
         /// nothing queued.
         /// </summary>
         public async Task<bool> Update(Uri serverUri, ICustomerInfo customerInfo)
         {
-            if (customerInfo.Type == CustomerTypeEnum.None)
+            if (customerInfo.Type == CustomerTypeEnum.Unknown)
             {
                 return false;
             }
@@ -190,7 +190,7 @@ namespace Velvivio.DataSource.Customer
                 + $"/{customerInfo.Id}";
 
             var request = HttpRequestFactory.CreateCustomer(
-                RequestTypeEnum.Replace,
+                RequestTypeEnum.Update,
                 serverUri,
                 url,
                 customerInfo.ToJson(),

@@ -147,12 +147,12 @@ namespace Velvivio.DataSource.Event
             var json = JsonConvert.SerializeObject(
                 new EventCancelRecurringJson
                 {
-                    TargetType = Model.Event.Status.EventRecurrenceTargetTypeEnum.OnlyCurrent.AsString()
+                    TargetType = Model.Event.Status.EventRecurrenceTargetTypeEnum.OnlyHim.AsString()
                 });
 
             // Sent as a partial update, unlike Update, which sends the whole event body.
             var request = HttpRequestFactory.CreateEvent(
-                            RequestTypeEnum.UpdatePartial,
+                            RequestTypeEnum.Patch,
                             serverUri,
                             url,
                             json,

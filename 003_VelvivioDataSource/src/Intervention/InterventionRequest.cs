@@ -108,7 +108,7 @@ namespace Velvivio.DataSource.Intervention
         {
 	        // Intervention.Customer must not be null, because its Id is read below.
 	        var apiUrl = $"command/v1/intervention/{interventionToUpdate.Intervention.Id}";
-            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Put, serverUri, apiUrl,
+            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Update, serverUri, apiUrl,
                 interventionToUpdate.ToJson(), interventionToUpdate.Intervention.Id,
                 interventionToUpdate.Intervention.Customer.Id);
 
@@ -125,7 +125,7 @@ namespace Velvivio.DataSource.Intervention
             const string apiUrl = "command/v1/intervention";
             // The intervention and client ids are passed on with the request, apart from the JSON
             // body.
-            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Post, serverUri, apiUrl,
+            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Create, serverUri, apiUrl,
                 interventionToCreate.ToJson(), interventionToCreate.Id, interventionToCreate.ClientId);
 
             var resultRequest = await TryExecute(request).ConfigureAwait(false);
@@ -145,7 +145,7 @@ namespace Velvivio.DataSource.Intervention
             const string apiUrl = "command/v1/mobile/intervention/plan";
             // This uses the same JSON builder as NewStart. The two calls differ only in their
             // endpoint.
-            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Post, serverUri, apiUrl,
+            var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Create, serverUri, apiUrl,
                 PlanInterventionToCreateJson.ToJson(intervention, appointment, isSmsNotificationEnabled, isSynchronizationEnabled), intervention.Id, intervention.Customer.Id, appointment.Id);
 
             var resultRequest = await TryExecute(request).ConfigureAwait(false);
@@ -167,7 +167,7 @@ namespace Velvivio.DataSource.Intervention
 			const string apiUrl = "command/v1/mobile/intervention/start";
 			// intervention.Customer and appointment must not be null, because their Ids are read
 			// here.
-			var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Post, serverUri, apiUrl,
+			var request = HttpRequestFactory.CreateIntervention(RequestTypeEnum.Create, serverUri, apiUrl,
 				PlanInterventionToCreateJson.ToJson(intervention, appointment, isSmsNotificationEnabled, isSynchronizationEnabled), id, intervention.Customer.Id, appointment.Id);
 
 			var resultRequest = await TryExecute(request).ConfigureAwait(false);

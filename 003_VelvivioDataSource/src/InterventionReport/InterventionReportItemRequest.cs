@@ -139,7 +139,7 @@ namespace Velvivio.DataSource.InterventionReport
 
             // ToJson(true) is used for creation and ToJson(false) for update, so the two requests
             // can send different bodies for the same item.
-            IHttpRequest newRequest = HttpRequestFactory.CreateInterventionReportItem(RequestTypeEnum.New, serverUri, uri, item.ToJson(true), interventionReportItemId, interventionReportId, true);
+            IHttpRequest newRequest = HttpRequestFactory.CreateInterventionReportItem(RequestTypeEnum.Create, serverUri, uri, item.ToJson(true), interventionReportItemId, interventionReportId, true);
             // Only RequestResultEnum.Success counts as true; every other result from TryExecute
             // gives false.
             return await TryExecute(newRequest).ConfigureAwait(false) == RequestResultEnum.Success;

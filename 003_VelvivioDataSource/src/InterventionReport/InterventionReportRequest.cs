@@ -16,7 +16,7 @@ using Velvivio.Model.InterventionReport.Report.Pdf;
 using Velvivio.Model.Invoice.Json;
 using Velvivio.Resource;
 using Velvivio.Toolkit;
-using Velvivio.Toolkit.Either_;
+using Velvivio.Toolkit;
 using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;
@@ -254,7 +254,7 @@ namespace Velvivio.DataSource.InterventionReport
             var route = "command/v1/intervention/report";
 
             var request = HttpRequestFactory.CreateInterventionReport(
-                RequestTypeEnum.Post,
+                RequestTypeEnum.Create,
                 serverUri,
                 route,
                 interventionReportToCreate.ToJson(),
@@ -277,7 +277,7 @@ namespace Velvivio.DataSource.InterventionReport
                         $"{interventionReportToTransfer.InterventionReportId}/transfer";
 
             var request = HttpRequestFactory.TransferInterventionReportToInvoice(
-                RequestTypeEnum.Post,
+                RequestTypeEnum.Create,
                 serverUri,
                 route,
                 interventionReportToTransfer.ToJson(),
@@ -332,7 +332,7 @@ namespace Velvivio.DataSource.InterventionReport
             var jsonValidationCompany = JsonConvert.SerializeObject(bodyContent);
 
             var request = HttpRequestFactory.CreateInterventionReport(
-                RequestTypeEnum.Put,
+                RequestTypeEnum.Update,
                 serverUri,
                 route,
                 jsonValidationCompany,
@@ -376,7 +376,7 @@ namespace Velvivio.DataSource.InterventionReport
             var jsonValidationClient = JsonConvert.SerializeObject(bodyContent);
 
             var request = HttpRequestFactory.CreateInterventionReport(
-                RequestTypeEnum.Put,
+                RequestTypeEnum.Update,
                 serverUri,
                 route,
                 jsonValidationClient,

@@ -181,7 +181,7 @@ namespace Velvivio.DataSource.Invoice
             // ToJson(true) versus ToJson(false) in Update is the only serialisation difference
             // between create and update.
             var request =
-                HttpRequestFactory.CreateInvoiceItem(RequestTypeEnum.New,
+                HttpRequestFactory.CreateInvoiceItem(RequestTypeEnum.Create,
                                                      serverUri,
                                                      requestUri,
                                                      item.ToJson(true),
@@ -209,7 +209,7 @@ namespace Velvivio.DataSource.Invoice
                 $"command/v1/invoice/{invoiceId}/item/{id}";
 
             var request =
-                HttpRequestFactory.CreateInvoiceItem(RequestTypeEnum.Put,
+                HttpRequestFactory.CreateInvoiceItem(RequestTypeEnum.Update,
                                                      serverUri,
                                                      requestUri,
                                                      item.ToJson(false),
@@ -240,7 +240,7 @@ namespace Velvivio.DataSource.Invoice
             // Built as an invoice-level request because it touches every item of the invoice at
             // once.
             var request =
-                HttpRequestFactory.CreateInvoice(RequestTypeEnum.Put,
+                HttpRequestFactory.CreateInvoice(RequestTypeEnum.Update,
                                                  serverUri,
                                                  requestUri,
                                                  json,
@@ -262,7 +262,7 @@ namespace Velvivio.DataSource.Invoice
                 $"command/v1/invoice/{invoiceId}/items/validate";
 
             var request =
-                HttpRequestFactory.CreateInvoice(RequestTypeEnum.Put,
+                HttpRequestFactory.CreateInvoice(RequestTypeEnum.Update,
                                                  serverUri,
                                                  requestUri,
                                                  json,

@@ -11,7 +11,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Velvivio.Model.ServerException;
 using Polly;
-using Velvivio.Toolkit.LocalStorage;
+using Velvivio.Toolkit.AppSettings;
 using Velvivio.Toolkit.Messaging.Application;
 using Velvivio.Toolkit.Network;
 using Velvivio.Toolkit.UserMessage;

@@ -8,7 +8,7 @@ using Velvivio.Resource;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;
-using Velvivio.Toolkit.LocalStorage;
+using Velvivio.Toolkit.AppSettings;
 using Velvivio.Toolkit.Messaging.Application;
 using Velvivio.Toolkit.Network;
 using Velvivio.Toolkit.UserMessage;

@@ -79,7 +79,7 @@ namespace Velvivio.Model.Appointment
                     return false;
             }
 
-            if (connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled)
+            if (connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled)
                 return true;
 
             // RepairmanId is nullable, so default here means null, the unassigned case.

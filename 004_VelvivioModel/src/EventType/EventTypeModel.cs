@@ -1,5 +1,5 @@
 using System;
-using Velvivio.Toolkit.Diacritics;
+using Diacritics.Extensions;
 
 namespace Velvivio.Model.EventType
 {

@@ -1,6 +1,6 @@
 using Velvivio.Model.Settings.CurrencyType;
 using Velvivio.Toolkit.Extensions;
-using Velvivio.Toolkit.Models;
+using Velvivio.Toolkit.Types;
 using Velvivio.Toolkit.Types;
 using System;
 using Xamarin.Forms;

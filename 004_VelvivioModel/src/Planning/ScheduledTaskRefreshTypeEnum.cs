@@ -11,6 +11,7 @@ namespace Velvivio.Model.Planning
         Focus,
         DateSelected,
         Search,
-        CacheUpdated
+        CacheUpdated,
+        Connect
     }
 }

@@ -1,4 +1,4 @@
-using Velvivio.Toolkit.Validations;
+using Velvivio.Toolkit.Extensions;
 
 namespace Velvivio.Model.Settings
 {

@@ -1,6 +1,6 @@
 using Velvivio.Model.Travel.StartingPoint;
 using Velvivio.Toolkit.Attributes;
-using Velvivio.Toolkit.Validations;
+using Velvivio.Toolkit.Extensions;
 
 namespace Velvivio.Model.Travel
 {

@@ -5,7 +5,6 @@ using Velvivio.Model.Intervention.Type;
 using Velvivio.Model.LaborPrice;
 using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Model.User.RoleType;
-using Velvivio.Model.User.VisitType;
 using Xamarin.Forms;
 
 namespace Velvivio.Model.User

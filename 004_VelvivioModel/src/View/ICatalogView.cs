@@ -1,5 +1,4 @@
 using Velvivio.Model.Catalog;
-using Velvivio.Model.Enum;
 using Velvivio.Model.Part;
 
 namespace Velvivio.Model.View

@@ -107,7 +107,7 @@ namespace Velvivio.Service.Activity
             // Admins see every technician's time only while the advanced setting is on; otherwise
             // only appointments whose repairman id parses and equals the user's id count. An
             // unparsable or missing id counts as nobody.
-            if ((connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllAppointmentsEndedEnabled) ||
+            if ((connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllAppointmentsEndedEnabled) ||
                 (repairmanId is {} && repairmanId.Value == connectedUser.Id))
             {
                 // Executed times win over planned ones, so an appointment that ran late counts its
@@ -134,7 +134,7 @@ namespace Velvivio.Service.Activity
             var repairmanId = Guid.TryParse(appointment.RepairmanId, out var guid) ? guid : (Guid?)null;
             var status = AppointmentStatusHelper.ToEnum(appointment.Status);
 
-            if ((connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllAppointmentsEndedEnabled) ||
+            if ((connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllAppointmentsEndedEnabled) ||
                 (repairmanId is {} && repairmanId.Value == connectedUser.Id))
             {
                 // A failed intervention lookup yields null instead of an error, as does a hidden

@@ -33,13 +33,13 @@ namespace Velvivio.Service.Application
                 // reports no update.
                 if(await _settingsService.GetServerUri() != Configuration.ProdUrl) 
                 {
-                    return UpdateTypeEnum.None;
+                    return UpdateTypeEnum.NoUpdate;
                 }
                 IRight<MobileVersionJson> either = await _versionRequest.GetLatest(Configuration.ProdUrl);
 
                 if(either.IsLeft)
                 {
-                    return UpdateTypeEnum.None;
+                    return UpdateTypeEnum.NoUpdate;
                 }
 
                 // Devices that are not Android read the iOS version.
@@ -53,24 +53,24 @@ namespace Velvivio.Service.Application
                 // If either version string cannot be parsed, no update is offered.
                 if (!parsedCurrentVersion || !parsedServerVersion)
                 {
-                    return UpdateTypeEnum.None;
+                    return UpdateTypeEnum.NoUpdate;
                 }
 
                 if (latestVersion.CompareTo(ourVersion) <= 0)
                 {
-                    return UpdateTypeEnum.None;
+                    return UpdateTypeEnum.NoUpdate;
                 }
 
                 // A different major or minor number makes the update required, and a newer build
                 // or revision makes it only recommended. For example, 2.3.1 to 2.4.0 is required,
                 // while 2.3.1 to 2.3.5 is recommended.
-                return ourVersion.Major != latestVersion.Major || ourVersion.Minor != latestVersion.Minor ? UpdateTypeEnum.Required : UpdateTypeEnum.Recommended;
+                return ourVersion.Major != latestVersion.Major || ourVersion.Minor != latestVersion.Minor ? UpdateTypeEnum.Mandatory : UpdateTypeEnum.Optional;
             }
             catch(Exception)
             {
                 // Any failure, network errors included, is treated as no update so that the check
                 // never blocks the app.
-                return UpdateTypeEnum.None;
+                return UpdateTypeEnum.NoUpdate;
             }
         }
     }

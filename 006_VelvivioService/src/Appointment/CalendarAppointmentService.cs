@@ -87,9 +87,9 @@ namespace Velvivio.Service.Appointment
 
             // Other repairmen's appointments are shown only to administrators who have the setting
             // enabled.
-            bool showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            bool showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
             bool showUnaffectedInterventions =
-                connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ViewUnaffectedInterventions);
+                connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsMobile);
 
             // An appointment qualifies when it is planned or started, or ended with that setting
             // on. It must also be unassigned and the user allowed to see unassigned work, or
@@ -97,7 +97,7 @@ namespace Velvivio.Service.Appointment
             // planned or executed start must fall within the week, bounds included.
             System.Linq.Expressions.Expression<Func<AppointmentRaw, bool>> func =
                 (a) => (a.Status == sPlanned || a.Status == sStarted ||
-                (a.Status == sEnded && AppSettings.AdvancedSettings.ShowEndedCalendarInterventionsEnabled)) &&
+                (a.Status == sEnded && Toolkit.AppSettings.AdvancedSettings.ShowEndedCalendarInterventionsEnabled)) &&
                 (a.RepairmanId == null && showUnaffectedInterventions || a.RepairmanId == sConnectedUserId ||
                 (a.RepairmanId != null && a.RepairmanId != sConnectedUserId && showAll)) &&
                 ((a.PlannedStartDate >= firstDayOfWeek && a.PlannedStartDate <= lastDayOfWeek) ||
@@ -111,7 +111,7 @@ namespace Velvivio.Service.Appointment
         private Task<IList<CalendarEventAppointment>> InterventionGetCalendarEventAppointments(IUser connectedUser,
             DateTimeOffset firstDayOfWeek, DateTimeOffset lastDayOfWeek)
         {
-            if (!AppSettings.AdvancedSettings.ShowEventsEnabled)
+            if (!Toolkit.AppSettings.AdvancedSettings.ShowEventsEnabled)
             {
                 return Task.FromResult((IList<CalendarEventAppointment>)new List<CalendarEventAppointment>());
             }
@@ -119,7 +119,7 @@ namespace Velvivio.Service.Appointment
             string sConnectedUserId = connectedUser.Id.ToString();
             string sPlanned = EventStatusHelper.AsString(EventStatusEnum.Planned);
 
-            bool showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            bool showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
 
             // An event must lie entirely within the week. One that starts before the first day or
             // ends after the last day is left out.

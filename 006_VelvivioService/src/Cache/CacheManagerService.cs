@@ -282,16 +282,16 @@ namespace Velvivio.Service.Cache
             if (isAllSuccess)
             {
                 synchronizationState.LastSynchronizationDate = DateTime.Now;
-                synchronizationState.GettingStatus = SynchronizationStatusEnum.OK;
+                synchronizationState.GettingStatus = SynchronizationStatusEnum.Success;
             }
             else
             {
-                synchronizationState.GettingStatus = SynchronizationStatusEnum.OUT_OF_SYNC;
+                synchronizationState.GettingStatus = SynchronizationStatusEnum.Error;
             }
 
-            // A repeated OK is still saved and broadcast so that the new synchronization date is
-            // kept. A repeated OUT_OF_SYNC is neither saved nor broadcast again.
-            if (currentStatut != synchronizationState.GettingStatus || currentStatut == SynchronizationStatusEnum.OK)
+            // A repeated Success is still saved and broadcast so that the new synchronization date is
+            // kept. A repeated Error is neither saved nor broadcast again.
+            if (currentStatut != synchronizationState.GettingStatus || currentStatut == SynchronizationStatusEnum.Success)
             {
                 await _settingsService.SetSynchronizationState(synchronizationState);
                 _synchronizationMessagingService.OnStateChanged(this, synchronizationState);

@@ -48,7 +48,7 @@ namespace Velvivio.Service.Developer
             await _settingsService.SetDeveloperMode(isEnabled);
             // Leaving developer mode always sends the app back to the production server.
             if (!isEnabled) {
-                await _settingsService.SetServerType(ServerTypeEnum.Production);
+                await _settingsService.SetServerType(ServerTypeEnum.Prod);
             }
         }
 

@@ -44,7 +44,7 @@ namespace Velvivio.Service.Event
             string sPlanned = EventStatusHelper.AsString(EventStatusEnum.Planned);
             // Only administrators with the advanced setting turned on see every user's events;
             // everyone else sees only their own.
-            bool showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            bool showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
             DateTimeOffset startDate = date.Date;
             // The window runs from midnight to the end of the given day. An event matches if it
             // lies inside the day, spans the whole day, starts in the day, or ends in the day. For
@@ -62,7 +62,7 @@ namespace Velvivio.Service.Event
         {
             string sConnectedUserId = connectedUser.Id.ToString();
             string sEnded = EventStatusHelper.AsString(EventStatusEnum.Ended);
-            bool showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            bool showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
             DateTimeOffset startDate = date.Date;
             DateTimeOffset endDate = date.Date.EndOfDay();
 

@@ -45,7 +45,7 @@ namespace Velvivio.Service.Intervention
 		/// otherwise.
 		/// </summary>
 		Task<bool> New(Guid id, Guid clientId, Guid ownerId, string displayId, string customerRequests, string internalNotes, IInterventionTypeSelected type, bool isSmsNotificationEnabled, 
-			bool isSynchronizationEnabled, InterventionStatusEnum status = InterventionStatusEnum.InProgress, InterventionPriorityEnum priority = InterventionPriorityEnum.Normal);
+			bool isSynchronizationEnabled, InterventionStatusEnum status = InterventionStatusEnum.ToSchedule, InterventionPriorityEnum priority = InterventionPriorityEnum.Normal);
 
 		/// <summary>
 		/// NewPlan and NewStart create an intervention together with its first appointment, planned

@@ -23,11 +23,11 @@ using Velvivio.Service.User;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.Json;
-using Velvivio.Toolkit.Mapper;
-using Velvivio.Toolkit.Patterns;
-using Velvivio.Toolkit.Session;
-using Velvivio.Toolkit.SessionMessage;
-using Velvivio.Toolkit.ShowMessage;
+using Velvivio.Toolkit.Json;
+using Velvivio.Toolkit.Extensions;
+using Velvivio.Toolkit.AppSettings;
+using Velvivio.Toolkit.Messaging;
+using Velvivio.Toolkit.UserMessage;
 using MoreLinq;
 using Newtonsoft.Json;
 using System;
@@ -145,8 +145,8 @@ namespace Velvivio.Service.Intervention
             var sPlanned = AsString(InterventionStatusEnum.Planned);
             // Seeing everyone's appointments needs both administrator rights and the advanced
             // setting; either one alone is not enough.
-            var showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
-            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsInAppointmentsList);
+            var showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsMobile);
 
             // Status is compared as a string because the predicate runs against raw cached rows,
             // not the parsed enum.
@@ -169,8 +169,8 @@ namespace Velvivio.Service.Intervention
         public async Task<IEither<string, (bool, IList<IScheduledTask>)>> GetWipInterventions(IUser connectedUser, IRight<Tuple<int, int>> range)
         {
             var sConnectedUserId = connectedUser.Id.ToString();
-            var showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
-            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsInAppointmentsList);
+            var showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsMobile);
 
             Expression<Func<AppointmentRaw, bool>> predicateExpr = a =>
                 // Interventions en cours et en stand by
@@ -190,8 +190,8 @@ namespace Velvivio.Service.Intervention
             var endDate = (DateTimeOffset)date.Date.EndOfDay();
 
             var sConnectedUserId = connectedUser.Id.ToString();
-            var showAll = connectedUser.IsAdministrator && AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
-            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsInAppointmentsList);
+            var showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
+            var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsMobile);
 
             var sEnded = AsString(AppointmentStatusEnum.Ended);
 
@@ -232,7 +232,7 @@ namespace Velvivio.Service.Intervention
             if (!intervention.CurrentAppointment.IsEmpty)
                 return await _interventionRequest.WaitingForPayment(serverUri, intervention, endDateTime).ConfigureAwait(false);
 
-            return (RequestResultEnum.Error, Left<InterventionConflictJson>());
+            return (RequestResultEnum.Failure, Left<InterventionConflictJson>());
         }
 
         public async Task<(RequestResultEnum, IRight<InterventionConflictJson>)> BecomesPaid(IIntervention intervention)
@@ -577,12 +577,12 @@ namespace Velvivio.Service.Intervention
                     .ToList().OnlyFirstOrDefault(x => (x.ExecutedStartDateTime ?? x.PlannedStartDateTime).IsIncluded(startDate, endDate));
 
             // Dernier rendez-vous terminé
-            if (status == InterventionStatusEnum.AllDone || status == InterventionStatusEnum.WaitingForPayment || status == InterventionStatusEnum.Finished)
+            if (status == InterventionStatusEnum.Processed || status == InterventionStatusEnum.WaitingForPayment || status == InterventionStatusEnum.Paid)
                 return appointments.Where(x => x.Status == AppointmentStatusEnum.Ended).OrderBy(x => x.ExecutedEndDateTime ?? x.PlannedEndDateTime).ToList().OnlyLastOrDefault(x => (x.ExecutedEndDateTime ?? x.PlannedEndDateTime).IsIncluded(startDate, endDate));
 
             // Dernier rendez-vous annulé
             if (status == InterventionStatusEnum.Cancelled)
-                return appointments.Where(x => x.Status == AppointmentStatusEnum.DemandCanceled).OrderBy(x => x.PlannedStartDateTime).ToList().OnlyLastOrDefault(x => x.PlannedStartDateTime.IsIncluded(startDate, endDate));
+                return appointments.Where(x => x.Status == AppointmentStatusEnum.Cancelled).OrderBy(x => x.PlannedStartDateTime).ToList().OnlyLastOrDefault(x => x.PlannedStartDateTime.IsIncluded(startDate, endDate));
 
             return null;
         }
@@ -611,8 +611,8 @@ namespace Velvivio.Service.Intervention
 
                 // En attente de paiement, en attente de clôture ou terminée
                 case InterventionStatusEnum.WaitingForPayment:
-                case InterventionStatusEnum.Finished:
-                case InterventionStatusEnum.AllDone:
+                case InterventionStatusEnum.Paid:
+                case InterventionStatusEnum.Processed:
                     return intervention.CurrentAppointment.ExecutedEndDateTime ?? DateTime.MinValue;
 
                 case InterventionStatusEnum.Planned:
@@ -636,7 +636,7 @@ namespace Velvivio.Service.Intervention
             switch (intervention.CurrentAppointment.Status)
             {
                 case AppointmentStatusEnum.Planned:
-                case AppointmentStatusEnum.DemandCanceled:
+                case AppointmentStatusEnum.Cancelled:
                     return intervention.CurrentAppointment.PlannedStartDateTime;
                 case AppointmentStatusEnum.Started:
                     return DateTime.MinValue;

@@ -165,8 +165,8 @@ namespace Velvivio.Service.InterventionReport
             IInterventionType interventionType,
             IUserSummary currentUser)
         {
-            // if type is RequestedTime, not add labor price
-            if (interventionType != null && interventionType.CalculatingTimeSpentType == CalculatingTimeSpentTypeEnum.RequestedTime)
+            // if type is NotCalculated, not add labor price
+            if (interventionType != null && interventionType.CalculatingTimeSpentType == CalculatingTimeSpentTypeEnum.NotCalculated)
             {
                 return true;
             }
@@ -192,7 +192,7 @@ namespace Velvivio.Service.InterventionReport
                 var elapsedTime = new List<float>();
 
                 // With a null intervention type, the raw elapsed time is used. With a type that is
-                // neither IntervenedTime nor BilledTime, nothing is added, and the later empty
+                // neither Real nor Custom, nothing is added, and the later empty
                 // check then skips this technician.
                 appointments.ForEach(a => 
                 {
@@ -204,11 +204,11 @@ namespace Velvivio.Service.InterventionReport
 
                     switch (interventionType.CalculatingTimeSpentType)
                     {
-                        case CalculatingTimeSpentTypeEnum.IntervenedTime:
+                        case CalculatingTimeSpentTypeEnum.Real:
                             elapsedTime.Add(a.ElapsedTime);
                             break;
-                        case CalculatingTimeSpentTypeEnum.BilledTime:
-                            // In BilledTime mode each appointment is rounded separately, and only
+                        case CalculatingTimeSpentTypeEnum.Custom:
+                            // In Custom mode each appointment is rounded separately, and only
                             // then summed, so the result can differ from rounding the total once.
                             var roundedUnitType = interventionType.RoundedUnitType.ToMin();
                             var roundedUnitTypeOffered = interventionType.RoundedUnitTypeOffered.ToMin();

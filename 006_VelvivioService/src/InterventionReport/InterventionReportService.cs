@@ -257,7 +257,7 @@ namespace Velvivio.Service.InterventionReport
 
             // Only validated appointments with an assigned repairman count. A repairman with
             // several appointments is listed once.
-            var appointments = intervention.Appointments.Where(a => a.Status == AppointmentStatusEnum.Validated && a.RepairmanId.HasValue).ToList();
+            var appointments = intervention.Appointments.Where(a => a.Status == AppointmentStatusEnum.Ended && a.RepairmanId.HasValue).ToList();
 
             var repairmenIds = appointments.Select(a => a.RepairmanId.Value)
                 .Distinct()
@@ -380,9 +380,9 @@ namespace Velvivio.Service.InterventionReport
                         }
                         break;
 
-                    case InterventionReportItemTypeEnum.LaborTime:
-                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.LaborTime, item.Type.ItemTypeAssocId);
-                        taxRate = InvoiceItemService.GetVatByInterventionType(interventionType, InvoiceItemTypeEnum.LaborTime, defaultTaxRate);
+                    case InterventionReportItemTypeEnum.LaborPrice:
+                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.LaborPrice, item.Type.ItemTypeAssocId);
+                        taxRate = InvoiceItemService.GetVatByInterventionType(interventionType, InvoiceItemTypeEnum.LaborPrice, defaultTaxRate);
                         if (itemType.ItemTypeAssocId.HasValue)
                         {
                             var laborPriceResult = await _laborPriceService.Get(itemType.ItemTypeAssocId.Value).ConfigureAwait(false);
@@ -391,7 +391,7 @@ namespace Velvivio.Service.InterventionReport
                                 unitPrice = laborPriceResult.R.Price;
                                 // A rate stored on the priced entry replaces the default as the
                                 // fallback, and the intervention type can still override it.
-                                taxRate = InvoiceItemService.GetVatByInterventionType(interventionType, InvoiceItemTypeEnum.LaborTime, laborPriceResult.R.Vat);
+                                taxRate = InvoiceItemService.GetVatByInterventionType(interventionType, InvoiceItemTypeEnum.LaborPrice, laborPriceResult.R.Vat);
                             }
                         }
                         break;
@@ -424,15 +424,15 @@ namespace Velvivio.Service.InterventionReport
                         }
                         break;
 
-                    case InterventionReportItemTypeEnum.Text:
-                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.Text, item.Type.ItemTypeAssocId);
+                    case InterventionReportItemTypeEnum.Comment:
+                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.Comment, item.Type.ItemTypeAssocId);
                         // Text lines carry no tax; their unit price also stays 0.
                         taxRate = 0;
                         break;
 
                     default:
                         // Unrecognised item kinds keep a 0 price and the default tax rate.
-                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.None, item.Type.ItemTypeAssocId);
+                        itemType = new InvoiceItemType(InvoiceItemTypeEnum.Unknown, item.Type.ItemTypeAssocId);
                         break;
                 }
                 // Invoice lines reuse the report item ids and line numbers, so each invoice line
@@ -466,24 +466,24 @@ namespace Velvivio.Service.InterventionReport
                 }
             }
 
-            // The invoice is created as a regular invoice, still being updated, paid on site, and
+            // The invoice is created as a regular invoice, still being updated, unpaid, and
             // dated now.
             var t = new InterventionReportToTransfer(
                 interventionReport.Id,
                 invoiceId,
                 interventionReport.InterventionId,
                 DateTime.Now,
-                InvoiceTypeEnum.Regular,
-                InvoiceStatusEnum.Updating,
+                InvoiceTypeEnum.Classic,
+                InvoiceStatusEnum.InProgress,
                 interventionReport.Comment,
-                InvoicePaymentMethodEnum.OnSite,
+                InvoicePaymentMethodEnum.Unpaid,
                 itemsToTransfer,
                 attachmentsToTransfer);
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(false);
             var result = await _interventionReportRequest.TransferToInvoice(serverUri, t).ConfigureAwait(false);
             switch (result.Item1)
             {
-                case RequestResultEnum.OnlySucceed:
+                case RequestResultEnum.Success:
                     // Only on plain success is the new invoice, with its items and attachments,
                     // written to the local cache.
                     await _invoiceCache.Insert(t.ToRaw()).ConfigureAwait(false);
@@ -533,7 +533,7 @@ namespace Velvivio.Service.InterventionReport
                     }
                     return Either.Right<Guid>(interventionInvoiceResult.R.Id);
 
-                case RequestResultEnum.Error:
+                case RequestResultEnum.Failure:
                     return Either.Left<Guid>();
             }
 
@@ -618,7 +618,7 @@ namespace Velvivio.Service.InterventionReport
                 var result = await _interventionReportRequest.New(serverUri, toCreate).ConfigureAwait(false);
                 switch (result.Item1)
                 {
-                    case RequestResultEnum.OnlySucceed:
+                    case RequestResultEnum.Success:
                         await _interventionReportCache.Insert(toCreate.ToRaw()).ConfigureAwait(false);
                         return interventionReportId;
 
@@ -656,7 +656,7 @@ namespace Velvivio.Service.InterventionReport
                         }
                         return null;
 
-                    case RequestResultEnum.Error:
+                    case RequestResultEnum.Failure:
                         return null;
 
                     default:

@@ -157,7 +157,7 @@ namespace Velvivio.Service.Invoice
         {
             // Job types that do not track time get no labour lines; returning true means "nothing
             // to do", not a failure.
-            if (interventionType != null && interventionType.CalculatingTimeSpentType == CalculatingTimeSpentTypeEnum.NotPerformed)
+            if (interventionType != null && interventionType.CalculatingTimeSpentType == CalculatingTimeSpentTypeEnum.NotCalculated)
             { 
                 return true;
             }
@@ -192,10 +192,10 @@ namespace Velvivio.Service.Invoice
                         // labour line unless the list is otherwise not empty.
                         switch (interventionType.CalculatingTimeSpentType)
                         { 
-                            case CalculatingTimeSpentTypeEnum.StartEndTime:
+                            case CalculatingTimeSpentTypeEnum.Real:
                                 elapsedTime.Add(a.ElapsedTime);
                                 break;
-                            case CalculatingTimeSpentTypeEnum.RoundedUnit:
+                            case CalculatingTimeSpentTypeEnum.Custom:
                                 var rounded = RoundedUnitTypeHelper.ToMin(interventionType.RoundedUnitType);
                                 var roundedOffered = RoundedUnitTypeHelper.ToMin(interventionType.RoundedUnitTypeOffered);
                                 // A missing minimum counts as 0.
@@ -406,7 +406,7 @@ namespace Velvivio.Service.Invoice
                 default:                    // Default
                     return defaultVat;
 
-                case VatRateTypeEnum.Fixed: // Fixed
+                case VatRateTypeEnum.SingleRate: // Fixed
                     // Fixed vat means that interventionType.Vat is a list with one item
                     if (interventionType.Vat != null && interventionType.Vat.Count == 1)
                     { 
@@ -419,7 +419,7 @@ namespace Velvivio.Service.Invoice
                 // The indexes below assume the list order article, service delivery, travel
                 // package, labor price, discount; reordering the enum does not change this
                 // mapping, but reordering the stored list would.
-                case VatRateTypeEnum.PerItem: // PerItem
+                case VatRateTypeEnum.MultipleRate: // PerItem
                     // This means that interventionType.Vat has one rate per item type:
                     // article, service delivery, travel package, labor price and discount
 
@@ -430,7 +430,7 @@ namespace Velvivio.Service.Invoice
                             default:
                                 return defaultVat;
 
-                            case InvoiceItemTypeEnum.Article:
+                            case InvoiceItemTypeEnum.Part:
                                 return interventionType.Vat.ElementAt(0);
 
                             case InvoiceItemTypeEnum.ServiceDelivery:

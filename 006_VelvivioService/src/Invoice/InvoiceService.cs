@@ -186,12 +186,12 @@ namespace Velvivio.Service.Invoice
 
         public async Task<bool> BecomesInProgress(IInvoice invoice)
         {
-            var result = await UpdateStatus(invoice, InvoiceStatusEnum.in_progress).ConfigureAwait(false);
+            var result = await UpdateStatus(invoice, InvoiceStatusEnum.InProgress).ConfigureAwait(false);
             if (result)
             {
                 // The cache is updated only after the server accepts the status. A clone is
                 // updated here, so the caller's invoice object keeps its previous status.
-                await UpdateInvoiceStatusInCache(invoice.Clone(), InvoiceStatusEnum.in_progress).ConfigureAwait(false);
+                await UpdateInvoiceStatusInCache(invoice.Clone(), InvoiceStatusEnum.InProgress).ConfigureAwait(false);
             }
 
             return result;
@@ -199,10 +199,10 @@ namespace Velvivio.Service.Invoice
 
         public async Task<bool> BecomesWaitingForPayment(IInvoice invoice)
         {
-            var result = await UpdateStatus(invoice, InvoiceStatusEnum.waiting_for_payment).ConfigureAwait(false);
+            var result = await UpdateStatus(invoice, InvoiceStatusEnum.WaitingForPayment).ConfigureAwait(false);
             if (result)
             {
-                await UpdateInvoiceStatusInCache(invoice.Clone(), InvoiceStatusEnum.waiting_for_payment).ConfigureAwait(false);
+                await UpdateInvoiceStatusInCache(invoice.Clone(), InvoiceStatusEnum.WaitingForPayment).ConfigureAwait(false);
             }
 
             return result;
@@ -216,7 +216,7 @@ namespace Velvivio.Service.Invoice
                 // Unlike the other status transitions, the caller's invoice is modified in place.
                 // It receives the payment method first and then the paid status, and both are
                 // written to the cache.
-                await UpdateInvoiceStatusInCache(invoice, InvoiceStatusEnum.paid).ConfigureAwait(false);
+                await UpdateInvoiceStatusInCache(invoice, InvoiceStatusEnum.Paid).ConfigureAwait(false);
             }
 
             return result;
@@ -227,14 +227,14 @@ namespace Velvivio.Service.Invoice
             // Validation runs only from in_progress. Calling it on an invoice that is already
             // validated reports success without contacting the server; any other status reports
             // failure.
-            if (invoice.Status != InvoiceStatusEnum.in_progress)
-                return invoice.Status == InvoiceStatusEnum.validated;
+            if (invoice.Status != InvoiceStatusEnum.InProgress)
+                return invoice.Status == InvoiceStatusEnum.ToSend;
             
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(false);
             var result = await _invoiceRequest.ValidateByCompany(serverUri, invoice.Id, invoice.InterventionId, validateAt, userId, ignoreMultiRepairmenPrerequisites, onlineOnly).ConfigureAwait(false);
             if (result)
             {
-                invoice.UpdateStatus(InvoiceStatusEnum.validated);
+                invoice.UpdateStatus(InvoiceStatusEnum.ToSend);
                 await _invoiceCache.Insert(invoice.ToRaw()).ConfigureAwait(false);
                 // The supplied items are written to the cache as they are, with no removal first.
                 // Cached items missing from this list are therefore kept.
@@ -246,8 +246,8 @@ namespace Velvivio.Service.Invoice
         
         public async Task<bool> ValidateByClient(IInvoice invoice, IList<IInvoiceItem> items, DateTime validateAt, Stream signature, string signedBy, bool ignoreMultiRepairmenPrerequisites, bool onlineOnly)
         {
-            if (invoice.Status != InvoiceStatusEnum.in_progress)
-                return invoice.Status == InvoiceStatusEnum.validated;
+            if (invoice.Status != InvoiceStatusEnum.InProgress)
+                return invoice.Status == InvoiceStatusEnum.ToSend;
 
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(false);
             // The signature stream is passed straight to the request. This method never reads,
@@ -255,7 +255,7 @@ namespace Velvivio.Service.Invoice
             var result = await _invoiceRequest.ValidateByClient(serverUri, invoice.Id, invoice.InterventionId, validateAt, signature, signedBy, ignoreMultiRepairmenPrerequisites, onlineOnly).ConfigureAwait(false);
             if (result)
             {
-                invoice.UpdateStatus(InvoiceStatusEnum.validated);
+                invoice.UpdateStatus(InvoiceStatusEnum.ToSend);
                 await _invoiceCache.Insert(invoice.ToRaw()).ConfigureAwait(false);
                 await _invoiceItemCache.Insert(items.Select(i => i.ToRaw()).ToList()).ConfigureAwait(false);
             }
@@ -289,10 +289,10 @@ namespace Velvivio.Service.Invoice
                 var result = await _invoiceRequest.NewForIntervention(serverUri, invoiceToCreate).ConfigureAwait(false);
                 switch (result.Item1)
                 {
-                    case RequestResultEnum.success:
+                    case RequestResultEnum.Success:
                         await _invoiceCache.Insert(invoiceToCreate.ToRaw()).ConfigureAwait(false);
                         return invoiceId;
-                    case RequestResultEnum.conflict:
+                    case RequestResultEnum.Conflict:
                         // On conflict the server already holds an invoice for this intervention.
                         // When it returns that invoice with parseable ids, the local copies under
                         // both the requested id and the server id are cleared first, so that no

@@ -82,7 +82,7 @@ namespace Velvivio.Service.LaborPrice
         /// </summary>
         private bool CanShowPrice(IEither<string, IUser> connectedUser)
         {
-            return connectedUser.IsRight && connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ReadPurchasingPrice);
+            return connectedUser.IsRight && connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ViewInvoices);
         }
 
         /// <summary>

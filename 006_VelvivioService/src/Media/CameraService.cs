@@ -6,7 +6,7 @@ using Velvivio.Resource;
 using Velvivio.Service.Permissions;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Helper;
-using Velvivio.Toolkit.Notification;
+using Velvivio.Toolkit.UserMessage.Notification;
 using Velvivio.Toolkit.UserMessage;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

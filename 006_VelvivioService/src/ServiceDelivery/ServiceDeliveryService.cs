@@ -66,7 +66,7 @@ namespace Velvivio.Service.ServiceDelivery
         {
             IEither<string, Velvivio.Model.User.IUser> connectedUser = await _userService.GetConnectedUser().ConfigureAwait(false);
             // A failed user lookup counts as no permission, so prices stay hidden.
-            return connectedUser.IsRight && connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ServiceDeliveryPrice);
+            return connectedUser.IsRight && connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ViewInvoices);
         }
 
         private static bool InternalSearch(ServiceDeliveryRaw serviceDelivery, string search)

@@ -54,7 +54,7 @@ namespace Velvivio.Service.Settings
 
                 if (value.IsNullOrEmpty())
                 {
-                    return ServerTypeEnum.PRODUCTION;
+                    return ServerTypeEnum.Prod;
                 }
 
                 // Enum.TryParse matches names as written by SetServerType, and also accepts
@@ -64,11 +64,11 @@ namespace Velvivio.Service.Settings
                     return serverTypeEnum;
                 }
 
-                return ServerTypeEnum.PRODUCTION;
+                return ServerTypeEnum.Prod;
             }
             catch (Exception)
             {
-                return ServerTypeEnum.PRODUCTION;
+                return ServerTypeEnum.Prod;
             }
         }
         
@@ -81,9 +81,9 @@ namespace Velvivio.Service.Settings
                 // Values outside the three known cases map to the production URL.
                 return serverType switch
                 {
-                    ServerTypeEnum.DEBUG => Configuration.DebugUrl,
-                    ServerTypeEnum.PREPRODUCTION => Configuration.PreprodUrl,
-                    ServerTypeEnum.PRODUCTION => Configuration.ProdUrl,
+                    ServerTypeEnum.Debug => Configuration.DebugUrl,
+                    ServerTypeEnum.Preprod => Configuration.PreprodUrl,
+                    ServerTypeEnum.Prod => Configuration.ProdUrl,
                     _ => Configuration.ProdUrl
                 };
             }

@@ -49,7 +49,7 @@ namespace Velvivio.Service.Travel
             // options, with no message.
             switch (getTravelOptionsResult.R.StartingPoint)
             {
-                case StartingPointEnum.CompanyHeadOffice:
+                case StartingPointEnum.FromCompany:
                     var getGeneralSettingsResult  = await _settingsService.GetGeneral().ConfigureAwait(false);
                     if (getGeneralSettingsResult.IsLeft)
                     {
@@ -58,7 +58,7 @@ namespace Velvivio.Service.Travel
                     // The head office address comes from the general settings, not from the travel
                     // options.
                     return Either.Right(getGeneralSettingsResult.R.Address);
-                case StartingPointEnum.Defined:
+                case StartingPointEnum.FromDefinedPlace:
                     return Either.Right(getTravelOptionsResult.R.Address);
                 // Any other starting point yields no address, so distance-based package selection
                 // stops there.

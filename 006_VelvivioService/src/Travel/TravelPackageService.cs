@@ -131,7 +131,7 @@ namespace Velvivio.Service.Travel
         {
             var getUserResult = await _userService.GetConnectedUser().ConfigureAwait(false);
 
-            return getUserResult.IsRight && getUserResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageLaborPriceForeseenForIntervention);
+            return getUserResult.IsRight && getUserResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices);
         }
 
         private static bool InternalSearch(TravelPackageRaw laborPrice, string search)

@@ -100,7 +100,7 @@ namespace Velvivio.Toolkit.ActionSheet
         /// Null or empty input gives Null, and text with no matching key gives Unknown. Neither
         /// case throws.
         /// </summary>
-        public static ActionSheetEnum Convert(string? action)
+        public static ActionSheetEnum Convert(this string? action)
         {
             if(action.IsNullOrEmpty())
                 return ActionSheetEnum.Null;

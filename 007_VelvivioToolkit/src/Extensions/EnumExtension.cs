@@ -19,9 +19,9 @@ namespace Velvivio.Toolkit.Extensions
             var maps = new Dictionary<string, T>();
             var type = typeof(T);
 
-            foreach (var value in Enum.GetValues(type))
+            foreach (var value in System.Enum.GetValues(type))
             {
-                var enumType = (T)Enum.Parse(type, value.ToString());
+                var enumType = (T)System.Enum.Parse(type, value.ToString());
 
                 if (fnIsFiltered == null || !fnIsFiltered.Invoke(enumType))
                 {

@@ -43,6 +43,11 @@ namespace Velvivio.Toolkit.Extensions
             return list;
         }
 
+        /// <summary>
+        /// Moves the element found to the top of the list.
+        /// </summary>
+        public static IList<T> Move<T>(this IList<T> list, Func<IList<T>, int> searchIndex) => list.Move(searchIndex, 0);
+
         public static int GetIndexOf<T>(this IList<T> list, Func<T, bool> predicate, int defaultValue = 0)
         {
             var element = list.FirstOrDefault(predicate);
@@ -74,7 +79,7 @@ namespace Velvivio.Toolkit.Extensions
         public static bool AllDifferent<T, TKey>(this List<T> list, Func<T, TKey> keySelector)
         {
             // True for an empty list; compares the count with the number of distinct keys.
-            return list.Count == list.DistinctBy(keySelector).Count();
+            return list.Count == MoreEnumerable.DistinctBy(list, keySelector).Count();
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Velvivio.Toolkit.Extensions
             // The newline span carries the font size so the line height matches the text.
             spans.Add(new Span
                       {
-                          Text = Environment.NewLine,
+                          Text = System.Environment.NewLine,
                           FontSize = fontSize
                       });
         }
@@ -43,7 +43,7 @@ namespace Velvivio.Toolkit.Extensions
         {
             spans.Add(new Span
                       {
-                          Text = Environment.NewLine,
+                          Text = System.Environment.NewLine,
                           FontSize = fontSize,
                           FontAttributes = fontAttributes
                       });

@@ -39,7 +39,7 @@ namespace Velvivio.Toolkit.Extensions
         /// <summary>
         /// Returns false for an empty array; a null element counts as null-or-empty.
         /// </summary>
-        public static bool AtLeastOneIsNullOrEmpty(params string[] values)
+        public static bool AtLeastOneIsNullOrEmpty(this string[] values)
         {
             var itemIsNullOrEmpty = false;
 
@@ -96,5 +96,10 @@ namespace Velvivio.Toolkit.Extensions
         public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
 
         public static string GetValueOrDefault(this string value, string defaultValue) => !value.IsNullOrEmpty() ? value : defaultValue;
+
+        /// <summary>
+        /// Null for a null or empty value, so "" and null reach the caller alike.
+        /// </summary>
+        public static string GetValueOrDefault(this string value) => value.GetValueOrDefault(null);
 	}
 }

@@ -16,22 +16,22 @@ namespace Velvivio.Toolkit.Page {
         }
 
         public async Task DisplayAlert(string title, string message, string cancel) {
-            await Device.InvokeOnMainThreadAsync(()
+            await Xamarin.Forms.Device.InvokeOnMainThreadAsync(()
                 => _pageResolver().DisplayAlert(title, message, cancel));
         }
 
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel) {
-            return await Device.InvokeOnMainThreadAsync(()
+            return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(()
                 => _pageResolver().DisplayAlert(title, message, accept, cancel));
         }
 
         public async Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons) {
-            return await Device.InvokeOnMainThreadAsync(()
+            return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(()
                 => _pageResolver().DisplayActionSheet(title, cancel, destruction, buttons));
         }
 
         public async Task<string> DisplayPrompt(string title, string message, string accept, string cancel, string placeholder = null, int maxLength = -1, Xamarin.Forms.Keyboard keyboard = null, string initialValue = "") {
-            return await Device.InvokeOnMainThreadAsync(()
+            return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(()
                 => _pageResolver().DisplayPromptAsync(title, message, accept, cancel, placeholder, maxLength, keyboard, initialValue));
         }
     }

@@ -1,7 +1,7 @@
 using System;
 using Velvivio.Model.Catalog;
 using Velvivio.Model.View;
-using Velvivio.Toolkit.Extensions.StringExtension;
+using static Velvivio.Toolkit.Extensions.StringExtension;
 using Velvivio.ViewModel.Catalog;
 using Rg.Plugins.Popup.Services;
 using Telerik.XamarinForms.DataControls.ListView;

@@ -49,7 +49,7 @@ namespace Velvivio.View.Planning
 
         private async void RefreshRequested(object sender, PullToRefreshRequestedEventArgs e)
         {
-            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Refresh).RunOnThread();
+            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Connect).RunOnThread();
             // Ends the pull-to-refresh indicator after the reload completes.
             ScheduledTasksList.EndRefresh(false);
         }
@@ -80,7 +80,7 @@ namespace Velvivio.View.Planning
             if (_planningViewManager.CurrentView != PlanningViewEnum.List)
                 return;
 
-            await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.DateUpdated);
+            await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.DateSelected);
         }
 
         #endregion

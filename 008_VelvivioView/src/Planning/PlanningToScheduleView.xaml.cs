@@ -69,7 +69,7 @@ namespace Velvivio.View.Planning
         private async void RefreshRequested(object sender, PullToRefreshRequestedEventArgs e)
         {
             // The list's pull indicator is stopped only after the awaited refresh returns.
-            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.ALL_DATA).RunOnThread().ConfigureAwait(true);
+            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Connect).RunOnThread().ConfigureAwait(true);
             ScheduledTasksList.EndRefresh(false);
         }
 

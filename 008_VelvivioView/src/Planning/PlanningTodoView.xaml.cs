@@ -66,7 +66,7 @@ namespace Velvivio.View.Planning
         {
             // The refresh runs through RunOnThread, and the list's pull indicator is only stopped
             // after the awaited call returns.
-            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.ALL_DATA).RunOnThread().ConfigureAwait(true);
+            await ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Connect).RunOnThread().ConfigureAwait(true);
             // Passing false ends the refresh without the list's completion animation.
             ScheduledTasksList.EndRefresh(false);
         }
@@ -117,7 +117,7 @@ namespace Velvivio.View.Planning
             }
 
             // A date change reloads by date only, unlike pull to refresh, which asks for all data.
-            await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.DATE).ConfigureAwait(true);
+            await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.DateSelected).ConfigureAwait(true);
         }
 
         #endregion

@@ -161,7 +161,7 @@ namespace Velvivio.View.Planning
                         }
                         else
                         {
-                            await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                            await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify);
                         }
                     }
                 });
@@ -198,7 +198,7 @@ namespace Velvivio.View.Planning
                         {
                             if (CurrentPage == _planningToScheduleView)
                             {
-                                await _planningToScheduleView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                                await _planningToScheduleView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify);
                             }
                             else
                             {
@@ -227,7 +227,7 @@ namespace Velvivio.View.Planning
                     {
                         switch (arg.CurrentAppointment.Status)
                         {
-                            case AppointmentStatusEnum.Todo:
+                            case AppointmentStatusEnum.Planned:
                                 {
                                     // An appointment on a day other than the tab's date is
                                     // ignored, the same rule used for events.
@@ -240,7 +240,7 @@ namespace Velvivio.View.Planning
                                     {
                                         if (CurrentPage == _planningTodoView)
                                         {
-                                            await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                                            await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify);
                                         }
                                         else
                                         {
@@ -263,7 +263,7 @@ namespace Velvivio.View.Planning
                                     }
                                 }
                                 break;
-                            case AppointmentStatusEnum.Wip:
+                            case AppointmentStatusEnum.Started:
                                 {
                                     if (!_planningWipView.ViewModel.Date.IsSameDay(arg.CurrentAppointment.StartDateTime))
                                     {
@@ -274,7 +274,7 @@ namespace Velvivio.View.Planning
                                     {
                                         if (CurrentPage == _planningWipView)
                                         {
-                                            await _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                                            await _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify);
                                         }
                                         else
                                         {
@@ -345,11 +345,11 @@ namespace Velvivio.View.Planning
                     // or the icon will change once a state change arrives.
                     switch (state.SendingStatus)
                     {
-                        case SynchronizationStatusEnum.AllSent:
+                        case SynchronizationStatusEnum.Error:
                             _showInterventionsMapOrNetworkRequestCacheToolbar.Command = _planningViewModel.ShowNetworkRequestCacheCommand;
                             _showInterventionsMapOrNetworkRequestCacheToolbar.IconImageSource = "fa_cloud_upload_red.png";
                             break;
-                        case SynchronizationStatusEnum.PartiallySent:
+                        case SynchronizationStatusEnum.Incomplete:
                             _showInterventionsMapOrNetworkRequestCacheToolbar.Command = _planningViewModel.ShowNetworkRequestCacheCommand;
                             _showInterventionsMapOrNetworkRequestCacheToolbar.IconImageSource = "fa_cloud_upload_orange.png";
                             break;
@@ -508,13 +508,13 @@ namespace Velvivio.View.Planning
 
                 _showInterventionsMapOrNetworkRequestCacheToolbar = synchronizationState.SendingStatus switch
                 {
-                    SynchronizationStatusEnum.AllSent   => new ToolbarItem
+                    SynchronizationStatusEnum.Error   => new ToolbarItem
                                                            {
                                                                Command = _planningViewModel.ShowNetworkRequestCacheCommand,
                                                                IconImageSource = "fa_cloud_upload_red.png",
                                                                Order = ToolbarItemOrder.Primary
                                                            },
-                    SynchronizationStatusEnum.PartiallySent => new ToolbarItem
+                    SynchronizationStatusEnum.Incomplete => new ToolbarItem
                                                                {
                                                                    Command = _planningViewModel.ShowNetworkRequestCacheCommand,
                                                                    IconImageSource = "fa_cloud_upload_orange.png",
@@ -574,19 +574,19 @@ namespace Velvivio.View.Planning
                 }
                 else if (CurrentPage == _planningTodoView)
                 {
-                    await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                    await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Manual);
                     _planningWipView.ViewModel.ForceRefreshAtNextDisplay();
                     _planningDoneView.ViewModel.ForceRefreshAtNextDisplay();
                 }
                 else if (CurrentPage == _planningWipView)
                 {
-                    await _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                    await _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Manual);
                     _planningTodoView.ViewModel.ForceRefreshAtNextDisplay();
                     _planningDoneView.ViewModel.ForceRefreshAtNextDisplay();
                 }
                 else if (CurrentPage == _planningDoneView)
                 {
-                    await _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network);
+                    await _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Manual);
                     _planningTodoView.ViewModel.ForceRefreshAtNextDisplay();
                     _planningWipView.ViewModel.ForceRefreshAtNextDisplay();
                 }
@@ -628,7 +628,7 @@ namespace Velvivio.View.Planning
             {
                 // The refresh is started on another thread and not awaited, so this method returns
                 // before the refresh ends.
-                _planningToScheduleView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Cache).RunOnThread();
+                _planningToScheduleView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Focus).RunOnThread();
             }
             else if (CurrentPage == _planningTodoView)
             {
@@ -636,20 +636,20 @@ namespace Velvivio.View.Planning
                 // network. Otherwise the tab reloads from the cache.
                 if (NewTodoTasksNotifier.IsNewTodoTasks)
                 {
-                    _planningTodoView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.NewFromNetwork).RunOnThread();
+                    _planningTodoView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread();
                 }
                 else
                 {
-                    _planningTodoView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Cache).RunOnThread();
+                    _planningTodoView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Focus).RunOnThread();
                 }
             }
             else if (CurrentPage == _planningWipView)
             {
-                _planningWipView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Cache).RunOnThread();
+                _planningWipView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Focus).RunOnThread();
             }
             else if (CurrentPage == _planningDoneView)
             {
-                _planningDoneView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Cache).RunOnThread();
+                _planningDoneView.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Focus).RunOnThread();
             }
         }
 
@@ -667,7 +667,7 @@ namespace Velvivio.View.Planning
                     }
                     break;
                 }
-                case EventStatusEnum.Done:
+                case EventStatusEnum.Ended:
                 {
                     if (@event.PreviousStatus == EventStatusEnum.Planned)
                     {
@@ -703,10 +703,10 @@ namespace Velvivio.View.Planning
             // All four tabs reload from the network concurrently. The badge count is computed only
             // after every reload has finished.
             await Task.WhenAll(
-                _planningToScheduleView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread(),
-                _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread(),
-                _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread(),
-                _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread()
+                _planningToScheduleView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread(),
+                _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread(),
+                _planningWipView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread(),
+                _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread()
             );
 
             _applicationMessagingService.OnNotifyNewTodoTasks(this, _planningTodoView.ViewModel.ScheduledTasksList.Count(x => x.IsNew));
@@ -748,7 +748,7 @@ namespace Velvivio.View.Planning
                 // day is moved back to today.
                 viewModel.Date = DateTime.Now;
 
-                await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread();
+                await _planningTodoView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread();
             }
         }
 
@@ -785,7 +785,7 @@ namespace Velvivio.View.Planning
             {
                 viewModel.Date = DateTime.Now;
 
-                await _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Network).RunOnThread();
+                await _planningDoneView.ViewModel.RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.Notify).RunOnThread();
             }
         }
 

@@ -6,7 +6,7 @@ using Velvivio.Service.Planning.Manager;
 using Velvivio.Toolkit.Ioc;
 using Velvivio.ViewModel.Planning;
 using Velvivio.Toolkit.Extensions;
-using Velvivio.Toolkit.Networking;
+using Velvivio.Toolkit.Network;
 using Velvivio.ViewModel.ScheduledTask;
 using Velvivio.Resource.Localization;
 using Telerik.XamarinForms.DataControls.ListView;

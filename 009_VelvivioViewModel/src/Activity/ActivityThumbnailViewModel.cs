@@ -157,7 +157,7 @@ namespace Velvivio.ViewModel.Activity
                 if (IsCustomerUnknown)
                     return "fa-warning";
 
-                if (Intervention.Status == InterventionStatusEnum.Suspended)
+                if (Intervention.Status == InterventionStatusEnum.ToSchedule)
                     return "fa-pause-circle";
 
                 if (!Intervention.Customer.IsBlocked)
@@ -174,7 +174,7 @@ namespace Velvivio.ViewModel.Activity
                 if (IsCustomerUnknown)
                     return "#FFC107";
 
-                if (Intervention.Status == InterventionStatusEnum.Suspended)
+                if (Intervention.Status == InterventionStatusEnum.ToSchedule)
                     return "#1C84C6";
 
                 if (!Intervention.Customer.IsBlocked)
@@ -226,15 +226,15 @@ namespace Velvivio.ViewModel.Activity
             {
                 switch (_activity.Intervention.Status)
                 {
-                    case InterventionStatusEnum.ToBePlanned:
+                    case InterventionStatusEnum.ToSchedule:
                         // A low priority is shown grey, and any other priority takes its own
                         // colour from InterventionPriorityHelper.
-                        if (Intervention.Priority != InterventionPriorityEnum.Low)
+                        if (Intervention.Priority != InterventionPriorityEnum.Normal)
                             return InterventionPriorityHelper.GetColor(Intervention.Priority).ToHex();
                         else
                             return "#CBCBCB";
 
-                    case InterventionStatusEnum.InProgress:
+                    case InterventionStatusEnum.OnGoing:
 
                         // The appointment-level suspension is checked before the overdue test, so
                         // a suspended appointment is never flagged as overdue.
@@ -365,10 +365,10 @@ namespace Velvivio.ViewModel.Activity
         {
             switch (_activity.Intervention.Status)
             {
-                case InterventionStatusEnum.ToBePlanned:
-                    return _activity.Intervention.Priority == InterventionPriorityEnum.Low ? "fa-hourglass-start" : "fa-flag";
+                case InterventionStatusEnum.ToSchedule:
+                    return _activity.Intervention.Priority == InterventionPriorityEnum.Normal ? "fa-hourglass-start" : "fa-flag";
 
-                case InterventionStatusEnum.InProgress:
+                case InterventionStatusEnum.OnGoing:
 
                     if (IsAppointmentIsSuspended)
                         return "fa-pause-circle";
@@ -378,17 +378,17 @@ namespace Velvivio.ViewModel.Activity
 
                     return "fa-hourglass-half";
 
-                case InterventionStatusEnum.Done:
+                case InterventionStatusEnum.WaitingForPayment:
                     return "fa-hourglass-end";
 
-                case InterventionStatusEnum.Invoiced:
+                case InterventionStatusEnum.Paid:
                     return "fa-close";
 
                 default: return "fa-clock-o";
             }
         }
 
-        bool IsAppointmentIsSuspended => _activity.Status == Model.Appointment.Status.AppointmentStatusEnum.Suspended;
+        bool IsAppointmentIsSuspended => _activity.Status == Model.Appointment.Status.AppointmentStatusEnum.OnBreak;
 
         /// <summary>
         /// Only an appointment that is in progress can be overdue. The planned end is compared with
@@ -398,7 +398,7 @@ namespace Velvivio.ViewModel.Activity
         {
             get
             {
-                if (_activity.Status != Model.Appointment.Status.AppointmentStatusEnum.InProgress)
+                if (_activity.Status != Model.Appointment.Status.AppointmentStatusEnum.Started)
                     return false;
 
                 return _activity.PlannedEndDateTime < DateTime.Now;

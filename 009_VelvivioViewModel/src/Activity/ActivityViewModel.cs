@@ -269,10 +269,10 @@ namespace Velvivio.ViewModel.Activity
             IsActionRunning = true;
             // The invoice and the report are fetched only when the user may edit or view them;
             // otherwise they are treated as absent when the buttons are built.
-            IRight<IInvoice> invoice = _connectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.IsEditInvoiceAuthorized, UserAuthorizedActionEnum.IsShowInvoiceAuthorized)
+            IRight<IInvoice> invoice = _connectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInvoices, UserAuthorizedActionEnum.ViewInvoices)
                                            ? (await _invoiceService.GetByInterventionId(thumbnailViewModel.Intervention.Id, true)).ToR()
                                            : Either.Left<IInvoice>();
-            IRight<IInterventionReport> interventionReport = _connectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.EditInterventionReportAuthorized, UserAuthorizedActionEnum.ShowInterventionReportAuthorized)
+            IRight<IInterventionReport> interventionReport = _connectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ViewInterventionReports)
                                          ? (await _interventionReportService.GetByInterventionId(thumbnailViewModel.Intervention.Id, true)).ToR()
                                          : Either.Left<IInterventionReport>();
             IsActionRunning = false;
@@ -466,7 +466,7 @@ namespace Velvivio.ViewModel.Activity
         {
             var actions = new List<string> { AppResources.ActionSummary };
             var interventionStatus = thumbnailViewModel.Intervention.Status;
-            if (interventionStatus != InterventionStatusEnum.StatusCanceled) {
+            if (interventionStatus != InterventionStatusEnum.Cancelled) {
                 if (BuildInterventionReportActions(interventionReport, interventionStatus, authorizedActions, out var actionsInterventionReport))
                     actions.AddRange(actionsInterventionReport);
                 if (BuildInvoiceActions(invoice, interventionReport, interventionStatus, authorizedActions, out var actionsInvoice))
@@ -480,17 +480,17 @@ namespace Velvivio.ViewModel.Activity
         {
             actions = new List<string>();
             // Returns false, and adds nothing, when the user has neither invoice right.
-            if (authorizedActions.OneOf(UserAuthorizedActionEnum.IsEditInvoiceAuthorized, UserAuthorizedActionEnum.IsShowInvoiceAuthorized) == false)
+            if (authorizedActions.OneOf(UserAuthorizedActionEnum.ManageInvoices, UserAuthorizedActionEnum.ViewInvoices) == false)
                 return false;
 
             // Once the intervention is closed, only an invoice that is awaiting signature, signed
             // or treated can be viewed; no invoice can be created or edited.
-            if (interventionStatus == InterventionStatusEnum.StatusClosed) {
+            if (interventionStatus == InterventionStatusEnum.Processed) {
                 if (invoice.IsRight) {
                     switch (invoice.R.Status) {
-                        case InvoiceStatusEnum.StatusWaitingSign:
-                        case InvoiceStatusEnum.StatusSigned:
-                        case InvoiceStatusEnum.StatusTreated:
+                        case InvoiceStatusEnum.ToSend:
+                        case InvoiceStatusEnum.WaitingForPayment:
+                        case InvoiceStatusEnum.Paid:
                             actions.Add(AppResources.ActionShowInvoice);
                             break;
                     }
@@ -499,21 +499,21 @@ namespace Velvivio.ViewModel.Activity
             else {
                 if (invoice.IsRight) {
                     switch (invoice.R.Status) {
-                        case InvoiceStatusEnum.StatusWaitingProcess:
-                        case InvoiceStatusEnum.StatusInProgress:
-                            if (authorizedActions.Contains(UserAuthorizedActionEnum.IsEditInvoiceAuthorized))
+                        case InvoiceStatusEnum.ToCharge:
+                        case InvoiceStatusEnum.InProgress:
+                            if (authorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices))
                                 actions.Add(AppResources.ActionEditInvoice);
                             else
                                 actions.Add(AppResources.ActionShowInvoice);
                             break;
-                        case InvoiceStatusEnum.StatusWaitingSign:
-                        case InvoiceStatusEnum.StatusSigned:
-                        case InvoiceStatusEnum.StatusTreated:
+                        case InvoiceStatusEnum.ToSend:
+                        case InvoiceStatusEnum.WaitingForPayment:
+                        case InvoiceStatusEnum.Paid:
                             actions.Add(AppResources.ActionShowInvoice);
                             break;
                     }
                 }
-                else if (Configuration.IsReadonly == false && authorizedActions.Contains(UserAuthorizedActionEnum.IsEditInvoiceAuthorized)) {
+                else if (Configuration.IsReadonly == false && authorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices)) {
                     actions.Add(AppResources.ActionCreateInvoice);
                     if (interventionReport.IsRight && interventionReport.R.IsValidated)
                         actions.Add(AppResources.ActionTransferToInvoice);
@@ -525,10 +525,10 @@ namespace Velvivio.ViewModel.Activity
         private static bool BuildInterventionReportActions(IRight<IInterventionReport> interventionReport, InterventionStatusEnum interventionStatus, IList<UserAuthorizedActionEnum> authorizedActions, out IList<string> actions)
         {
             actions = new List<string>();
-            if (authorizedActions.OneOf(UserAuthorizedActionEnum.EditInterventionReportAuthorized, UserAuthorizedActionEnum.ShowInterventionReportAuthorized) == false)
+            if (authorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ViewInterventionReports) == false)
                 return false;
 
-            if (interventionStatus == InterventionStatusEnum.StatusClosed) {
+            if (interventionStatus == InterventionStatusEnum.Processed) {
                 // After closure, the PDF button is offered only for a validated (signed) report.
                 if (interventionReport.IsRight && interventionReport.R.IsValidated) // On cloture, il faut avoir signé le rapport pour avoir le bouton pdf!
                     actions.Add(AppResources.ActionShowInterventionReport);
@@ -537,11 +537,11 @@ namespace Velvivio.ViewModel.Activity
                 if (interventionReport.IsRight) {
                     // Editors can edit the report only while it is not validated; everyone else
                     // can only view it.
-                    actions.Add(authorizedActions.Contains(UserAuthorizedActionEnum.EditInterventionReportAuthorized)
+                    actions.Add(authorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports)
                                     ? interventionReport.R.IsValidated ? AppResources.ActionShowInterventionReport : AppResources.ActionEditInterventionReport
                                     : AppResources.ActionShowInterventionReport);
                 }
-                else if (Configuration.IsReadonly == false && authorizedActions.Contains(UserAuthorizedActionEnum.EditInterventionReportAuthorized)) {
+                else if (Configuration.IsReadonly == false && authorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports)) {
                     actions.Add(AppResources.ActionCreateInterventionReport);
                 }
             }

@@ -321,9 +321,9 @@ namespace Velvivio.ViewModel.Appointment
 
                 var users = await _userService.GetUsers().RunOnThread();
 
-                // Repairmen and repairman managers may only book for themselves, and only if
+                // Repairmen may only book for themselves, and only if
                 // assignable; otherwise the list is empty and validation will refuse the booking.
-                if(connectedUser.R.Role.OneOf(new[] { UserRoleTypeEnum.Repairman, UserRoleTypeEnum.RepairmanManager}))
+                if(connectedUser.R.Role.OneOf(new[] { UserRoleTypeEnum.Repairman }))
                 {
                     if (connectedUser.R.IsAssignableToInterventions)
                     {
@@ -339,10 +339,10 @@ namespace Velvivio.ViewModel.Appointment
                 }
                 else
                 {
-                    // Other roles see every activated, assignable planner or repairman manager,
+                    // Other roles see every activated, assignable assistant or repairman,
                     // sorted by full name.
                     Users = users.Where(x => x.IsActivated && x.IsAssignableToInterventions &&
-                                             x.Role.OneOf(new[] { UserRoleTypeEnum.Planner, UserRoleTypeEnum.RepairmanManager }))
+                                             x.Role.OneOf(new[] { UserRoleTypeEnum.Assistant, UserRoleTypeEnum.Repairman }))
                         .OrderBy(x => x.Fullname)
                         .ToList();
                 }
@@ -410,7 +410,7 @@ namespace Velvivio.ViewModel.Appointment
                 var users = await _userService.GetUsers().RunOnThread();
                 
                 // Same selection rules as for interventions, but filtered on IsAssignableToEvents.
-                if(connectedUser.R.Role.OneOf(new[] { UserRoleTypeEnum.Repairman, UserRoleTypeEnum.RepairmanManager}))
+                if(connectedUser.R.Role.OneOf(new[] { UserRoleTypeEnum.Repairman }))
                 {
                     if (connectedUser.R.IsAssignableToEvents)
                     {
@@ -427,7 +427,7 @@ namespace Velvivio.ViewModel.Appointment
                 else
                 {
                     Users = users.Where(x => x.IsActivated && x.IsAssignableToEvents &&
-                                             x.Role.OneOf(new[] { UserRoleTypeEnum.Planner, UserRoleTypeEnum.RepairmanManager }))
+                                             x.Role.OneOf(new[] { UserRoleTypeEnum.Assistant, UserRoleTypeEnum.Repairman }))
                         .OrderBy(x => x.Fullname)
                         .ToList();
                 }
@@ -522,9 +522,9 @@ namespace Velvivio.ViewModel.Appointment
                 endDateTime,
                 null,
                 null,
-                AppointmentStatusEnum.Scheduled,
-                AppointmentScheduleTypeEnum.Automatic,
-                AppointmentStartingPointEnum.None,
+                AppointmentStatusEnum.Planned,
+                AppointmentScheduleTypeEnum.FixedHour,
+                AppointmentStartingPointEnum.NotSpecified,
                 null,
                 null);
 

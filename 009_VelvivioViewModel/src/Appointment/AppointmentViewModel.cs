@@ -804,12 +804,12 @@ namespace Velvivio.ViewModel.Appointment
 
                 // Customer access is granted regardless of rights when arriving from a new
                 // intervention.
-                CanShowCustomers = comingFromNewIntervention || (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ConsultationFicheClient));
-                CanCreateIntervention = (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.CreationIntervention));
-                CanCreateEvent = (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.AgendaCreationEvenement));
+                CanShowCustomers = comingFromNewIntervention || (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowClientsMobile));
+                CanCreateIntervention = (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.CreateInterventionsMobile));
+                CanCreateEvent = (user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageEvents));
                 // Scheduling is allowed only in intervention mode with an intervention supplied
                 // and the planning right granted.
-                CanScheduleIntervention = (_scheduledTaskType == ScheduledTaskTypeEnum.Intervention && _intervention != null && user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.PlanificationIntervention));
+                CanScheduleIntervention = (_scheduledTaskType == ScheduledTaskTypeEnum.Intervention && _intervention != null && user.IsRight && user.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ScheduleInterventionsMobile));
 
                 // Falls back to 60-minute slots from 8:00 to 19:00 when the planning settings
                 // cannot be read.

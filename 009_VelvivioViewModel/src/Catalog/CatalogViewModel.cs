@@ -195,7 +195,7 @@ namespace Velvivio.ViewModel.Catalog
         {
             get
             {
-                return AppSettings.AdvancedSettings.CatalogFiltersEnabled;
+                return Toolkit.AppSettings.AdvancedSettings.CatalogFiltersEnabled;
             }
         }
 
@@ -485,7 +485,7 @@ namespace Velvivio.ViewModel.Catalog
                 {
                     // Invoice rights are read once per initialization and passed to every part
                     // view model built afterwards. A failed user lookup grants no rights.
-                    _userHasInvoiceRights = userResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.AccessInvoices);
+                    _userHasInvoiceRights = userResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ViewInvoices);
                 }
                 else
                 {

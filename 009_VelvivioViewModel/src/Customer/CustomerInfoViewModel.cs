@@ -748,8 +748,8 @@ public class CustomerInfoViewModel : ViewModelBase, ICustomerInfoViewModel
     {
         var civility = CustomerCivilityHelper.ConvertIndexToEnum(CivilitySelectedIndex);
 
-        // An Unknown civility is left out so the name does not start with its label.
-        if (civility == CustomerCivilityEnum.Unknown)
+        // A NotSpecified civility is left out so the name does not start with its label.
+        if (civility == CustomerCivilityEnum.NotSpecified)
             return $"{LastName} {FirstName}";
 
         return $"{civility.GetFriendlyName()} {LastName} {FirstName}";

@@ -120,13 +120,13 @@ namespace Velvivio.ViewModel.Customer
     private string HomePhone => CustomerInfo.HomePhone.PhoneNumber.IsNullOrEmpty() ? string.Empty : CustomerInfo.HomePhone.PhoneNumber;
 
     /// <summary>
-    /// Owner means a Syndic with tenants or a LandLord flagged Owner. Every other type is never an
+    /// Owner means a Company with tenants or a Regular customer flagged Owner. Every other type is never an
     /// owner.
     /// </summary>
     private bool IsOwner => CustomerInfo.Type switch
     {
-      CustomerTypeEnum.Syndic when CustomerInfo.HasTenants => true,
-      CustomerTypeEnum.LandLord when CustomerInfo.Owner => true,
+      CustomerTypeEnum.Company when CustomerInfo.HasTenants => true,
+      CustomerTypeEnum.Regular when CustomerInfo.Owner => true,
 
       _ => false,
     };

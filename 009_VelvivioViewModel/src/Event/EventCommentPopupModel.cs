@@ -163,8 +163,8 @@ namespace Velvivio.ViewModel.Event
             // Recurring events need a different permission than single ones; a null user never
             // gets edit rights.
             CanEdit = @event.RecurrenceId == null
-                ? connectedUser?.AuthorizedActions.Contains(UserAuthorizedActionEnum.SingleEvent) ?? false
-                : connectedUser?.AuthorizedActions.Contains(UserAuthorizedActionEnum.RecurringEvent) ?? false;
+                ? connectedUser?.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageEvents) ?? false
+                : connectedUser?.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageRecurringEvents) ?? false;
         }
 
         #endregion

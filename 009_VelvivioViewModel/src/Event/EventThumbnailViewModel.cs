@@ -116,17 +116,17 @@ namespace Velvivio.ViewModel.Event
         #region Private methods
 
         /// <summary>
-        /// Any status other than starting, ending or off falls back to the plain clock icon.
+        /// Any status other than planned, ended or cancelled falls back to the plain clock icon.
         /// </summary>
         private string GetTimeIcon()
         {
             switch (Event.Status)
             {
-                case EventStatusEnum.Starting:
+                case EventStatusEnum.Planned:
                     return "fa-hourglass-start";
-                case EventStatusEnum.Ending:
+                case EventStatusEnum.Ended:
                     return "fa-hourglass-end";
-                case EventStatusEnum.Off:
+                case EventStatusEnum.Cancelled:
                     return "fa-close";
                 default:
                     return "fa-clock-o";

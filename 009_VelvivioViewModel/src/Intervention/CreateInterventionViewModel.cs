@@ -309,7 +309,7 @@ namespace Velvivio.ViewModel.Intervention
                 connectedUser.R,
                 _customerSelected.ToCustomerIntervention(),
                 interventionTypeSelected,
-                InterventionStatusEnum.New,
+                InterventionStatusEnum.ToSchedule,
                 InterventionPriorityEnum.Normal,
                 AppointmentModel.Empty(),
                 new List<IAppointment>(),
@@ -339,7 +339,7 @@ namespace Velvivio.ViewModel.Intervention
         /// </summary>
         private async Task AddAppointmentIfNeeded(IIntervention newIntervention, bool isSmsNotificationEnabled, bool isSynchronizationEnabled)
         {
-            if (_authorizedActions.OneOf(UserAuthorizedActionEnum.START_AN_APPOINTMENT, UserAuthorizedActionEnum.SCHEDULE_AN_APPOINTMENT))
+            if (_authorizedActions.OneOf(UserAuthorizedActionEnum.StartInterventionsMobile, UserAuthorizedActionEnum.ScheduleInterventionsMobile))
             {
                 var buttons = CreateButtonsActionForIntervention();
 
@@ -395,7 +395,7 @@ namespace Velvivio.ViewModel.Intervention
                                     newIntervention.Type,
                                     isSmsNotificationEnabled,
                                     isSynchronizationEnabled,
-                                    InterventionStatusEnum.New,
+                                    InterventionStatusEnum.ToSchedule,
                                     InterventionPriorityEnum.Normal
                                 )
                                 .RunOnThread();
@@ -453,7 +453,7 @@ namespace Velvivio.ViewModel.Intervention
                             newIntervention.Type,
                             isSmsNotificationEnabled,
                             isSynchronizationEnabled,
-                            InterventionStatusEnum.New,
+                            InterventionStatusEnum.ToSchedule,
                             InterventionPriorityEnum.Normal
                         )
                         .RunOnThread();
@@ -605,9 +605,9 @@ namespace Velvivio.ViewModel.Intervention
                     startDateTime.AddHours(2),
                     null,
                     null,
-                    AppointmentStatusEnum.New,
-                    AppointmentScheduleTypeEnum.Single,
-                    AppointmentStartingPointEnum.None,
+                    AppointmentStatusEnum.Planned,
+                    AppointmentScheduleTypeEnum.FixedHour,
+                    AppointmentStartingPointEnum.NotSpecified,
                     null,
                     null
                 );
@@ -662,8 +662,8 @@ namespace Velvivio.ViewModel.Intervention
         /// </summary>
         private string[] CreateButtonsActionForIntervention() =>
             new List<string>()
-                .AppendIf(_authorizedActions.Contains(UserAuthorizedActionEnum.START_AN_APPOINTMENT), AppResources.ActionStartAnAppointment)
-                .AppendIf(_authorizedActions.Contains(UserAuthorizedActionEnum.SCHEDULE_AN_APPOINTMENT), AppResources.ActionScheduleAppointment)
+                .AppendIf(_authorizedActions.Contains(UserAuthorizedActionEnum.StartInterventionsMobile), AppResources.ActionStartAnAppointment)
+                .AppendIf(_authorizedActions.Contains(UserAuthorizedActionEnum.ScheduleInterventionsMobile), AppResources.ActionScheduleAppointment)
                 .ToArray();
             
         /// <summary>

@@ -92,7 +92,7 @@ namespace Velvivio.ViewModel.Intervention
             // sort over AllAppointments. Only Realized visits count, ordered by actual end time,
             // or by planned end time when no actual end is set.
             var appointments = intervention.AllAppointments
-                .Where(a => a.Status == AppointmentStatusEnum.Realized)
+                .Where(a => a.Status == AppointmentStatusEnum.Ended)
                 .OrderBy(a => a.ExecutedEndDateTime ?? a.PlannedEndDateTime);
 
             // ElapsedTime is in minutes. Hours are rebuilt from Days so that totals over a day do

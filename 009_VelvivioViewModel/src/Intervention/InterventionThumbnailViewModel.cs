@@ -101,7 +101,7 @@ namespace Velvivio.ViewModel.Intervention
                 {
                     if (Intervention.Id == args)
                     {
-                        Intervention.UpdateStatus(Model.Intervention.Status.InterventionStatusEnum.Ended);
+                        Intervention.UpdateStatus(Model.Intervention.Status.InterventionStatusEnum.Paid);
                         UpdateLeftAction("fa-check", AppResources.InterventionPaid, "#4CAF50", () => ShowPaymentMethod());
                     }
                 }
@@ -158,12 +158,12 @@ namespace Velvivio.ViewModel.Intervention
                         {
                             switch (Intervention.Status)
                             {
-                                case Model.Intervention.Status.InterventionStatusEnum.Ended:
-                                case Model.Intervention.Status.InterventionStatusEnum.Invoicing:
+                                case Model.Intervention.Status.InterventionStatusEnum.Paid:
+                                case Model.Intervention.Status.InterventionStatusEnum.WaitingForPayment:
                                 case Model.Intervention.Status.InterventionStatusEnum.Processed:
                                     UpdateLeftAction("fa-stop", AppResources.Ended, "#616770", () => Task.CompletedTask);
                                     break;
-                                case Model.Intervention.Status.InterventionStatusEnum.Canceled:
+                                case Model.Intervention.Status.InterventionStatusEnum.Cancelled:
                                     UpdateLeftAction("fa-times", AppResources.Cancelled, "#616770", () => Task.CompletedTask);
                                     break;
                                 default:
@@ -175,13 +175,13 @@ namespace Velvivio.ViewModel.Intervention
                         {
                             switch (Intervention.CurrentAppointment.StartingPoint)
                             {
-                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.Agency:
+                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.FromCompany:
                                     UpdateLeftAction("fa-building", AppResources.RoadRoute, "#616770", () => LaunchNavigationMap());
                                     break;
-                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.Home:
+                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.FromHome:
                                     UpdateLeftAction("fa-home", AppResources.RoadRoute, "#616770", () => LaunchNavigationMap());
                                     break;
-                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.Work:
+                                case Model.Appointment.StartingPoint.AppointmentStartingPointEnum.FromPreviousClient:
                                     UpdateLeftAction("fa-user", AppResources.RoadRoute, "#616770", () => LaunchNavigationMap());
                                     break;
                                 default:
@@ -194,14 +194,14 @@ namespace Velvivio.ViewModel.Intervention
                         // For a user allowed to manage reports or see costs, an Invoicing job
                         // shows the waiting-for-payment action and an Ended job shows the paid
                         // action. Any other status keeps the earlier choice.
-                        if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReport, UserAuthorizedActionEnum.SeeInterventionCosts))
+                        if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ViewInvoices))
                         {
                             switch (Intervention.Status)
                             {
-                                case Model.Intervention.Status.InterventionStatusEnum.Invoicing:
+                                case Model.Intervention.Status.InterventionStatusEnum.WaitingForPayment:
                                     UpdateLeftAction(Service.Context.Instance.CurrencyType.ToIcon(), AppResources.InterventionWaitingForPayment, "#F44336", () => NavigateToInvoice());
                                     break;
-                                case Model.Intervention.Status.InterventionStatusEnum.Ended:
+                                case Model.Intervention.Status.InterventionStatusEnum.Paid:
                                     UpdateLeftAction("fa-check", AppResources.InterventionPaid, "#4CAF50", () => ShowPaymentMethod());
                                     break;
                             }
@@ -249,7 +249,7 @@ namespace Velvivio.ViewModel.Intervention
         /// True when the job no longer needs scheduling: either its status has moved past
         /// NotScheduled, or it already holds an appointment.
         /// </summary>
-        public bool IsNotToSchedule => Intervention.Status != Model.Intervention.Status.InterventionStatusEnum.NotScheduled || !Intervention.CurrentAppointment.IsEmpty;
+        public bool IsNotToSchedule => Intervention.Status != Model.Intervention.Status.InterventionStatusEnum.ToSchedule || !Intervention.CurrentAppointment.IsEmpty;
 
         public bool HasPriority => Intervention.Priority != InterventionPriorityEnum.Normal;
         public string InterventionBorderColor => InterventionPriorityHelper.GetColor(Intervention.Priority).ToHex();
@@ -261,20 +261,20 @@ namespace Velvivio.ViewModel.Intervention
             {
                 // An urgent job that has not been scheduled yet gets a priority flag, whatever its
                 // appointment state is.
-                if (Intervention.Priority != InterventionPriorityEnum.Normal && Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.NotScheduled && Intervention.CurrentAppointment.IsEmpty)
+                if (Intervention.Priority != InterventionPriorityEnum.Normal && Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.ToSchedule && Intervention.CurrentAppointment.IsEmpty)
                     return "fa-flag";
 
                 switch (Intervention.CurrentAppointment.Status)
                 {
-                    case AppointmentStatusEnum.Schedule:
+                    case AppointmentStatusEnum.Planned:
                         // A scheduled appointment keeps the flag only when the priority is not
                         // Normal. Otherwise it shows the starting hourglass.
                         return Intervention.Priority == InterventionPriorityEnum.Normal ? "fa-hourglass-start" : "fa-flag";
                     case AppointmentStatusEnum.Driving:
                         return "fa-hourglass-half";
-                    case AppointmentStatusEnum.Pause:
+                    case AppointmentStatusEnum.OnBreak:
                         return "fa-pause-circle";
-                    case AppointmentStatusEnum.InProgress:
+                    case AppointmentStatusEnum.Started:
                     case AppointmentStatusEnum.Ended:
                         return "fa-hourglass-end";
                     default:
@@ -286,14 +286,14 @@ namespace Velvivio.ViewModel.Intervention
         {
             get
             {
-                if (Intervention.Priority != InterventionPriorityEnum.Normal && Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.NotScheduled && Intervention.CurrentAppointment.IsEmpty)
+                if (Intervention.Priority != InterventionPriorityEnum.Normal && Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.ToSchedule && Intervention.CurrentAppointment.IsEmpty)
                     return Intervention.Priority.GetColor().ToHex();
 
                 switch (Intervention.CurrentAppointment.Status)
                 {
-                    case AppointmentStatusEnum.Schedule:
+                    case AppointmentStatusEnum.Planned:
                         return Intervention.Priority == InterventionPriorityEnum.Normal ? "#CBCBCB" : Intervention.Priority.GetColor().ToHex();
-                    case AppointmentStatusEnum.Pause:
+                    case AppointmentStatusEnum.OnBreak:
                         return "#FFC107";
                     default:
                         return "#CBCBCB";
@@ -308,7 +308,7 @@ namespace Velvivio.ViewModel.Intervention
                 if (IsCustomerUnknown) return "fa-warning";
                 // A job sent back to NotScheduled after at least one appointment has ended is
                 // shown as paused, rather than with its customer state.
-                if (Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.NotScheduled && HasOneEndedAppointment)
+                if (Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.ToSchedule && HasOneEndedAppointment)
                     return "fa-pause-circle";
                 return Intervention.Customer.IsBlocked ? "fa-lock" : "fa-user";
             }
@@ -318,7 +318,7 @@ namespace Velvivio.ViewModel.Intervention
             get
             {
                 if (IsCustomerUnknown) return "#FFC107";
-                if (Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.NotScheduled && HasOneEndedAppointment)
+                if (Intervention.Status == Model.Intervention.Status.InterventionStatusEnum.ToSchedule && HasOneEndedAppointment)
                     return "#1C84C6";
                 return Intervention.Customer.IsBlocked ? "#F44336" : "#CBCBCB";
             }
@@ -521,7 +521,7 @@ namespace Velvivio.ViewModel.Intervention
                 {
                     // With the setting on, stored coordinates are used without asking. Otherwise
                     // the user chooses between coordinates and the street address.
-                    if (AppSettings.AdvancedSettings.AlwaysFavorGeolocationData)
+                    if (Toolkit.AppSettings.AdvancedSettings.AlwaysFavorGeolocationData)
                     {
                         await _navigationMapService.Launch(Intervention.Contact.Location, Intervention.Contact.ReadableName);
                         return;
@@ -556,10 +556,10 @@ namespace Velvivio.ViewModel.Intervention
             {
                 paymentMethodAsString = invoice.R.PaymentMethod switch
                 {
-                    InvoicePaymentMethodEnum.ByCheck => AppResources.InvoicePaidWithCheck,
-                    InvoicePaymentMethodEnum.InCash => AppResources.InvoicePaidWithCash,
+                    InvoicePaymentMethodEnum.Check => AppResources.InvoicePaidWithCheck,
+                    InvoicePaymentMethodEnum.Cash => AppResources.InvoicePaidWithCash,
                     InvoicePaymentMethodEnum.CreditCard => AppResources.InvoicePaidWithCreditCard,
-                    InvoicePaymentMethodEnum.ByTransfer => AppResources.InvoicePaidWithTransfer,
+                    InvoicePaymentMethodEnum.Transfer => AppResources.InvoicePaidWithTransfer,
                     _ => paymentMethodAsString
                 };
             }
@@ -588,10 +588,10 @@ namespace Velvivio.ViewModel.Intervention
             {
                 switch (result.R.Status)
                 {
-                    case InvoiceStatusEnum.Edition:
+                    case InvoiceStatusEnum.InProgress:
                     case InvoiceStatusEnum.ToSend:
-                        if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReport))
-                            await _navigationManager.ShowEditInvoice(result.R.Id, Model.Document.ViewSourceEnum.Intervention);
+                        if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports))
+                            await _navigationManager.ShowEditInvoice(result.R.Id, Model.Document.ViewSourceEnum.Other);
                         else
                             await _navigationManager.ShowInvoicePdf(result.R.Id);
                         break;
@@ -600,7 +600,7 @@ namespace Velvivio.ViewModel.Intervention
                         break;
                 }
             }
-            else if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReport))
+            else if (ConnectedUser is not null && ConnectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports))
             {
                 IEither<string, IInterventionReport> interventionReport = await _interventionReportService.GetByInterventionId(InterventionId, true).RunOnThread();
                 string[] actionsForOption = CreateButtonsActionForInvoice(interventionReport);
@@ -645,7 +645,7 @@ namespace Velvivio.ViewModel.Intervention
 
             var buttons = new List<string> { AppResources.ActionCreateInvoice };
             if (interventionReport.IsRight && interventionReport.R.IsValidated && ConnectedUser is not null
-                && ConnectedUser.AuthorizedActions.AllOf(UserAuthorizedActionEnum.ManageInterventionReport, UserAuthorizedActionEnum.ManageInvoice))
+                && ConnectedUser.AuthorizedActions.AllOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ManageInvoices))
             {
                 buttons.Add(AppResources.ActionTransferToInvoice);
             }
@@ -662,7 +662,7 @@ namespace Velvivio.ViewModel.Intervention
                 // When creation fails, the busy flag is cleared and nothing is opened.
                 if (invoiceId.IsRight)
                 {
-                    await _navigationManager.ShowEditInvoice(invoiceId.R, Model.Document.ViewSourceEnum.Intervention);
+                    await _navigationManager.ShowEditInvoice(invoiceId.R, Model.Document.ViewSourceEnum.Other);
                 }
             }
             finally
@@ -686,7 +686,7 @@ namespace Velvivio.ViewModel.Intervention
                     // Home is shown before the editor so that leaving the new invoice goes back to
                     // the home page.
                     await _navigationManager.ShowHome(true);
-                    await _navigationManager.ShowEditInvoice(invoiceId.R, Model.Document.ViewSourceEnum.Intervention);
+                    await _navigationManager.ShowEditInvoice(invoiceId.R, Model.Document.ViewSourceEnum.Other);
                 }
             }
             finally

@@ -377,7 +377,7 @@ namespace Velvivio.ViewModel.Invoice
             // The user must first confirm it was handed to the customer.
             if (Configuration.IsReadonly) return;
 
-            if (invoice.R.Status != InvoiceStatusEnum.Edited) return;
+            if (invoice.R.Status != InvoiceStatusEnum.ToSend) return;
 
             if (!await _userMessageManager.Dialog.DisplayAlert(AppResources.ConfirmInvoice, AppResources.IsInvoiceTransmitted,
                 AppResources.Yes, AppResources.No)) return;
@@ -462,7 +462,7 @@ namespace Velvivio.ViewModel.Invoice
                     case MailResult.Sent:
                         if (Configuration.IsReadonly) break;
 
-                        if (invoice.R.Status != InvoiceStatusEnum.Edited) break;
+                        if (invoice.R.Status != InvoiceStatusEnum.ToSend) break;
 
                         if (!await _userMessageManager.Dialog.DisplayAlert(AppResources.ConfirmInvoice, AppResources.IsInvoiceTransmitted,
                             AppResources.Yes, AppResources.No)) break;

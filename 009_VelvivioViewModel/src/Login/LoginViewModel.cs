@@ -88,8 +88,8 @@ namespace Velvivio.ViewModel.Login
             _password = string.Empty;
             _error = string.Empty;
             _status = string.Empty;
-            // Live is preselected. The picker only matters in developer mode (see GetServerType).
-            _serverTypeSelectedIndex = ServerTypeHelper.GetIndex(ServerTypeEnum.Live);
+            // Prod is preselected. The picker only matters in developer mode (see GetServerType).
+            _serverTypeSelectedIndex = ServerTypeHelper.GetIndex(ServerTypeEnum.Prod);
 
             ClickCommand = new AsyncCommand(Register);
             LoginCommand = new AsyncCommand(Login);
@@ -269,12 +269,12 @@ namespace Velvivio.ViewModel.Login
                 
                 if (Device.RuntimePlatform == Device.iOS && username == IOS_CHECKING_USERNAME && !IsDeveloperMode)
                 {
-                    // Store review account uses the demo environment
-                    await _settingsService.SetServerType(ServerTypeEnum.Demo).RunOnThread();
+                    // Store review account uses the production server (no demo server URL exists)
+                    await _settingsService.SetServerType(ServerTypeEnum.Prod).RunOnThread();
                 }
                 else
                 {
-                    // Outside developer mode this always stores Live, whatever the picker shows.
+                    // Outside developer mode this always stores Prod, whatever the picker shows.
                     await _settingsService.SetServerType(GetServerType()).RunOnThread();
                 }
 
@@ -359,13 +359,13 @@ namespace Velvivio.ViewModel.Login
         }
 
         /// <summary>
-        /// The picker selection is honoured only in developer mode. Otherwise Live is always used.
+        /// The picker selection is honoured only in developer mode. Otherwise Prod is always used.
         /// </summary>
         private ServerTypeEnum GetServerType()
         {
             if (!IsDeveloperMode)
             {
-                return ServerTypeEnum.Live;
+                return ServerTypeEnum.Prod;
             }
 
             return ServerTypeHelper.ConvertFriendlyNameToEnum(ServerTypeHelper.Types[ServerTypeSelectedIndex]);

@@ -248,13 +248,13 @@ namespace Velvivio.ViewModel.Navigation
       => await ShowView<ICatalogsView, ICatalogView>(
         p => p.Initialization(catalog, replaceCurrentView),
         replaceCurrentView,
-        new NamedParameter("isPictureMode", AppSettings.AdvancedSettings.CatalogPictureViewEnabled));
+        new NamedParameter("isPictureMode", Toolkit.AppSettings.AdvancedSettings.CatalogPictureViewEnabled));
 
     // search part
     public async Task ShowPartSearch(bool isSelectMode)
       => await ShowView<IPartSearchView>(
         p => p.Initialize(isSelectMode), 
-        new NamedParameter("isPictureMode", AppSettings.AdvancedSettings.CatalogPictureViewEnabled));
+        new NamedParameter("isPictureMode", Toolkit.AppSettings.AdvancedSettings.CatalogPictureViewEnabled));
     
     // part card
     public async Task ShowPartCard(IPart part) => await ShowView<IPartCardView>(p => p.Initialization(part), true);

@@ -14,7 +14,7 @@ namespace Velvivio.ViewModel.Part
     using Velvivio.Toolkit.Command;
     using Velvivio.Toolkit.Extensions;
     using Velvivio.Toolkit.Helper;
-    using Velvivio.Toolkit.Log;
+    using Velvivio.Toolkit.Logging;
     using Velvivio.Toolkit.ViewModel;
     using System.Collections.Generic;
     using System.Linq;
@@ -143,7 +143,7 @@ namespace Velvivio.ViewModel.Part
                 // it.
                 if (resultConnectedUser.IsRight)
                 {
-                    HasInvoiceRights = resultConnectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.InvoicesView);
+                    HasInvoiceRights = resultConnectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.ViewInvoices);
                 }
                 else
                 {

@@ -160,7 +160,7 @@ namespace Velvivio.ViewModel.Planning
             // related buttons and makes view actions report that the document cannot be displayed.
             IRight<IInvoice> invoice = Either.Left<IInvoice>();
             
-            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewOwnInvoices, UserAuthorizedActionEnum.ViewSubordinateInvoices))
+            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ViewInvoices))
             {
                 // The busy flag is not reset in a finally here, so an exception from either fetch
                 // leaves IsActionRunning true.
@@ -169,7 +169,7 @@ namespace Velvivio.ViewModel.Planning
             
             IRight<IInterventionReport> interventionReport = Either.Left<IInterventionReport>();
             
-            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewOwnInterventionReports, UserAuthorizedActionEnum.ViewSubordinateInterventionReports))
+            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ViewInterventionReports))
             {
                 interventionReport = (await InterventionReportService.GetByInterventionId(interventionThumbnailViewModel.InterventionId, true).RunOnThread()).ToR();
             }
@@ -199,14 +199,14 @@ namespace Velvivio.ViewModel.Planning
                                 {
                                     IRight<Guid> invoiceId = await InvoiceService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                                     if (invoiceId.IsRight)
-                                        await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Intervention);
+                                        await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Other);
                                 }
                             }
                             else
                             {
                                 IRight<Guid> invoiceId = await InvoiceService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                                 if (invoiceId.IsRight)
-                                    await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Intervention);
+                                    await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Other);
                             }
                         }
                         finally
@@ -231,7 +231,7 @@ namespace Velvivio.ViewModel.Planning
                                         // Returns to home first so the invoice editor is opened on
                                         // top of the home page rather than the planning stack.
                                         await NavigationManager.ShowHome(true);
-                                        await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Intervention);
+                                        await NavigationManager.ShowEditInvoice(invoiceId.R, ViewSourceEnum.Other);
                                     }
                                 }
                             }
@@ -290,7 +290,7 @@ namespace Velvivio.ViewModel.Planning
                         {
                             IRight<Guid> interventionReportId = await InterventionReportService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                             if (interventionReportId.IsRight)
-                                await NavigationManager.ShowEditInterventionReport(interventionReportId.R, ViewSourceEnum.Intervention);
+                                await NavigationManager.ShowEditInterventionReport(interventionReportId.R, ViewSourceEnum.Other);
                         }
                         finally
                         {

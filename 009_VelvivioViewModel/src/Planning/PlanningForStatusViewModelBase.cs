@@ -48,13 +48,13 @@ using Velvivio.Toolkit.Messaging.Application;
 using Velvivio.Toolkit.Planning;
 using Velvivio.Toolkit.ViewModel;
 using Velvivio.Toolkit.UserMessage;
-using static Velvivio.Toolkit.Mapper.MapperHelper;
+using static Velvivio.Toolkit.Extensions.ObjectExtension;
 using static Velvivio.Toolkit.Extensions.TaskExtension;
 using static Velvivio.Toolkit.Extensions.EnumExtension;
 using static Velvivio.Toolkit.Extensions.CommandExtension;
 using static Velvivio.Toolkit.Extensions.ListExtension;
 using static Velvivio.Toolkit.Helper.ScreenHelper;
-using static Velvivio.Toolkit.Helper.ParseHelper;
+using static Velvivio.Toolkit.Extensions.FloatExtension;
 using static Velvivio.Resource.AppResources;
 using static Velvivio.Resource.Configuration;
 using static MoreLinq.Extensions.ForEachExtension;
@@ -204,7 +204,7 @@ namespace Velvivio.ViewModel.Planning
             // A cache update message triggers a full CacheRefresh of the shown day.
             CacheMessagingService.BindUpdateCache(subscriber, async (sender) =>
             {
-                await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.CacheRefresh);
+                await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.CacheUpdated);
             });
         }
 
@@ -437,9 +437,9 @@ namespace Velvivio.ViewModel.Planning
 
                 IsRefreshing = true;
 
-                // Only connect and synchronise refreshes block other actions through
+                // Only Connect, Manual and Notify refreshes block other actions through
                 // IsActionRunning. Cache refreshes and other types leave it as it is.
-                if (refreshType.OneOf(ScheduledTaskRefreshTypeEnum.Connect, ScheduledTaskRefreshTypeEnum.SynchronizeWithButton, ScheduledTaskRefreshTypeEnum.SynchronizeWithNotification))
+                if (refreshType.OneOf(ScheduledTaskRefreshTypeEnum.Connect, ScheduledTaskRefreshTypeEnum.Manual, ScheduledTaskRefreshTypeEnum.Notify))
                 {
                     IsActionRunning = true;
                 }
@@ -596,7 +596,7 @@ namespace Velvivio.ViewModel.Planning
                 {
                     IsRefreshing = false;
 
-                    if (refreshType.OneOf(ScheduledTaskRefreshTypeEnum.Connect, ScheduledTaskRefreshTypeEnum.SynchronizeWithButton, ScheduledTaskRefreshTypeEnum.SynchronizeWithNotification))
+                    if (refreshType.OneOf(ScheduledTaskRefreshTypeEnum.Connect, ScheduledTaskRefreshTypeEnum.Manual, ScheduledTaskRefreshTypeEnum.Notify))
                     {
                         IsActionRunning = false;
                     }
@@ -617,9 +617,9 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.CurrentAppointment.Start(startDateTime);
-                    intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                    intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     await Task.WhenAll(
                         InterventionService.UpdateCache(intervention.ToRaw()),
                         _appointmentService.UpdateCache(intervention.CurrentAppointment)
@@ -631,7 +631,7 @@ namespace Velvivio.ViewModel.Planning
                 // Conflict: the server returns the current intervention. Its intervention, custom
                 // fields, appointments, attachments and equipments all overwrite the local cache
                 // before the user is told why the action did not apply.
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -646,8 +646,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionStartTheAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -656,11 +656,11 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionStartTheAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.OnGoing:
                             // The appointment exists but in another state, so the start was
                             // interrupted by the appointment's status. Without this check the next
                             // branch would treat it as a success.
-                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Occurring))
+                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Started))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionStartTheAppointment, StartAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -719,9 +719,9 @@ namespace Velvivio.ViewModel.Planning
                 EndDateTime: startDateTime.AddHours(2),
                 ConfirmationDateTime: startDateTime,
                 NotificationDateTime: null,
-                Status: AppointmentStatusEnum.Occurring,
-                ScheduleType: Model.Appointment.ScheduleType.AppointmentScheduleTypeEnum.New,
-                StartingPoint: Model.Appointment.StartingPoint.AppointmentStartingPointEnum.None);
+                Status: AppointmentStatusEnum.Started,
+                ScheduleType: Model.Appointment.ScheduleType.AppointmentScheduleTypeEnum.FixedHour,
+                StartingPoint: Model.Appointment.StartingPoint.AppointmentStartingPointEnum.NotSpecified);
 
             (RequestResultEnum Result, IRight<InterventionConflictJson>) result = await InterventionService
                 .CreateAndStartAppointment(intervention, appointment)
@@ -729,8 +729,8 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
-                    intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                case RequestResultEnum.Success:
+                    intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     intervention.AddAppointmentStarted(appointment);
                     await Task.WhenAll(
                         InterventionService.UpdateCache(intervention.ToRaw()),
@@ -740,7 +740,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Activity);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -753,8 +753,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionStartAnAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -763,10 +763,10 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionStartAnAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.OnGoing:
                             // Matched by the locally generated appointment id, compared as a
                             // string because the conflict JSON carries string ids.
-                            if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Occurring))
+                            if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Started))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionStartTheAppointment, StartAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -811,23 +811,23 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.EndAppointment(endDateTime);
 
                     // The intervention status after the end follows the remaining appointments. It
-                    // is Occurring if any is occurring or interrupted, else InPlanification if any
-                    // is planned, else New.
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    // is OnGoing if any is started or on break, else Planned if any
+                    // is planned, else ToSchedule.
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else if (intervention.AllAppointments.Count(a => a.Status == AppointmentStatusEnum.Planned) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.InPlanification);
+                        intervention.UpdateStatus(InterventionStatusEnum.Planned);
                     }
                     else
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.New);
+                        intervention.UpdateStatus(InterventionStatusEnum.ToSchedule);
                     }
 
                     await Task.WhenAll(
@@ -838,7 +838,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.CustomerInformation);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -851,8 +851,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionEndOfAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -863,7 +863,7 @@ namespace Velvivio.ViewModel.Planning
                         default:
                             // For an end, success means the appointment is present with status
                             // Finished. Any other status on it means the end was interrupted.
-                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Finished))
+                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Ended))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionEndOfAppointment, EndAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -900,20 +900,20 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     // The current appointment is ended before the new one is attached. Otherwise
                     // NewAppointment would work against the still-running appointment.
                     intervention.EndAppointment(endDateTime);
 
                     intervention.NewAppointment(appointment);
 
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.InPlanification);
+                        intervention.UpdateStatus(InterventionStatusEnum.Planned);
                     }
 
                     await Task.WhenAll(
@@ -925,7 +925,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Replanification);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -936,8 +936,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionScheduleNewAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -948,8 +948,8 @@ namespace Velvivio.ViewModel.Planning
 
                         // In these statuses a planned new appointment counts as applied, so no
                         // message is shown. The view is refreshed for replanification either way.
-                        case InterventionStatusEnum.InPlanification:
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.Planned:
+                        case InterventionStatusEnum.OnGoing:
                             if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Planned))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionScheduleNewAppointment, NewAppointmentIsInterruptedDueToStatusAppointment, Ok);
@@ -992,15 +992,15 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.EndAppointment(endDateTime);
 
-                    // Ending the intervention keeps it Occurring while another appointment is
+                    // Ending the intervention keeps it OnGoing while another appointment is
                     // still running or interrupted. Only when none remain are the planned ones
                     // cancelled and payment awaited.
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else
                     {
@@ -1015,7 +1015,7 @@ namespace Velvivio.ViewModel.Planning
 
                     return Either.Right(true);
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1030,8 +1030,8 @@ namespace Velvivio.ViewModel.Planning
                     // means the goal is reached, so it counts as success with no alert.
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             isSuccess = true;
                             break;
@@ -1063,7 +1063,7 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     // The cache is updated before the in-memory model. The cache call receives the
                     // intervention while its planned appointments are still uncancelled.
                     await _appointmentService.CancelAllPlannedAppointmentsInCache(intervention);
@@ -1074,7 +1074,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Replanification);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1085,8 +1085,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionCancelIntervention, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1119,16 +1119,16 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     await _appointmentService.CancelAllPlannedAppointmentsInCache(intervention);
                     intervention.CancelAllPlannedAppointments();
-                    intervention.UpdateStatus(InterventionStatusEnum.New);
+                    intervention.UpdateStatus(InterventionStatusEnum.ToSchedule);
                     await InterventionService.UpdateCache(intervention.ToRaw()).ConfigureAwait(false);
 
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Replanification);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1139,8 +1139,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionCancelAppointments, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1149,9 +1149,9 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionCancelAppointments, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        // New is what cancelling all appointments produces, so the conflict needs
+                        // ToSchedule is what cancelling all appointments produces, so the conflict needs
                         // no message.
-                        case InterventionStatusEnum.New:
+                        case InterventionStatusEnum.ToSchedule:
                             break;
 
                         default:
@@ -1177,16 +1177,16 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.NewAppointment(appointment);
 
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.InPlanification);
+                        intervention.UpdateStatus(InterventionStatusEnum.Planned);
                     }
 
                     await Task.WhenAll(
@@ -1197,7 +1197,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.ScheduleAppointment);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1210,8 +1210,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionScheduleAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1220,8 +1220,8 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionScheduleAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.InPlanification:
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.Planned:
+                        case InterventionStatusEnum.OnGoing:
                             if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Planned))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionScheduleAppointment, NewAppointmentIsInterruptedDueToStatusAppointment, Ok);
@@ -1269,14 +1269,14 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.SuspendAppointment(suspensionDateTime);
                     // Suspend and resume write back only the appointment. The intervention status
                     // is not touched locally.
                     await _appointmentService.UpdateCache(intervention.CurrentAppointment).ConfigureAwait(false);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1289,8 +1289,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionSuspendAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1299,8 +1299,8 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionSuspendAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.Occurring:
-                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Interrupted))
+                        case InterventionStatusEnum.OnGoing:
+                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.OnBreak))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionSuspendAppointment, SuspendAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -1355,12 +1355,12 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.ResumeAppointment(resumeDateTime);
                     await _appointmentService.UpdateCache(intervention.CurrentAppointment).ConfigureAwait(false);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1373,8 +1373,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionResumeAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1383,8 +1383,8 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionResumeAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.Occurring:
-                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Occurring))
+                        case InterventionStatusEnum.OnGoing:
+                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Started))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionResumeAppointment, ResumeAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -1434,7 +1434,7 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     // An existing non-empty current appointment is cancelled and cached before the
                     // replacement is attached. It is then no longer current, so it cannot be saved
                     // after NewAppointment.
@@ -1446,13 +1446,13 @@ namespace Velvivio.ViewModel.Planning
 
                     intervention.NewAppointment(appointment);
 
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.InPlanification);
+                        intervention.UpdateStatus(InterventionStatusEnum.Planned);
                     }
 
                     await Task.WhenAll(
@@ -1463,7 +1463,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Replanification);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1474,8 +1474,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionUpdateAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1484,12 +1484,12 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionUpdateAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.InPlanification:
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.Planned:
+                        case InterventionStatusEnum.OnGoing:
                             // Both appointments are checked: the new one must exist, and the
-                            // replaced one is expected to have status OUT. If it has another
+                            // replaced one is expected to have status Cancelled. If it has another
                             // status, the update is reported as incomplete.
-                            if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString()) && result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.OUT))
+                            if (result.Item2.R.Appointments.Any(a => a.Id == appointment.Id.ToString()) && result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Cancelled))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionUpdateAppointment, UpdateAppointmentIsIncompletDueToStatusAppointment, Ok);
                             }
@@ -1529,20 +1529,20 @@ namespace Velvivio.ViewModel.Planning
 
             switch (result.Result)
             {
-                case RequestResultEnum.IsSuccess:
+                case RequestResultEnum.Success:
                     intervention.CurrentAppointment.Cancel();
 
-                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Occurring, AppointmentStatusEnum.Interrupted)) > 0)
+                    if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.Occurring);
+                        intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                     }
                     else if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Planned)) > 0)
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.InPlanification);
+                        intervention.UpdateStatus(InterventionStatusEnum.Planned);
                     }
                     else
                     {
-                        intervention.UpdateStatus(InterventionStatusEnum.New);
+                        intervention.UpdateStatus(InterventionStatusEnum.ToSchedule);
                     }
 
                     await Task.WhenAll(
@@ -1553,7 +1553,7 @@ namespace Velvivio.ViewModel.Planning
                     CacheMessagingService.OnRefreshCache(this, PlanningViewEnum.Replanification);
                     return true;
 
-                case RequestResultEnum.IsConflict when result.Item2.IsRight:
+                case RequestResultEnum.Conflict when result.Item2.IsRight:
                     await Task.WhenAll(
                         InterventionService.UpdateCache(result.Item2.R.ToRaw()),
                         _customFieldService.UpdateCache(result.Item2.R.ToCustomFieldsRaw()),
@@ -1564,8 +1564,8 @@ namespace Velvivio.ViewModel.Planning
 
                     switch (InterventionStatusHelper.ToEnum(result.Item2.R.Status.Value))
                     {
-                        case InterventionStatusEnum.Ended:
-                        case InterventionStatusEnum.WaitingForInvoiceGeneration:
+                        case InterventionStatusEnum.Paid:
+                        case InterventionStatusEnum.Processed:
                         case InterventionStatusEnum.WaitingForPayment:
                             await UserMessageManager.Dialog.DisplayAlert(ActionCancelAppointment, InterventionCurrentlyEnded, Ok);
                             break;
@@ -1574,11 +1574,11 @@ namespace Velvivio.ViewModel.Planning
                             await UserMessageManager.Dialog.DisplayAlert(ActionCancelAppointment, InterventionCurrentlyCancelled, Ok);
                             break;
 
-                        case InterventionStatusEnum.InPlanification:
-                        case InterventionStatusEnum.Occurring:
+                        case InterventionStatusEnum.Planned:
+                        case InterventionStatusEnum.OnGoing:
                             // For a cancel, the expected server status of the current appointment
-                            // is OUT. Any other status means the cancel was interrupted.
-                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.OUT))
+                            // is Cancelled. Any other status means the cancel was interrupted.
+                            if (result.Item2.R.Appointments.Any(a => a.Id == intervention.CurrentAppointment.Id.ToString() && AppointmentStatusHelper.ToEnum(a.Status.Value) != AppointmentStatusEnum.Cancelled))
                             {
                                 await UserMessageManager.Dialog.DisplayAlert(ActionCancelAppointment, CancelAppointmentIsInterruptedDueToStatusAppointment, Ok);
                             }
@@ -1590,7 +1590,7 @@ namespace Velvivio.ViewModel.Planning
 
                         // No appointment left means New, which is the expected result of
                         // cancelling the last one.
-                        case InterventionStatusEnum.New:
+                        case InterventionStatusEnum.ToSchedule:
                             break;
 
                         default:
@@ -1631,7 +1631,7 @@ namespace Velvivio.ViewModel.Planning
             if (invoice.IsRight)
             {
                 // The editor opens from the cache copy. A missing invoice shows an alert instead.
-                await NavigationManager.ShowEditInvoice(invoice.R.Id, ViewSourceEnum.Cache);
+                await NavigationManager.ShowEditInvoice(invoice.R.Id, ViewSourceEnum.Other);
             }
             else
             {
@@ -1643,7 +1643,7 @@ namespace Velvivio.ViewModel.Planning
         {
             if (interventionReport.IsRight)
             {
-                await NavigationManager.ShowEditInterventionReport(interventionReport.R.Id, ViewSourceEnum.Cache);
+                await NavigationManager.ShowEditInterventionReport(interventionReport.R.Id, ViewSourceEnum.Other);
             }
             else
             {
@@ -1684,22 +1684,22 @@ namespace Velvivio.ViewModel.Planning
 
             // Without either invoice right, no invoice action is offered and the caller skips this
             // group.
-            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.EditInvoice, UserAuthorizedActionEnum.ShowInvoice) == false)
+            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInvoices, UserAuthorizedActionEnum.ViewInvoices) == false)
             {
                 return false;
             }
 
             // An ended intervention only shows an invoice that is validated, sent or paid.
             // Invoices in any other status, or a missing invoice, give no action.
-            if (interventionStatus == InterventionStatusEnum.Ended)
+            if (interventionStatus == InterventionStatusEnum.Paid)
             {
                 if (invoice.IsRight)
                 {
                     switch (invoice.R.Status)
                     {
-                        case InvoiceStatusEnum.PaymentReceived:
-                        case InvoiceStatusEnum.Sent:
-                        case InvoiceStatusEnum.Validated:
+                        case InvoiceStatusEnum.Paid:
+                        case InvoiceStatusEnum.WaitingForPayment:
+                        case InvoiceStatusEnum.ToSend:
                             actions.Add(ActionShowInvoice);
                             break;
                         default:
@@ -1717,9 +1717,9 @@ namespace Velvivio.ViewModel.Planning
                 {
                     switch (invoice.R.Status)
                     {
-                        case InvoiceStatusEnum.Canceled:
-                        case InvoiceStatusEnum.Edition:
-                            if (AuthorizedActions.Contains(UserAuthorizedActionEnum.EditInvoice))
+                        case InvoiceStatusEnum.ToCharge:
+                        case InvoiceStatusEnum.InProgress:
+                            if (AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices))
                             {
                                 actions.Add(ActionEditInvoice);
                             }
@@ -1729,9 +1729,9 @@ namespace Velvivio.ViewModel.Planning
                             }
                             break;
 
-                        case InvoiceStatusEnum.PaymentReceived:
-                        case InvoiceStatusEnum.Sent:
-                        case InvoiceStatusEnum.Validated:
+                        case InvoiceStatusEnum.Paid:
+                        case InvoiceStatusEnum.WaitingForPayment:
+                        case InvoiceStatusEnum.ToSend:
                             actions.Add(ActionShowInvoice);
                             break;
                     }
@@ -1741,13 +1741,13 @@ namespace Velvivio.ViewModel.Planning
                     // Creating an invoice is offered only outside read-only mode and with the edit
                     // right. Transfer is added only when a validated report exists and the user
                     // can edit reports.
-                    if (!IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.EditInvoice))
+                    if (!IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices))
                     {
                         actions.Add(ActionCreateInvoice);
 
                         if (interventionReport.IsRight
                             && interventionReport.R.IsValidated
-                            && AuthorizedActions.Contains(UserAuthorizedActionEnum.EditInterventionReport))
+                            && AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports))
                         {
                             actions.Add(ActionTransferToInvoice);
                         }
@@ -1767,12 +1767,12 @@ namespace Velvivio.ViewModel.Planning
             actions = new List<string>();
 
             // Without a report edit or validate right, the report group is skipped entirely.
-            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.EditInterventionReport, UserAuthorizedActionEnum.ValidateInterventionReport) == false)
+            if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ValidateInterventionReportsInMultiRepairmen) == false)
             {
                 return false;
             }
 
-            if (interventionStatus == InterventionStatusEnum.Ended)
+            if (interventionStatus == InterventionStatusEnum.Paid)
             {
                 if (interventionReport.IsRight && interventionReport.R.IsValidated)
                 {
@@ -1787,7 +1787,7 @@ namespace Velvivio.ViewModel.Planning
             {
                 if (interventionReport.IsRight)
                 {
-                    if (AuthorizedActions.Contains(UserAuthorizedActionEnum.EditInterventionReport))
+                    if (AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports))
                     {
                         // A validated report can only be shown, even for users who may edit.
                         actions.Add(interventionReport.R.IsValidated ? ActionShowInterventionReport : ActionEditInterventionReport);
@@ -1799,7 +1799,7 @@ namespace Velvivio.ViewModel.Planning
                 }
                 else
                 {
-                    if (!IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.EditInterventionReport))
+                    if (!IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInterventionReports))
                     {
                         actions.Add(ActionCreateInterventionReport);
                     }

@@ -30,12 +30,12 @@ using Velvivio.Service.Tool;
 using Velvivio.Service.User;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.ActionSheet;
-using Velvivio.Toolkit.ArrayExtensions;
-using Velvivio.Toolkit.BooleanGetter;
-using Velvivio.Toolkit.Command;
-using Velvivio.Toolkit.CreateIntervention;
 using Velvivio.Toolkit.Extensions;
-using Velvivio.Toolkit.FormData.EditInterventionToSchedule;
+using Velvivio.Toolkit.Extensions;
+using Velvivio.Toolkit.Command;
+using Velvivio.ViewModel.Intervention;
+using Velvivio.Toolkit.Extensions;
+using Velvivio.ViewModel.Intervention;
 using Velvivio.Toolkit.Planning;
 using Velvivio.ViewModel.Appointment;
 using Velvivio.ViewModel.Customer;
@@ -100,9 +100,9 @@ namespace Velvivio.ViewModel.Planning
                 LoadOnDemandCommand?.ChangeCanExecute();
             }
         }
-        public bool CanShowCustomers => AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageCustomer);
-        public bool CanCreateIntervention => AuthorizedActions.Contains(UserAuthorizedActionEnum.Intervention);
-        public bool CanCreateEvent => AuthorizedActions.Contains(UserAuthorizedActionEnum.Event);
+        public bool CanShowCustomers => AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowClientsMobile);
+        public bool CanCreateIntervention => AuthorizedActions.Contains(UserAuthorizedActionEnum.CreateInterventionsMobile);
+        public bool CanCreateEvent => AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageEvents);
         public string Search
         {
             get => _search;
@@ -167,11 +167,11 @@ namespace Velvivio.ViewModel.Planning
                 // The invoice and report are fetched only when the user may read or update them;
                 // otherwise they are Left. Both values decide which buttons are built, and the
                 // same values are reused later by the post-end actions.
-                var invoice = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInvoice, UserAuthorizedActionEnum.UpdateInvoice)
+                var invoice = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ManageInvoices)
                                   ? (await InvoiceService.GetByInterventionId(interventionThumbnailViewModel.InterventionId, true).RunOnThread()).ToR()
                                   : Either.Left<IInvoice>();
 
-                var interventionReport = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInterventionReport, UserAuthorizedActionEnum.UpdateInterventionReport)
+                var interventionReport = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ManageInterventionReports)
                                              ? (await InterventionReportService.GetByInterventionId(interventionThumbnailViewModel.InterventionId, true).RunOnThread()).ToR()
                                              : Either.Left<IInterventionReport>();
 
@@ -406,7 +406,7 @@ namespace Velvivio.ViewModel.Planning
 
                                                                 if (createInvoiceFromIntervention.IsRight)
                                                                 {
-                                                                    await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                                                    await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.Planning);
                                                                 }
                                                             }
                                                         }
@@ -416,7 +416,7 @@ namespace Velvivio.ViewModel.Planning
 
                                                             if (createInvoiceFromIntervention.IsRight)
                                                             {
-                                                                await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                                                await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.Planning);
                                                             }
                                                         }
                                                     }
@@ -448,7 +448,7 @@ namespace Velvivio.ViewModel.Planning
 
                                                         if (createInterventionReportFromIntervention.IsRight)
                                                         {
-                                                            await NavigationManager.ShowEditInterventionReport(createInterventionReportFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                                            await NavigationManager.ShowEditInterventionReport(createInterventionReportFromIntervention.R, ViewSourceEnum.Planning);
                                                         }
                                                     }
                                                     finally
@@ -514,7 +514,7 @@ namespace Velvivio.ViewModel.Planning
 
                                     if (createInvoiceFromIntervention.IsRight)
                                     {
-                                        await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                        await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.Planning);
                                     }
                                 }
                             }
@@ -524,7 +524,7 @@ namespace Velvivio.ViewModel.Planning
 
                                 if (createInvoiceFromIntervention.IsRight)
                                 {
-                                    await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                    await NavigationManager.ShowEditInvoice(createInvoiceFromIntervention.R, ViewSourceEnum.Planning);
                                 }
                             }
                         }
@@ -585,7 +585,7 @@ namespace Velvivio.ViewModel.Planning
 
                             if (createInterventionReportFromIntervention.IsRight)
                             {
-                                await NavigationManager.ShowEditInterventionReport(createInterventionReportFromIntervention.R, ViewSourceEnum.FromPlanning);
+                                await NavigationManager.ShowEditInterventionReport(createInterventionReportFromIntervention.R, ViewSourceEnum.Planning);
                             }
                         }
                         finally
@@ -740,13 +740,13 @@ namespace Velvivio.ViewModel.Planning
             // with an id.
             var createdByConnectedUser = intervention.Owner != null && intervention.Owner.Id == interventionThumbnailViewModel.ConnectedUser?.Id;
 
-            // Canceled and transferred appointments do not make the user a participant.
+            // Cancelled appointments (a replaced one is cancelled too) do not make the user a participant.
             // Appointments with no repairman are skipped.
-            var hasOneAppointmentForConnectedUser = intervention.AllAppointments.Any(a => !a.Status.OneOf(AppointmentStatusEnum.Canceled, AppointmentStatusEnum.Transferred) &&
+            var hasOneAppointmentForConnectedUser = intervention.AllAppointments.Any(a => !a.Status.OneOf(AppointmentStatusEnum.Cancelled) &&
                                                                 a.RepairmanId.HasValue && a.RepairmanId == interventionThumbnailViewModel.ConnectedUser?.Id);
 
-            var result = new List<string>().AppendIf(!Configuration.IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.TakeNewAppointment), AppResources.ActionStartAnAppointment)
-                                           .AppendIf(!Configuration.IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.CreateAppointment), AppResources.ActionScheduleAppointment);
+            var result = new List<string>().AppendIf(!Configuration.IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.StartInterventionsMobile), AppResources.ActionStartAnAppointment)
+                                           .AppendIf(!Configuration.IsReadonly && AuthorizedActions.Contains(UserAuthorizedActionEnum.ScheduleInterventionsMobile), AppResources.ActionScheduleAppointment);
 
             // End is offered only when at least one appointment has ended and none is still in
             // progress.
@@ -761,18 +761,18 @@ namespace Velvivio.ViewModel.Planning
                         // other-user right; single ones need the own-appointment right.
                         if (intervention.IsMultiRepairmen)
                         {
-                            result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.EndAppointment, UserAuthorizedActionEnum.UpdateOtherUserAppointment),
+                            result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.FinishInterventionsMobile, UserAuthorizedActionEnum.EditEntriesOtherCollaborators),
                                             AppResources.ActionEndOfIntervention);
                         }
                         else
                         {
-                            result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.EndAppointment, UserAuthorizedActionEnum.UpdateOwnAppointment),
+                            result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.FinishInterventionsMobile, UserAuthorizedActionEnum.ScheduleInterventionsMobile),
                                             AppResources.ActionEndOfIntervention);
                         }
                     }
                     else
                     {
-                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.EndAppointment),
+                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.FinishInterventionsMobile),
                                                                    AppResources.ActionEndOfIntervention);
                         
                     }
@@ -793,11 +793,11 @@ namespace Velvivio.ViewModel.Planning
                         result.AddRange(actionInvoices);
                     }
                 }
-                else if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.CreateAppointment, UserAuthorizedActionEnum.TakeNewAppointment))
+                else if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ScheduleInterventionsMobile, UserAuthorizedActionEnum.StartInterventionsMobile))
                 {
-                    result.AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInterventionReport, UserAuthorizedActionEnum.UpdateInterventionReport) && interventionReport.IsRight,
+                    result.AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ManageInterventionReports) && interventionReport.IsRight,
                                     AppResources.ActionShowInterventionReport)
-                          .AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInvoice, UserAuthorizedActionEnum.UpdateInvoice) && invoice.IsRight,
+                          .AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ManageInvoices) && invoice.IsRight,
                                     AppResources.ActionShowInvoice);
                 }
             }
@@ -817,11 +817,11 @@ namespace Velvivio.ViewModel.Planning
                         result.AddRange(actionInvoices);
                     }
                 }
-                else if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.CreateAppointment, UserAuthorizedActionEnum.TakeNewAppointment))
+                else if (AuthorizedActions.OneOf(UserAuthorizedActionEnum.ScheduleInterventionsMobile, UserAuthorizedActionEnum.StartInterventionsMobile))
                 {
-                    result.AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInterventionReport, UserAuthorizedActionEnum.UpdateInterventionReport) && interventionReport.IsRight,
+                    result.AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ManageInterventionReports) && interventionReport.IsRight,
                                     AppResources.ActionShowInterventionReport)
-                          .AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ReadInvoice, UserAuthorizedActionEnum.UpdateInvoice) && invoice.IsRight,
+                          .AppendIf(AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ManageInvoices) && invoice.IsRight,
                                     AppResources.ActionShowInvoice);
                 }
             }
@@ -836,12 +836,12 @@ namespace Velvivio.ViewModel.Planning
                 {
                     if (intervention.IsMultiRepairmen)
                     {
-                        result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelOtherUserAppointment, UserAuthorizedActionEnum.UpdateOtherUserAppointment),
+                        result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelAppointmentsInMultiRepairmenMobile, UserAuthorizedActionEnum.EditEntriesOtherCollaborators),
                                         AppResources.ActionCancelIntervention);
                     }
                     else
                     {
-                        result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelAppointment, UserAuthorizedActionEnum.UpdateOwnAppointment),
+                        result.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelAppointmentsMobile, UserAuthorizedActionEnum.ScheduleInterventionsMobile),
                                         AppResources.ActionCancelIntervention);
                     }
                 }
@@ -849,12 +849,12 @@ namespace Velvivio.ViewModel.Planning
                 {
                     if (intervention.IsMultiRepairmen)
                     {
-                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOtherUserAppointment),
+                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsInMultiRepairmenMobile),
                                         AppResources.ActionCancelIntervention);
                     }
                     else
                     {
-                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointment),
+                        result.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsMobile),
                                         AppResources.ActionCancelIntervention);
                     }
                 }

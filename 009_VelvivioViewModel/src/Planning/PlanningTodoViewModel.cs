@@ -70,11 +70,11 @@ namespace Velvivio.ViewModel.Planning
             }
         }
 
-        public bool CanShowCustomers => AuthorizedActions.Contains (UserAuthorizedActionEnum.CanShowCustomers);
+        public bool CanShowCustomers => AuthorizedActions.Contains (UserAuthorizedActionEnum.ShowClientsMobile);
 
-        public bool CanCreateIntervention => AuthorizedActions.Contains (UserAuthorizedActionEnum.CreateIntervention);
+        public bool CanCreateIntervention => AuthorizedActions.Contains (UserAuthorizedActionEnum.CreateInterventionsMobile);
 
-        public bool CanCreateEvent => AuthorizedActions.Contains (UserAuthorizedActionEnum.CreateEvent);
+        public bool CanCreateEvent => AuthorizedActions.Contains (UserAuthorizedActionEnum.ManageEvents);
 
         public IAsyncCommand OpenCreateScheduledTaskCommand { get; }
 
@@ -159,13 +159,13 @@ namespace Velvivio.ViewModel.Planning
                 // The invoice is fetched only when the user may display or create one. Otherwise
                 // it is Left, which the button builder and the display and update branches treat
                 // as "no invoice".
-                var invoice = AuthorizedActions.OneOf (UserAuthorizedActionEnum.DisplayInvoice, UserAuthorizedActionEnum.CreateInvoiceWithoutReportIntervention)
+                var invoice = AuthorizedActions.OneOf (UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ManageInvoices)
                                       ? (await InvoiceService.GetByInterventionId (interventionThumbnailViewModel.InterventionId, true).RunOnThread ()).ToR()
                                       : Either.Left<IInvoice>();
 
                 // The report follows the same rule as the invoice: it is loaded only under a
                 // report permission, and is Left otherwise.
-                var interventionReport = AuthorizedActions.OneOf (UserAuthorizedActionEnum.DisplayInterventionReport, UserAuthorizedActionEnum.CreateInterventionReport)
+                var interventionReport = AuthorizedActions.OneOf (UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ManageInterventionReports)
                                       ? (await InterventionReportService.GetByInterventionId (interventionThumbnailViewModel.InterventionId, true).RunOnThread ()).ToR()
                                       : Either.Left<InstallationReport> ();
 
@@ -247,7 +247,7 @@ namespace Velvivio.ViewModel.Planning
                                     var resultCreate = await InvoiceService.Create (interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread ();
                                     if (resultCreate.IsRight)
                                     {
-                                        await NavigationManager.ShowEditInvoice (resultCreate.R, ViewSourceEnum.Intervention);
+                                        await NavigationManager.ShowEditInvoice (resultCreate.R, ViewSourceEnum.Other);
                                     }
                                 }
                             }
@@ -256,7 +256,7 @@ namespace Velvivio.ViewModel.Planning
                                 var resultCreate = await InvoiceService.Create (interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread ();
                                 if (resultCreate.IsRight)
                                 {
-                                    await NavigationManager.ShowEditInvoice (resultCreate.R, ViewSourceEnum.Intervention);
+                                    await NavigationManager.ShowEditInvoice (resultCreate.R, ViewSourceEnum.Other);
                                 }
                             }
                         }
@@ -313,7 +313,7 @@ namespace Velvivio.ViewModel.Planning
                             var result2 = await InterventionReportService.Create (interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread ();
                             if (result2.IsRight)
                             {
-                                await NavigationManager.ShowEditInterventionReport (result2.R, ViewSourceEnum.Intervention);
+                                await NavigationManager.ShowEditInterventionReport (result2.R, ViewSourceEnum.Other);
                             }
                         }
                         finally
@@ -596,24 +596,24 @@ namespace Velvivio.ViewModel.Planning
 				{
 					if (intervention.IsMultiRepairmen)
 					{
-						// Multi-repairman interventions check the plain rights, and
-						// single-repairman ones check the "Single" variants.
-						buttons.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelOwnIntervention, UserAuthorizedActionEnum.CancelOwnAppointment),AppResources.ActionCancelIntervention);
+						// Multi-repairman interventions check the InMultiRepairmen rights, and
+						// single-repairman ones check the plain mobile rights.
+						buttons.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelInterventionsInMultiRepairmenMobile, UserAuthorizedActionEnum.CancelAppointmentsInMultiRepairmenMobile),AppResources.ActionCancelIntervention);
 					}
 					else
 					{
-						buttons.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelOwnInterventionSingle, UserAuthorizedActionEnum.CancelOwnAppointmentSingle), AppResources.ActionCancelIntervention);
+						buttons.AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.CancelInterventionsMobile, UserAuthorizedActionEnum.CancelAppointmentsMobile), AppResources.ActionCancelIntervention);
 					}
 				}
 				else 
 				{
 					if (intervention.IsMultiRepairmen)
 					{
-						buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnIntervention), AppResources.ActionCancelIntervention);
+						buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelInterventionsInMultiRepairmenMobile), AppResources.ActionCancelIntervention);
 					}
 					else
 					{
-						buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnInterventionSingle), AppResources.ActionCancelIntervention);
+						buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelInterventionsMobile), AppResources.ActionCancelIntervention);
 					}
 				}
 			}
@@ -623,22 +623,22 @@ namespace Velvivio.ViewModel.Planning
 				// one planned appointment or none, only the single-appointment cancel is offered.
 				if (intervention.Appointments.Count(x => x.Status == AppointmentStatusEnum.Planned) > 1)
 				{
-					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnAppointment), AppResources.ActionCancelAppointment, AppResources.ActionCancelAppointments);
+					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsInMultiRepairmenMobile), AppResources.ActionCancelAppointment, AppResources.ActionCancelAppointments);
 				}
 				else
 				{
-					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnAppointment), AppResources.ActionCancelAppointment);
+					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsInMultiRepairmenMobile), AppResources.ActionCancelAppointment);
 				}
 			}
 			else
 			{
 				if (intervention.Appointments.Count(x => x.Status == AppointmentStatusEnum.Planned) > 1)
 				{
-					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnAppointmentSingle), AppResources.ActionCancelAppointment, AppResources.ActionCancelAppointments);
+					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsMobile), AppResources.ActionCancelAppointment, AppResources.ActionCancelAppointments);
 				}
 				else
 				{
-					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelOwnAppointmentSingle), AppResources.ActionCancelAppointment);
+					buttons.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CancelAppointmentsMobile), AppResources.ActionCancelAppointment);
 				}
 			}
 
@@ -657,8 +657,8 @@ namespace Velvivio.ViewModel.Planning
             if (!Configuration.IsReadonly)
             {
                 buttons
-                    .AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.CanStartWork), AppResources.ActionStartTheAppointment)
-                    .AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.ReplaceOwnInterventionSingle, UserAuthorizedActionEnum.CancelOwnAppointmentSingle), AppResources.ActionUpdateAppointment);
+                    .AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.StartInterventionsMobile), AppResources.ActionStartTheAppointment)
+                    .AppendIf(AuthorizedActions.AllOf(UserAuthorizedActionEnum.ScheduleInterventionsMobile, UserAuthorizedActionEnum.CancelAppointmentsMobile), AppResources.ActionUpdateAppointment);
             }
 
             if (BuildInterventionReportActions(interventionReport, intervention.Status, out var actionInterventionReport))
@@ -700,11 +700,11 @@ namespace Velvivio.ViewModel.Planning
             {
                 // Recurring events need the recurrent-event right and one-off events need the
                 // plain create right. Without the matching right, only commenting remains.
-                if (@event.RecurrenceId.HasValue && AuthorizedActions.Contains (UserAuthorizedActionEnum.CreateRecurrentEvent))
+                if (@event.RecurrenceId.HasValue && AuthorizedActions.Contains (UserAuthorizedActionEnum.ManageRecurringEvents))
                 {
                     buttons.Append(AppResources.ActionEndEvent, AppResources.ActionCancelEvent);
                 }
-                else if (!@event.RecurrenceId.HasValue && AuthorizedActions.Contains (UserAuthorizedActionEnum.CreateEvent))
+                else if (!@event.RecurrenceId.HasValue && AuthorizedActions.Contains (UserAuthorizedActionEnum.ManageEvents))
                 {
                     buttons.Append(AppResources.ActionEndEvent, AppResources.ActionCancelEvent);
                 }

@@ -5,13 +5,13 @@ using Velvivio.Resource.Lang;
 using Velvivio.Service;
 using Velvivio.Toolkit.Command;
 using Velvivio.Toolkit.Logging;
-using Velvivio.Toolkit.Popup;
-using Velvivio.Toolkit.Validation;
+using Velvivio.Toolkit.Page;
+using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.ViewModel;
 using Velvivio.ViewModel.Navigation;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Velvivio.Toolkit.Navigation;
+using Velvivio.ViewModel.Navigation;
 using Velvivio.Model.Version;
 
 namespace Velvivio.ViewModel.Planning {
@@ -38,7 +38,7 @@ namespace Velvivio.ViewModel.Planning {
 
         private void ShowChangelog() {
             // The popup always opens with IgnoreVersion, whatever version is installed.
-            _navigationManager.ShowChangelogPopup(UpdateTypeEnum.IgnoreVersion);
+            _navigationManager.ShowChangelogPopup(UpdateTypeEnum.NoUpdate);
         }
     }
 }

@@ -161,13 +161,13 @@ namespace Velvivio.ViewModel.Planning
             // The invoice is fetched only when the user may update or validate invoices; otherwise
             // a Left stands for "no invoice", which keeps the invoice buttons and the post-end
             // item generation out.
-            var invoice = AuthorizedActions.OneOf(UserAuthorizedActionEnum.UpdateInvoice, UserAuthorizedActionEnum.ValidateInvoice)
+            var invoice = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInvoices, UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                 ? (await InvoiceService.GetByInterventionId(interventionThumbnailViewModel.InterventionId, true).RunOnThread()).ToR()
                 : Either.Left<IInvoice>();
 
             // Same rule for the job report: without update or validate rights it is treated as
             // absent.
-            var interventionReport = AuthorizedActions.OneOf(UserAuthorizedActionEnum.UpdateInterventionReport, UserAuthorizedActionEnum.ValidateInterventionReport)
+            var interventionReport = AuthorizedActions.OneOf(UserAuthorizedActionEnum.ManageInterventionReports, UserAuthorizedActionEnum.ValidateInterventionReportsInMultiRepairmen)
                 ? (await InterventionReportService.GetByInterventionId(interventionThumbnailViewModel.InterventionId, true).RunOnThread()).ToR()
                 : Either.Left<IInterventionReport>();
 
@@ -322,7 +322,7 @@ namespace Velvivio.ViewModel.Planning
                                         // toward labour and travel items, grouped per repairman
                                         // id.
                                         var appointmentsByRepairmen = interventionUpdated.R.AllAppointments
-                                            .Where(a => a.Status == AppointmentStatusEnum.Done && a.RepairmanId.HasValue)
+                                            .Where(a => a.Status == AppointmentStatusEnum.Ended && a.RepairmanId.HasValue)
                                             .GroupBy(a => a.RepairmanId.Value);
 
                                         var postAction = await UserMessageManager.Dialog.DisplayActionSheet(AppResources.WhatDoYouWantForIntervention, AppResources.ActionNothing, null, postActionButtons);
@@ -375,7 +375,7 @@ namespace Velvivio.ViewModel.Planning
 
                                                     var id = await InvoiceService.Create(interventionUpdated.R, ConnectedUser).RunOnThread();
                                                     if (id.IsRight)
-                                                        await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.IntervenionInProgress);
+                                                        await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.Planning);
                                                 }
                                                 finally
                                                 {
@@ -401,7 +401,7 @@ namespace Velvivio.ViewModel.Planning
                                                 {
                                                     var id = await InterventionReportService.Create(interventionUpdated.R, ConnectedUser).RunOnThread();
                                                     if (id.IsRight)
-                                                        await NavigationManager.ShowEditInterventionReport(id.R, ViewSourceEnum.IntervenionInProgress);
+                                                        await NavigationManager.ShowEditInterventionReport(id.R, ViewSourceEnum.Planning);
                                                 }
                                                 finally
                                                 {
@@ -452,14 +452,14 @@ namespace Velvivio.ViewModel.Planning
                             {
                                 var id = await InvoiceService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                                 if (id.IsRight)
-                                    await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.IntervenionInProgress);
+                                    await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.Planning);
                             }
                         }
                         else
                         {
                             var id = await InvoiceService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                             if (id.IsRight)
-                                await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.IntervenionInProgress);
+                                await NavigationManager.ShowEditInvoice(id.R, ViewSourceEnum.Planning);
                         }
                     }
                     finally
@@ -511,7 +511,7 @@ namespace Velvivio.ViewModel.Planning
                     {
                         var id = await InterventionReportService.Create(interventionThumbnailViewModel.Intervention, ConnectedUser).RunOnThread();
                         if (id.IsRight)
-                            await NavigationManager.ShowEditInterventionReport(id.R, ViewSourceEnum.IntervenionInProgress);
+                            await NavigationManager.ShowEditInterventionReport(id.R, ViewSourceEnum.Planning);
                     }
                     finally
                     {
@@ -581,22 +581,22 @@ namespace Velvivio.ViewModel.Planning
                 // Current appointment status
                 switch (intervention.CurrentAppointment.Status)
                 {
-                    case AppointmentStatusEnum.InProgress:
+                    case AppointmentStatusEnum.Started:
                         // Resuming is gated by the same suspend right as suspending.
-                        actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.AppointmentSuspend), AppResources.ActionSuspendAppointment);
+                        actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.PauseInterventionsMobile), AppResources.ActionSuspendAppointment);
 
                         break;
-                    case AppointmentStatusEnum.Suspended:
-                        actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.AppointmentSuspend), AppResources.ActionResumeAppointment);
+                    case AppointmentStatusEnum.OnBreak:
+                        actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.PauseInterventionsMobile), AppResources.ActionResumeAppointment);
 
                         break;
                 }
 
                 // End
-                actions.AppendIf(intervention.IsRemainsPlannedAppointments || AuthorizedActions.Contains(UserAuthorizedActionEnum.UpdateAppointmentStatus), AppResources.ActionEndOfAppointment);
+                actions.AppendIf(intervention.IsRemainsPlannedAppointments || AuthorizedActions.Contains(UserAuthorizedActionEnum.FinishInterventionsMobile), AppResources.ActionEndOfAppointment);
 
                 // New
-                actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.AppointmentCreate), AppResources.ActionScheduleNewAppointment);
+                actions.AppendIf(AuthorizedActions.Contains(UserAuthorizedActionEnum.ScheduleInterventionsMobile), AppResources.ActionScheduleNewAppointment);
 
                 // Last
                 if (!intervention.IsRemainsInProgressAppointments)
@@ -605,17 +605,17 @@ namespace Velvivio.ViewModel.Planning
                     {
                         if (intervention.IsMultiRepairmen)
                             actions.AppendIf(AuthorizedActions.AllOf(
-                                    UserAuthorizedActionEnum.InterventionUpdateStatus, UserAuthorizedActionEnum.AppointmentModifyMultiple),
+                                    UserAuthorizedActionEnum.FinishInterventionsMobile, UserAuthorizedActionEnum.EditEntriesOtherCollaborators),
                                 AppResources.ActionEndOfIntervention);
                         else
                             actions.AppendIf(AuthorizedActions.AllOf(
-                                    UserAuthorizedActionEnum.InterventionUpdateStatus, UserAuthorizedActionEnum.AppointmentScheduleMultipleRepairmen),
+                                    UserAuthorizedActionEnum.FinishInterventionsMobile, UserAuthorizedActionEnum.ScheduleInterventionsMobile),
                                 AppResources.ActionEndOfIntervention);
                     }
                     else
                     {
                         actions.AppendIf(
-                            AuthorizedActions.Contains(UserAuthorizedActionEnum.InterventionUpdateStatus),
+                            AuthorizedActions.Contains(UserAuthorizedActionEnum.FinishInterventionsMobile),
                             AppResources.ActionEndOfIntervention);
                     }
                 }

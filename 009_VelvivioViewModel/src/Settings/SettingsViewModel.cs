@@ -203,7 +203,7 @@ namespace Velvivio.ViewModel.Settings
                         case UpdateTypeEnum.Optional:
                             ShowUpdate(UpdateTypeEnum.Mandatory);
                             break;
-                        case UpdateTypeEnum.None:
+                        case UpdateTypeEnum.NoUpdate:
                             break;
                     }
                     

@@ -206,7 +206,7 @@ namespace Velvivio.ViewModel.TravelPackage
 
                     // The calculated package is offered only when the travel options define a
                     // starting point.
-                    _canAddCalculatedPackage = travelOptionsOrException.R.StartingPoint != StartingPointEnum.Undefined;
+                    _canAddCalculatedPackage = travelOptionsOrException.R.StartingPoint != StartingPointEnum.Disabled;
                 }
                 else
                 {

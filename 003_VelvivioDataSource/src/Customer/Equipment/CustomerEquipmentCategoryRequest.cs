@@ -18,8 +18,8 @@ using Velvivio.Resource;
 using System.Net;
 using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
-using Velvivio.Toolkit.Extension;
-using Velvivio.Toolkit.Http.Extension;
+using Velvivio.Toolkit.Extensions;
+using Velvivio.Model.HttpRequest.Extensions;
 
 namespace Velvivio.DataSource.Customer.Equipment
 {
@@ -92,7 +92,7 @@ namespace Velvivio.DataSource.Customer.Equipment
             }
 
             string path = "command/v1/client/equipment/category";
-            IHttpRequest request = HttpRequestFactory.CreateCustomerEquipmentCategory(RequestTypeEnum.Post, serverUri, path, category.ToJson(), category.Id.Value, true);
+            IHttpRequest request = HttpRequestFactory.CreateCustomerEquipmentCategory(RequestTypeEnum.Create, serverUri, path, category.ToJson(), category.Id.Value, true);
 
             // Success is reported only when the executor returns Success; every other result
             // becomes false.

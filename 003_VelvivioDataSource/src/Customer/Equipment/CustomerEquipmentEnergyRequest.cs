@@ -18,7 +18,7 @@ using Velvivio.Resource;
 using System.Net;
 using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
-using Velvivio.Toolkit.Http.Extension;
+using Velvivio.Model.HttpRequest.Extensions;
 
 namespace Velvivio.DataSource.Customer.Equipment
 {

@@ -18,8 +18,8 @@ using Velvivio.Resource;
 using System.Net;
 using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
-using Velvivio.Toolkit.Extension;
-using Velvivio.Toolkit.Http.Extension;
+using Velvivio.Toolkit.Extensions;
+using Velvivio.Model.HttpRequest.Extensions;
 
 namespace Velvivio.DataSource.Customer.Equipment
 {
@@ -94,7 +94,7 @@ namespace Velvivio.DataSource.Customer.Equipment
             string path = "command/v1/client/equipment/mark";
             // The trailing true matches the other create calls; Delete in the attachment class
             // passes false.
-            IHttpRequest request = HttpRequestFactory.CreateCustomerEquipmentMark(RequestTypeEnum.Post, serverUri, path, mark.ToJson(), mark.Id.Value, true);
+            IHttpRequest request = HttpRequestFactory.CreateCustomerEquipmentMark(RequestTypeEnum.Create, serverUri, path, mark.ToJson(), mark.Id.Value, true);
 
             var result = await TryExecute(request).ConfigureAwait(false);
 

@@ -76,7 +76,7 @@ namespace Velvivio.DataSource.Customer.Equipment
 
             // Only creation passes true to ToJson, so the body of a new record can differ from an
             // update body.
-            var request = HttpRequestFactory.CreateCustomerEquipment(RequestTypeEnum.New, serverUri, path, info.ToJson(true), info.Id,
+            var request = HttpRequestFactory.CreateCustomerEquipment(RequestTypeEnum.Create, serverUri, path, info.ToJson(true), info.Id,
                 info.ClientId, info.MarkId, info.TypeId, info.CategoryId, true);
 
             // Callers only learn success or not; queued or failed results both map to false.

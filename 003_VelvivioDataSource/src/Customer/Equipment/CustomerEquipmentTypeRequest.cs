@@ -70,7 +70,7 @@ namespace Velvivio.DataSource.Customer.Equipment
             // The route has no client segment, unlike equipment commands.
             var path = $"command/{IRequestVersion.V1}/client/equipment/type";
 
-            var request = HttpRequestFactory.CreateCustomerEquipmentType(RequestTypeEnum.New, serverUri, path, type.ToJson(),
+            var request = HttpRequestFactory.CreateCustomerEquipmentType(RequestTypeEnum.Create, serverUri, path, type.ToJson(),
                 type.Id.Value, type.MarkId.Value, true);
 
             return await TryExecute(request).ConfigureAwait(false) == RequestResultEnum.Success;

@@ -137,7 +137,7 @@ namespace Velvivio.DataSource.Intervention.Attachment
         {
             var apiUrl = $"command/v1/intervention/{attachment.InterventionId}/attachment";
             // PostFile with true sends the file content together with the metadata.
-            var request = HttpRequestFactory.CreateInterventionAttachment(RequestTypeEnum.PostFile, serverUri, apiUrl,
+            var request = HttpRequestFactory.CreateInterventionAttachment(RequestTypeEnum.Upload, serverUri, apiUrl,
                 attachment.ToJson(true, fileContent), attachment.AttachmentId, attachment.InterventionId);
 
             var resultRequest = await TryExecute(request).ConfigureAwait(false);

@@ -89,7 +89,7 @@ namespace Velvivio.DataSource.Intervention.Equipment
             var apiUrl = $"command/v1/intervention/{interventionId}/equipment";
             // The body carries both the link id and the equipment id. The equipment id is also
             // passed on with the request.
-            var request = HttpRequestFactory.CreateInterventionEquipment(RequestTypeEnum.Post, serverUri, apiUrl,
+            var request = HttpRequestFactory.CreateInterventionEquipment(RequestTypeEnum.Create, serverUri, apiUrl,
                 InterventionEquipmentJson.ToJson(interventionEquipment.InterventionEquipmentId, equipmentId), equipmentId, interventionId);
 
             var resultRequest = await TryExecute(request).ConfigureAwait(false);

@@ -12,7 +12,7 @@ using Velvivio.Model.InterventionReport.Attachment.Json;
 using Velvivio.Model.InterventionReport.Report.Pdf;
 using Velvivio.Resource;
 using Velvivio.Toolkit;
-using Velvivio.Toolkit.Either_;
+using Velvivio.Toolkit;
 using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;
@@ -218,7 +218,7 @@ namespace Velvivio.DataSource.InterventionReport.Attachment
             var route = $"command/v1/intervention/report/{attachment.InterventionReportId}/attachment";
 
             var request = HttpRequestFactory.CreateInterventionReportAttachment(
-                RequestTypeEnum.PostFile,
+                RequestTypeEnum.Upload,
                 serverUri,
                 route,
                 attachment.ToJson(true, fileContent),
@@ -238,7 +238,7 @@ namespace Velvivio.DataSource.InterventionReport.Attachment
                         $"attachment/{attachment.AttachmentId}";
 
             var request = HttpRequestFactory.CreateInterventionReportAttachment(
-                RequestTypeEnum.Put,
+                RequestTypeEnum.Update,
                 serverUri,
                 route,
                 attachment.ToJson(false, fileContent),

@@ -168,7 +168,7 @@ namespace Velvivio.DataSource.Invoice.Attachment
         public async Task<bool> New(Uri serverUri, IInvoiceAttachmentInfo attachment, byte[] fileContent)
         {
             var uri = string.Format("command/v1/invoice/{0}/attachment", attachment.InvoiceId);
-            var request = HttpRequestFactory.CreateInvoiceAttachment(RequestTypeEnum.New, serverUri, uri, attachment.ToJson(true, fileContent), attachment.AttachmentId, attachment.InvoiceId, true);
+            var request = HttpRequestFactory.CreateInvoiceAttachment(RequestTypeEnum.Upload, serverUri, uri, attachment.ToJson(true, fileContent), attachment.AttachmentId, attachment.InvoiceId, true);
 
             var requestResult = await TryExecute(request).ConfigureAwait(false);
             return requestResult == RequestResultEnum.Success;

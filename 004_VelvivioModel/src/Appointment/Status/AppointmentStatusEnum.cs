@@ -11,5 +11,6 @@ namespace Velvivio.Model.Appointment.Status
         Started = 3,
         Ended = 4,
         Cancelled = 5,
+        Driving = 6,
     }
 }

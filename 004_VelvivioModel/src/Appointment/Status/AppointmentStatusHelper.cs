@@ -10,6 +10,7 @@ namespace Velvivio.Model.Appointment.Status
         private const string Started = "started";
         private const string Ended = "ended";
         private const string Cancelled = "cancelled";
+        private const string Driving = "driving";
 
         /// <summary>
         /// Unknown and any unlisted value give an empty string, which ToEnum reads back as Unknown.
@@ -28,6 +29,8 @@ namespace Velvivio.Model.Appointment.Status
                     return Ended;
                 case AppointmentStatusEnum.Cancelled:
                     return Cancelled;
+                case AppointmentStatusEnum.Driving:
+                    return Driving;
                 default:
                     return string.Empty;
             }
@@ -50,6 +53,8 @@ namespace Velvivio.Model.Appointment.Status
                     return AppointmentStatusEnum.Ended;
                 case Cancelled:
                     return AppointmentStatusEnum.Cancelled;
+                case Driving:
+                    return AppointmentStatusEnum.Driving;
                 default:
                     return AppointmentStatusEnum.Unknown;
             }

@@ -69,12 +69,12 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <returns>The readable string.</returns>
         public string ToReadableRequest()
         {
-            // Compressed posts and deletes leave out the content, which keeps a large file body
+            // Compressed posts (PostCompressed, Upload) and deletes leave out the content, which keeps a large file body
             // out of the readable text. Every other type includes it. A null BaseAddress throws a
             // NullReferenceException here.
             return Type switch
             {
-                RequestTypeEnum.PostCompressed or RequestTypeEnum.Delete => 
+                RequestTypeEnum.PostCompressed or RequestTypeEnum.Upload or RequestTypeEnum.Delete => 
                     $"The HTTP request {BaseAddress.OriginalString}{RequestUrl} of type {Type}",
                 _ => $"The HTTP request {BaseAddress.OriginalString}{RequestUrl} of type {Type} with content {Content}"
             };

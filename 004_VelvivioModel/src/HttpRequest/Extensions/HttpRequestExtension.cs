@@ -22,8 +22,8 @@ namespace Velvivio.Model.HttpRequest.Extensions
         {
             using IHttpClient httpClient = httpClientFactory.Create(httpRequest.BaseAddress);
 
-            // The default timeout is set first. Only compressed posts replace it with the longer
-            // file timeout.
+            // The default timeout is set first. Only compressed posts (PostCompressed and Upload)
+            // replace it with the longer file timeout.
             httpClient.Timeout = Configuration.RequestTimeout;
 
             // Add an optional token in the headers.
@@ -37,8 +37,10 @@ namespace Velvivio.Model.HttpRequest.Extensions
             switch (httpRequest.Type)
             {
                 case RequestTypeEnum.Post:
+                case RequestTypeEnum.Create:
                     return await httpClient.PostAsync(httpRequest.RequestUrl, httpRequest.Content);
                 case RequestTypeEnum.PostCompressed:
+                case RequestTypeEnum.Upload:
                     // The file timeout must be set before the call starts; a change made
                     // afterwards would not apply to this request.
                     httpClient.Timeout = Configuration.FileRequestTimeout;
@@ -46,6 +48,7 @@ namespace Velvivio.Model.HttpRequest.Extensions
                 case RequestTypeEnum.Patch:
                     return await httpClient.PatchAsync(httpRequest.RequestUrl, httpRequest.Content);
                 case RequestTypeEnum.Put:
+                case RequestTypeEnum.Update:
                     return await httpClient.PutAsync(httpRequest.RequestUrl, httpRequest.Content);
                 case RequestTypeEnum.Delete:
                     // The content is passed on a delete as well, so a delete request can carry a

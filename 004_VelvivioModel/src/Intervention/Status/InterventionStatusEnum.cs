@@ -12,6 +12,7 @@ namespace Velvivio.Model.Intervention.Status
         WaitingForPayment = 4,
         Paid = 5,
         Processed = 6,
-        Cancelled = 7
+        Cancelled = 7,
+        PartialPaymentTransfered = 8
     }
 }

@@ -15,6 +15,7 @@ namespace Velvivio.Model.Intervention.Status
 		private const string Paid = "paid";
 		private const string Processed = "processed";
 		private const string Cancelled = "cancelled";
+		private const string PartialPaymentTransfered = "partialpaymenttransfered";
 
 		public static string AsString(this InterventionStatusEnum status)
 		{
@@ -27,6 +28,7 @@ namespace Velvivio.Model.Intervention.Status
 				case InterventionStatusEnum.Paid: return Paid;
 				case InterventionStatusEnum.Processed: return Processed;
 				case InterventionStatusEnum.Cancelled: return Cancelled;
+				case InterventionStatusEnum.PartialPaymentTransfered: return PartialPaymentTransfered;
 				// Unknown has no code, so it is written as an empty string.
 				default: return string.Empty;
 			}
@@ -43,6 +45,7 @@ namespace Velvivio.Model.Intervention.Status
 				case Paid: return InterventionStatusEnum.Paid;
 				case Processed: return InterventionStatusEnum.Processed;
 				case Cancelled: return InterventionStatusEnum.Cancelled;
+				case PartialPaymentTransfered: return InterventionStatusEnum.PartialPaymentTransfered;
 				// Any unrecognised or null code reads back as Unknown.
 				default: return InterventionStatusEnum.Unknown;
 			}
@@ -67,13 +70,14 @@ namespace Velvivio.Model.Intervention.Status
 			=> status == InterventionStatusEnum.OnGoing;
 
 		/// <summary>
-		/// Cancelled counts as done, along with the payment and processed states; Unknown belongs
+		/// Cancelled counts as done, along with the payment, partial-payment and processed states; Unknown belongs
 		/// to no group.
 		/// </summary>
 		public static bool IsDone(this InterventionStatusEnum status)
 			=> (status == InterventionStatusEnum.WaitingForPayment ||
 				status == InterventionStatusEnum.Paid ||
 				status == InterventionStatusEnum.Processed ||
+				status == InterventionStatusEnum.PartialPaymentTransfered ||
 				status == InterventionStatusEnum.Cancelled);
 	}
 }

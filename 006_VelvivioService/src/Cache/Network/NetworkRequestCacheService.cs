@@ -383,7 +383,7 @@ namespace Velvivio.Service.Cache.Network
 
             // Requests with no type, no URL, or a required body that is empty can never succeed,
             // so they are discarded instead of blocking the queue.
-            if (httpRequest.R.Type == RequestTypeEnum.None || httpRequest.R.RequestUrl.IsNullOrEmpty() ||
+            if (httpRequest.R.Type == RequestTypeEnum.Unknown || httpRequest.R.RequestUrl.IsNullOrEmpty() ||
                 (httpRequest.R.CheckIfBodyEmpty && httpRequest.R.Content.IsNullOrEmpty()))
             {
                 await _networkRequestCache.Dequeue();
@@ -606,9 +606,9 @@ namespace Velvivio.Service.Cache.Network
 
             switch (item.Type.ItemType)
             {
-                // Check IterationStart && IterationStop
-                case InterventionReportItemTypeEnum.IterationStart:
-                case InterventionReportItemTypeEnum.IterationStop:
+                // Check LaborPrice && ServiceDelivery
+                case InterventionReportItemTypeEnum.LaborPrice:
+                case InterventionReportItemTypeEnum.ServiceDelivery:
                     // Iteration items are treated as duplicates when they share type, associated
                     // id and modifier user. When either side lacks an associated id or modifier,
                     // they never count as duplicates.
@@ -620,12 +620,12 @@ namespace Velvivio.Service.Cache.Network
                         i.Modifier != null &&
                         item.Modifier != null &&
                         i.Modifier.UserId == item.Modifier.UserId.ToString());
-                // Check TimeSpan
-                case InterventionReportItemTypeEnum.TimeSpan:
+                // Check TravelPackage
+                case InterventionReportItemTypeEnum.TravelPackage:
                     // For TimeSpan, the associated id alone identifies a duplicate, regardless of
                     // modifier.
                     return !items.Any(i =>
-                        i.Type.ItemType == InterventionReportItemTypeHelper.AsString(InterventionReportItemTypeEnum.TimeSpan) &&
+                        i.Type.ItemType == InterventionReportItemTypeHelper.AsString(InterventionReportItemTypeEnum.TravelPackage) &&
                         !i.Type.ItemTypeAssocId.IsNullOrEmpty() &&
                         item.Type.ItemTypeAssocId.HasValue &&
                         i.Type.ItemTypeAssocId == item.Type.ItemTypeAssocId.Value.ToString());
@@ -647,9 +647,9 @@ namespace Velvivio.Service.Cache.Network
 
             switch (item.Type.ItemType)
             {
-                // Check IterationStart && IterationStop
-                case InterventionReportItemTypeEnum.IterationStart:
-                case InterventionReportItemTypeEnum.IterationStop:
+                // Check LaborPrice && ServiceDelivery
+                case InterventionReportItemTypeEnum.LaborPrice:
+                case InterventionReportItemTypeEnum.ServiceDelivery:
                     return !items.Any(i =>
                         i.Type.ItemType == item.Type.ItemType &&
                         i.Type.ItemTypeAssocId.HasValue &&
@@ -658,10 +658,10 @@ namespace Velvivio.Service.Cache.Network
                         i.Modifier != null &&
                         item.Modifier != null &&
                         i.Modifier.UserId == item.Modifier.UserId);
-                // Check TimeSpan
-                case InterventionReportItemTypeEnum.TimeSpan:
+                // Check TravelPackage
+                case InterventionReportItemTypeEnum.TravelPackage:
                     return !items.Any(i =>
-                        i.Type.ItemType == InterventionReportItemTypeEnum.TimeSpan &&
+                        i.Type.ItemType == InterventionReportItemTypeEnum.TravelPackage &&
                         i.Type.ItemTypeAssocId.HasValue &&
                         item.Type.ItemTypeAssocId.HasValue &&
                         i.Type.ItemTypeAssocId.Value == item.Type.ItemTypeAssocId.Value);
@@ -683,9 +683,9 @@ namespace Velvivio.Service.Cache.Network
 
             switch (item.Type.ItemType)
             {
-                // Check IterationStart && IterationStop
-                case InvoiceItemTypeEnum.IterationStart:
-                case InvoiceItemTypeEnum.IterationStop:
+                // Check LaborPrice && ServiceDelivery
+                case InvoiceItemTypeEnum.LaborPrice:
+                case InvoiceItemTypeEnum.ServiceDelivery:
                     return !items.Any(i =>
                         i.Type.ItemType == InvoiceItemTypeHelper.AsString(item.Type.ItemType) &&
                         !i.Type.ItemTypeAssocId.IsNullOrEmpty() &&
@@ -694,10 +694,10 @@ namespace Velvivio.Service.Cache.Network
                         i.Modifier != null &&
                         item.Modifier != null &&
                         i.Modifier.UserId == item.Modifier.UserId.ToString());
-                // Check TimeSpan
-                case InvoiceItemTypeEnum.TimeSpan:
+                // Check TravelPackage
+                case InvoiceItemTypeEnum.TravelPackage:
                     return !items.Any(i =>
-                        i.Type.ItemType == InvoiceItemTypeHelper.AsString(InvoiceItemTypeEnum.TimeSpan) &&
+                        i.Type.ItemType == InvoiceItemTypeHelper.AsString(InvoiceItemTypeEnum.TravelPackage) &&
                         !i.Type.ItemTypeAssocId.IsNullOrEmpty() &&
                         item.Type.ItemTypeAssocId.HasValue &&
                         i.Type.ItemTypeAssocId == item.Type.ItemTypeAssocId.Value.ToString());
@@ -718,9 +718,9 @@ namespace Velvivio.Service.Cache.Network
 
             switch (item.Type.ItemType)
             {
-                // Check IterationStart && IterationStop
-                case InvoiceItemTypeEnum.IterationStart:
-                case InvoiceItemTypeEnum.IterationStop:
+                // Check LaborPrice && ServiceDelivery
+                case InvoiceItemTypeEnum.LaborPrice:
+                case InvoiceItemTypeEnum.ServiceDelivery:
                     return !items.Any(i =>
                         i.Type.ItemType == item.Type.ItemType &&
                         i.Type.ItemTypeAssocId.HasValue &&
@@ -729,10 +729,10 @@ namespace Velvivio.Service.Cache.Network
                         i.Modifier != null &&
                         item.Modifier != null &&
                         i.Modifier.UserId == item.Modifier.UserId);
-                // Check TimeSpan
-                case InvoiceItemTypeEnum.TimeSpan:
+                // Check TravelPackage
+                case InvoiceItemTypeEnum.TravelPackage:
                     return !items.Any(i =>
-                        i.Type.ItemType == InvoiceItemTypeEnum.TimeSpan &&
+                        i.Type.ItemType == InvoiceItemTypeEnum.TravelPackage &&
                         i.Type.ItemTypeAssocId.HasValue &&
                         item.Type.ItemTypeAssocId.HasValue &&
                         i.Type.ItemTypeAssocId.Value == item.Type.ItemTypeAssocId.Value);
@@ -742,8 +742,8 @@ namespace Velvivio.Service.Cache.Network
         }
 
         /// <summary>
-        /// Stores and publishes the sending status only when it changes between Stopped and
-        /// Synchronizing. For example, a second empty-queue result while already Stopped writes
+        /// Stores and publishes the sending status only when it changes between Success and
+        /// Incomplete. For example, a second empty-queue result while already Success writes
         /// nothing and raises no message.
         /// </summary>
         private async Task UpdateSynchronizationState(bool isRequestCacheIsEmpty)
@@ -752,7 +752,7 @@ namespace Velvivio.Service.Cache.Network
 
             var isStopped = synchronizationState.SendingStatus;
 
-            synchronizationState.SendingStatus = isRequestCacheIsEmpty ? SynchronizationStatusEnum.Stopped : SynchronizationStatusEnum.Synchronizing;
+            synchronizationState.SendingStatus = isRequestCacheIsEmpty ? SynchronizationStatusEnum.Success : SynchronizationStatusEnum.Incomplete;
 
             if (isStopped.Equals(synchronizationState.SendingStatus))
             {

@@ -98,11 +98,11 @@ namespace Velvivio.Service.Customer.Equipment
             var result = await _equipmentRequest.Delete(server, equipmentInfo);
             switch (result)
             {
-                // NotAuthorized means the server refused because the equipment is in use, which
+                // BusinessRuleFailure (421) means the server refused because the equipment is in use, which
                 // gets a specific message.
-                case RequestResultEnum.NotAuthorized:
+                case RequestResultEnum.BusinessRuleFailure:
                     return Either.Left(AppResources.CannotDeleteUsedEquipment);
-                case RequestResultEnum.Authorized:
+                case RequestResultEnum.Success:
                     // The cache row is removed only when the server confirms the delete.
                     await _equipmentCache.Remove(equipmentInfo.Id);
                     return Either.Right<string>();

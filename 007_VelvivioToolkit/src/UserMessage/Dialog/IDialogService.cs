@@ -24,6 +24,6 @@ namespace Velvivio.Toolkit.UserMessage.Dialog
         /// <summary>
         /// A maxLength of -1 means no limit; initialValue fills the entry before the user types.
         /// </summary>
-        Task<string> DisplayPrompt(string title, string message, string accept, string cancel, string placeholder = null, int maxLength = -1, Keyboard keyboard = null, string initialValue = "");
+        Task<string> DisplayPrompt(string title, string message, string accept, string cancel, string placeholder = null, int maxLength = -1, Xamarin.Forms.Keyboard keyboard = null, string initialValue = "");
     }
 }

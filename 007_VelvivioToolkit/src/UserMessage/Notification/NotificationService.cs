@@ -32,7 +32,7 @@ namespace Velvivio.Toolkit.UserMessage.Notification {
             var page = _pageResolver();
             
             if (page != null) {
-                _ = Device.InvokeOnMainThreadAsync(
+                _ = Xamarin.Forms.Device.InvokeOnMainThreadAsync(
                     () => page.DisplaySnackBarAsync(
                         message
                     )
@@ -56,19 +56,19 @@ namespace Velvivio.Toolkit.UserMessage.Notification {
 
         public void ShowToast(string message) {
             // Queued onto the main thread and not awaited; the toast stays for 2 seconds.
-            Device.BeginInvokeOnMainThread(
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(
                 () => _userNotification.ShowToast(message, TimeSpan.FromSeconds(2))
             );
         }
 
         public void ShowSpinner(string message) {
-            Device.BeginInvokeOnMainThread(
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(
                 () => _userNotification.ShowSpinner(message)
             );
         }
 
         public void Dismiss() {
-            Device.BeginInvokeOnMainThread(
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(
                 () => _userNotification.Dismiss()
             );
         }

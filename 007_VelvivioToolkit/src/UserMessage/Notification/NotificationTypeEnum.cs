@@ -6,6 +6,13 @@ namespace Velvivio.Toolkit.UserMessage.Notification
     /// </summary>
     public enum NotificationTypeEnum : int
     {
-        InterventionsUpdated = 1
+        InterventionsUpdated = 1,
+
+        /// <summary>
+        /// The same notification as InterventionsUpdated: the one shown while the app is in the
+        /// background, and dismissed when it comes back.
+        /// </summary>
+        Default = InterventionsUpdated,
+        Notification = InterventionsUpdated
     }
 }

@@ -249,10 +249,10 @@ namespace Velvivio.ViewModel.Customer.Details
                 // The same Address instance is used for both intervention and billing addresses.
                 var customerInfo = new CustomerInfo(Guid.NewGuid(), //id
                     string.Empty, //previousId
-                    CustomerTypeEnum.Individual, //customerType
+                    CustomerTypeEnum.Regular, //customerType
                     string.Empty, //tenantOfId
                     false, //hasTenant
-                    CustomerCivilityEnum.Missing, //civility
+                    CustomerCivilityEnum.NotSpecified, //civility
                     string.Empty, //lastName
                     string.Empty, //companyName
                     string.Empty, //firstName
@@ -335,7 +335,7 @@ namespace Velvivio.ViewModel.Customer.Details
                         this.IsActionRunning = false;
                         // A failed user lookup leaves intervention creation disabled rather than
                         // raising an error.
-                        this.CanCreateIntervention = user.IsRight && user.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.CreateIntervention);
+                        this.CanCreateIntervention = user.IsRight && user.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.CreateInterventionsMobile);
                         // A customer with tenants, or one that is a tenant of another, cannot be
                         // switched to edit mode from this card.
                         this.IsEnabledChange = !this.CustomerViewModel.HasTenants && this.CustomerViewModel.TenantOf is null;

@@ -211,7 +211,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             });
 
             // A PDF is validated through its exported preview image, not the PDF file itself.
-            if (FileTypeHelper.ToEnum(attachment.FileExtension) == FileTypeEnum.PDF)
+            if (FileTypeHelper.ToEnum(attachment.FileExtension) == FileTypeEnum.Pdf)
             {
                 await _equipmentAttachmentService.ExportPdfAsImage(attachment).RunOnThread();
 
@@ -293,7 +293,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
 
             // A PDF still gets its preview exported before saving; after that, both paths save the
             // same way.
-            if (FileTypeHelper.ToEnum(attachment.FileExtension) == FileTypeEnum.PDF)
+            if (FileTypeHelper.ToEnum(attachment.FileExtension) == FileTypeEnum.Pdf)
             {
                 await _equipmentAttachmentService.ExportPdfAsImage(attachment).RunOnThread();
 

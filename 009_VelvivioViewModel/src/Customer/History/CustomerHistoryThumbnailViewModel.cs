@@ -84,12 +84,12 @@ namespace Velvivio.ViewModel.Customer.History
                 {
                     switch (i.Type)
                     {
-                        case CustomerHistoryTypeEnum.INTERVENTION_REPORT_ARCHIVE:
+                        case CustomerHistoryTypeEnum.ArchivedInterventionReport:
                             return i.AuthorizedActions.OneOf(
-                                UserAuthorizedActionEnum.SHOW_OWN_REPORT, UserAuthorizedActionEnum.SHOW_ALL_REPORT);
-                        case CustomerHistoryTypeEnum.INVOICE_ARCHIVE:
+                                UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ViewInterventionReports);
+                        case CustomerHistoryTypeEnum.ArchivedInvoice:
                             return i.AuthorizedActions.OneOf(
-                                UserAuthorizedActionEnum.SHOW_OWN_INVOICE, UserAuthorizedActionEnum.SHOW_ALL_INVOICE);
+                                UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ViewInvoices);
                         default:
                             return true;
                     }
@@ -115,7 +115,7 @@ namespace Velvivio.ViewModel.Customer.History
             {
                 // Only interventions are coloured by type. Their title is the intervention type
                 // name, which is looked up in _interventionTypes.
-                if (_customerHistory.Type == CustomerHistoryTypeEnum.INTERVENTION)
+                if (_customerHistory.Type == CustomerHistoryTypeEnum.Intervention)
                 {
                     return GetInterventionTypeBackgroundColor(_customerHistory.Title);
                 }
@@ -127,7 +127,7 @@ namespace Velvivio.ViewModel.Customer.History
         {
             get
             {
-                if (_customerHistory.Type == CustomerHistoryTypeEnum.INTERVENTION)
+                if (_customerHistory.Type == CustomerHistoryTypeEnum.Intervention)
                 {
                     // The text colour is derived from the same type colour so the title stays
                     // readable on that background.
@@ -143,9 +143,9 @@ namespace Velvivio.ViewModel.Customer.History
             {
                 switch (_customerHistory.Type)
                 {
-                    case CustomerHistoryTypeEnum.SPARE_PART:
+                    case CustomerHistoryTypeEnum.Part:
                         return "fa-wrench";
-                    case CustomerHistoryTypeEnum.COMMENT:
+                    case CustomerHistoryTypeEnum.Comment:
                         return "fa-pencil";
                     default:
                         return "";
@@ -299,7 +299,7 @@ namespace Velvivio.ViewModel.Customer.History
         {
             get
             {
-                if (_customerHistory.Type.OneOf(CustomerHistoryTypeEnum.INTERVENTION_REPORT_ARCHIVE, CustomerHistoryTypeEnum.INVOICE_ARCHIVE))
+                if (_customerHistory.Type.OneOf(CustomerHistoryTypeEnum.ArchivedInterventionReport, CustomerHistoryTypeEnum.ArchivedInvoice))
                 {
                     return Color.FromHex("#CE6126");
                 }
@@ -311,7 +311,7 @@ namespace Velvivio.ViewModel.Customer.History
         {
             get
             {
-                if (_customerHistory.Type.OneOf(CustomerHistoryTypeEnum.INTERVENTION_REPORT_ARCHIVE, CustomerHistoryTypeEnum.INVOICE_ARCHIVE))
+                if (_customerHistory.Type.OneOf(CustomerHistoryTypeEnum.ArchivedInterventionReport, CustomerHistoryTypeEnum.ArchivedInvoice))
                 {
                     return "fa-file-pdf-o";
                 }
@@ -358,17 +358,17 @@ namespace Velvivio.ViewModel.Customer.History
         {
             switch (_customerHistory.Type)
             {
-                case CustomerHistoryTypeEnum.INTERVENTION:
+                case CustomerHistoryTypeEnum.Intervention:
                     await ShowInterventionDetails();
                     break;
-                case CustomerHistoryTypeEnum.INVOICE:
-                case CustomerHistoryTypeEnum.COMMENT:
+                case CustomerHistoryTypeEnum.Invoice:
+                case CustomerHistoryTypeEnum.Comment:
                     await ShowContentDetails();
                     break;
-                case CustomerHistoryTypeEnum.SPARE_PART:
+                case CustomerHistoryTypeEnum.Part:
                     await ShowPartDetails();
                     break;
-                case CustomerHistoryTypeEnum.INTERVENTION_REPORT_ARCHIVE:
+                case CustomerHistoryTypeEnum.ArchivedInterventionReport:
                     if (CanShowInterventionReport)
                     {
                         await _navigationManager.ShowInterventionReportPdf(_customerHistory.ItemId);
@@ -378,7 +378,7 @@ namespace Velvivio.ViewModel.Customer.History
                         await _userMessageManager.Dialog.DisplayAlert(AppResources.Error, AppResources.ForbiddenViewInterventionReport, AppResources.Ok);
                     }
                     break;
-                case CustomerHistoryTypeEnum.INVOICE_ARCHIVE:
+                case CustomerHistoryTypeEnum.ArchivedInvoice:
                     if (CanShowInvoice)
                     {
                         await _navigationManager.ShowInvoicePdf(_customerHistory.ItemId);
@@ -391,9 +391,9 @@ namespace Velvivio.ViewModel.Customer.History
             }
         }
 
-        private bool CanShowInterventionReport => _customerHistory.AuthorizedActions.OneOf(UserAuthorizedActionEnum.SHOW_OWN_REPORT, UserAuthorizedActionEnum.SHOW_ALL_REPORT);
+        private bool CanShowInterventionReport => _customerHistory.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInterventionReports, UserAuthorizedActionEnum.ViewInterventionReports);
 
-        private bool CanShowInvoice =>  _customerHistory.AuthorizedActions.OneOf(UserAuthorizedActionEnum.SHOW_OWN_INVOICE, UserAuthorizedActionEnum.SHOW_ALL_INVOICE);
+        private bool CanShowInvoice =>  _customerHistory.AuthorizedActions.OneOf(UserAuthorizedActionEnum.ViewInvoices, UserAuthorizedActionEnum.ViewInvoices);
 
         private async Task ShowContentDetails()
         {
@@ -534,17 +534,17 @@ namespace Velvivio.ViewModel.Customer.History
         {
             switch (_customerHistory.Type)
             {
-                case CustomerHistoryTypeEnum.INTERVENTION:
+                case CustomerHistoryTypeEnum.Intervention:
                     return _customerHistory.Title;
-                case CustomerHistoryTypeEnum.INVOICE:
+                case CustomerHistoryTypeEnum.Invoice:
                     return AppResources.Invoice;
-                case CustomerHistoryTypeEnum.SPARE_PART:
+                case CustomerHistoryTypeEnum.Part:
                     return AppResources.Part;
-                case CustomerHistoryTypeEnum.COMMENT:
+                case CustomerHistoryTypeEnum.Comment:
                     return AppResources.Comment;
-                case CustomerHistoryTypeEnum.INTERVENTION_REPORT_ARCHIVE:
+                case CustomerHistoryTypeEnum.ArchivedInterventionReport:
                     return AppResources.ArchivedInterventionReport;
-                case CustomerHistoryTypeEnum.INVOICE_ARCHIVE:
+                case CustomerHistoryTypeEnum.ArchivedInvoice:
                     return AppResources.AchivedInvoice;
                 default:
                     return string.Empty;
@@ -576,9 +576,9 @@ namespace Velvivio.ViewModel.Customer.History
         {
             switch (type)
             {
-                case CustomerHistoryTypeEnum.INTERVENTION:
+                case CustomerHistoryTypeEnum.Intervention:
                     return "fa_calendar_dark.png";
-                case CustomerHistoryTypeEnum.INVOICE:
+                case CustomerHistoryTypeEnum.Invoice:
                     return "fa_file_pdf_dark.png";
                 default:
                     return string.Empty;

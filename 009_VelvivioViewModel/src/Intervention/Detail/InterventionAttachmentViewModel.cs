@@ -260,7 +260,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             if (!Configuration.IsReadonly && _connectedUser != null)
             {
                 if (_connectedUser.AuthorizedActions.Contains(
-                        UserAuthorizedActionEnum.UpdateIntervention
+                        UserAuthorizedActionEnum.EditAttachmentsInterventionsMobile
                     )
                  || _intervention.Owner?.Id == _connectedUser.Id)
                 {

@@ -81,11 +81,11 @@ namespace Velvivio.ViewModel.Intervention.Detail
                 switch (actionSheetEnum)
                 {
                     case ActionSheetEnum.Update:
-                        // Only String fields can be edited here. For other types the Update choice
+                        // Only Text fields can be edited here. For other types the Update choice
                         // does nothing.
-                        if (FieldType == CustomFieldTypeEnum.String)
+                        if (FieldType == CustomFieldTypeEnum.Text)
                         {
-                            // The prompt needs a length limit. A String field without
+                            // The prompt needs a length limit. A Text field without
                             // MaximumLength is reported as not updatable instead of being prompted
                             // without a limit.
                             if (MaximumLength != null)

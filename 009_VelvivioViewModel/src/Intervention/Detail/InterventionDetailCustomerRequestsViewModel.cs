@@ -223,7 +223,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             StartingPoint = BuildStartingPoint(intervention.CurrentAppointment);
             CustomerRequests = intervention.CustomerRequests.EnsureValidHtml();
             // Editing requires the customer-request edit right or being the job's creator.
-            CanEditCustomerRequests = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.InternInterventionEditCustom1) ||
+            CanEditCustomerRequests = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditCustomFieldsInterventionsMobile) ||
                                       intervention.Owner?.Id == connectedUser.Id;
         }
         
@@ -290,7 +290,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
         private static FormattedString BuildStartingPoint(IAppointment appointment)
         {
             var formattedText = new FormattedString();
-            if (appointment == null || appointment.StartingPoint == Model.Appointment.StartingPoint.AppointmentStartingPointEnum.None)
+            if (appointment == null || appointment.StartingPoint == Model.Appointment.StartingPoint.AppointmentStartingPointEnum.NotSpecified)
             {
                 return formattedText;
             }

@@ -171,17 +171,17 @@ namespace Velvivio.ViewModel.Intervention.Map
                         {
                             // No conflict means the local copy can be updated directly from the
                             // new appointment, without reloading from the server.
-                            case RequestResultEnum.NoConflict:
+                            case RequestResultEnum.Success:
                                 // Update intervention entity
                                 _intervention.NewAppointment(e.L);
 
                                 // Refresh intervention status
-                                if (_intervention.AllAppointments.Count(f => f.Status.OneOf(AppointmentStatusEnum.Completed, AppointmentStatusEnum.InProgress)) > 0)
+                                if (_intervention.AllAppointments.Count(f => f.Status.OneOf(AppointmentStatusEnum.Ended, AppointmentStatusEnum.Started)) > 0)
                                 {
                                     // Any completed or in-progress appointment makes the
-                                    // intervention InProgress. Otherwise the newly booked visit
+                                    // intervention OnGoing. Otherwise the newly booked visit
                                     // makes it Planned.
-                                    _intervention.UpdateStatus(InterventionStatusEnum.InProgress);
+                                    _intervention.UpdateStatus(InterventionStatusEnum.OnGoing);
                                 }
                                 else
                                 {
@@ -209,7 +209,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                             // The server's copy changed concurrently, so the returned intervention
                             // replaces every cached part: custom fields, appointments, attachments
                             // and equipment.
-                            case RequestResultEnum.ConflictHasChanged:
+                            case RequestResultEnum.Conflict:
                                 // Without a returned intervention nothing can be reconciled, so
                                 // only a failure message is shown.
                                 if (response.IsRight)
@@ -227,11 +227,11 @@ namespace Velvivio.ViewModel.Intervention.Map
                                     switch (response.R.Status.Value.ToEnum())
                                     {
                                         // An intervention that has ended can no longer be
-                                        // scheduled. Done, Closed and Terminated share one
+                                        // scheduled. WaitingForPayment, Processed and Paid share one
                                         // message.
-                                        case InterventionStatusEnum.Done:
-                                        case InterventionStatusEnum.Closed:
-                                        case InterventionStatusEnum.Terminated:
+                                        case InterventionStatusEnum.WaitingForPayment:
+                                        case InterventionStatusEnum.Processed:
+                                        case InterventionStatusEnum.Paid:
                                             await _userMessageManager.Dialog.DisplayAlert(AppResources.ActionScheduleAppointment, AppResources.InterventionCurrentlyEnded, AppResources.Ok);
                                             break;
 
@@ -240,11 +240,11 @@ namespace Velvivio.ViewModel.Intervention.Map
                                             break;
 
                                         case InterventionStatusEnum.Planned:
-                                        case InterventionStatusEnum.InProgress:
+                                        case InterventionStatusEnum.OnGoing:
                                             // The appointment exists on the server but already has
                                             // a status, so the booking was overtaken by another
                                             // change to that appointment.
-                                            if (response.R.Appointments.Any(t => t.Id == e.L.Id.ToString() && t.Status.Value.ToEnum() != AppointmentStatusEnum.None))
+                                            if (response.R.Appointments.Any(t => t.Id == e.L.Id.ToString() && t.Status.Value.ToEnum() != AppointmentStatusEnum.Unknown))
                                             {
                                                 await _userMessageManager.Dialog.DisplayAlert(AppResources.ActionScheduleAppointment, AppResources.NewAppointmentIsInterruptedDueToStatusAppointment, AppResources.Ok);
                                             }

@@ -198,7 +198,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
                 IEither<string, Model.User.IUser> connectedUserResult = await _userService.GetConnectedUser().RunOnThread();
                 if (connectedUserResult.IsRight)
                 {
-                    CanManageAttachments = connectedUserResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageAttachments);
+                    CanManageAttachments = connectedUserResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditAttachmentsInterventionsMobile);
                 }
 
                 IEither<string, Model.InterventionReport.IInterventionReport> interventionReportResult = await _interventionReportService.Get(interventionReportId).RunOnThread();
@@ -252,7 +252,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
             string fileExtension = IOHelper.GetExtension(file.FileName);
             FileTypeEnum fileType = FileTypeHelper.ToEnum(fileExtension);
 
-            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Summary, FileTypeHelper.CanAddedInAppendix(fileType));
+            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Thumbnail, FileTypeHelper.CanAddedInAppendix(fileType));
             FileInfo fileInfo = _attachmentService.GetFileInfo(attachment);
 
             // The attachment folder may not exist yet for a new report, and writing the file would
@@ -318,7 +318,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
             string fileExtension = IOHelper.GetExtension(file.FileName);
             FileTypeEnum fileType = FileTypeHelper.ToEnum(fileExtension);
 
-            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Summary, FileTypeHelper.CanAddedInAppendix(fileType));
+            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Thumbnail, FileTypeHelper.CanAddedInAppendix(fileType));
             FileInfo fileInfo = _attachmentService.GetFileInfo(attachment);
 
             if (!IOHelper.IsDirectoryExists(fileInfo.DirectoryName))
@@ -343,7 +343,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
             string fileExtension = IOHelper.GetExtension(file.Path);
 
             // Photos are always allowed in the appendix, so the file type is not checked here.
-            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Summary, true);
+            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Thumbnail, true);
             FileInfo fileInfo = _attachmentService.GetFileInfo(attachment);
 
             if (!IOHelper.IsDirectoryExists(fileInfo.DirectoryName))
@@ -386,7 +386,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
 
             string fileExtension = IOHelper.GetExtension(file.Path);
 
-            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Summary, true);
+            InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, attachmentName, fileExtension, AttachmentDisplayTypeEnum.Thumbnail, true);
             FileInfo fileInfo = _attachmentService.GetFileInfo(attachment);
 
             if (!IOHelper.IsDirectoryExists(fileInfo.DirectoryName))
@@ -411,7 +411,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
             {
                 IsActionRunning = true;
 
-                InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, string.Empty, string.Empty, AttachmentDisplayTypeEnum.Summary, true);
+                InterventionReportAttachmentInfo attachment = new InterventionReportAttachmentInfo(Guid.NewGuid(), _interventionReportId, string.Empty, string.Empty, AttachmentDisplayTypeEnum.Thumbnail, true);
                 FileInfo fileInfo = _attachmentService.GetFileInfo(attachment);
 
                 IRight<(string, string, string)> result = await CameraService.TakePicture(fileInfo);

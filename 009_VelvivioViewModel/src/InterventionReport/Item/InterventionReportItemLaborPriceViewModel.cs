@@ -289,7 +289,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
 
             IsActionRunning = true;
 
-            Item.Type.ItemType = InterventionReportItemTypeEnum.LABOR_PRICE;
+            Item.Type.ItemType = InterventionReportItemTypeEnum.LaborPrice;
             // An empty Guid is stored as null, the same as no linked labour price.
             Item.Type.ItemTypeAssocId = _laborPriceId == Guid.Empty ? null : _laborPriceId;
             Item.Date = Date;

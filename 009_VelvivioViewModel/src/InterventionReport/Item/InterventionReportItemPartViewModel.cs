@@ -154,7 +154,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
 
             IsActionRunning = true;
 
-            Item.Type.ItemType = InterventionReportItemTypeEnum.PART;
+            Item.Type.ItemType = InterventionReportItemTypeEnum.Part;
             // An empty Guid is saved as null, meaning no linked part.
             Item.Type.ItemTypeAssocId = _partId == Guid.Empty ? null : _partId;
             Item.Date = Date;

@@ -154,7 +154,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
 
             IsActionRunning = true;
 
-            Item.Type.ItemType = InterventionReportItemTypeEnum.SERVICE_DELIVERY;
+            Item.Type.ItemType = InterventionReportItemTypeEnum.ServiceDelivery;
             // An empty Guid is saved as null, meaning no linked service.
             Item.Type.ItemTypeAssocId = _serviceDeliveryId == Guid.Empty ? null : _serviceDeliveryId;
             Item.Date = Date;

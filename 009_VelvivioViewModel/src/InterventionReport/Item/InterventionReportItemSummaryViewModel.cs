@@ -91,7 +91,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 if (_isMultiRepairmen)
                 {
-                    var isValidator = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.Validator);
+                    var isValidator = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInterventionReportsInMultiRepairmen);
 
                     if (Item.Modifier == null)
                     {
@@ -137,11 +137,10 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                 // Only these types show a date. Any other type shows an empty string.
                 switch (_item.Type.ItemType)
                 {
-                    case InterventionReportItemTypeEnum.LABOR_PRICE:
-                    case InterventionReportItemTypeEnum.PART:
-                    case InterventionReportItemTypeEnum.SERVICE_DELIVERY:
-                    case InterventionReportItemTypeEnum.EXPENSE:
-                    case InterventionReportItemTypeEnum.TRAVEL:
+                    case InterventionReportItemTypeEnum.LaborPrice:
+                    case InterventionReportItemTypeEnum.Part:
+                    case InterventionReportItemTypeEnum.ServiceDelivery:
+                    case InterventionReportItemTypeEnum.TravelPackage:
                         return _item.Date.ToString("dd/MM/yyyy");
                     default:
                         return string.Empty;
@@ -155,15 +154,14 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 switch (_item.Type.ItemType)
                 {
-                    case InterventionReportItemTypeEnum.LABOR_PRICE:
+                    case InterventionReportItemTypeEnum.LaborPrice:
                         // L'unité de temps dans la DB est la minute alors on affiche les données au format heures minutes.
                         var totalMinutes = System.TimeSpan.FromMinutes(_item.Quantity);
                         // Days are folded into hours, so 1530 minutes shows as 25 h 30. Seconds
                         // from a fractional quantity are dropped.
                         return string.Format("{0:D2} h {1:D2}", totalMinutes.Days * 24 + totalMinutes.Hours, totalMinutes.Minutes);
-                    case InterventionReportItemTypeEnum.PART:
-                    case InterventionReportItemTypeEnum.SERVICE_DELIVERY:
-                    case InterventionReportItemTypeEnum.EXPENSE:
+                    case InterventionReportItemTypeEnum.Part:
+                    case InterventionReportItemTypeEnum.ServiceDelivery:
                         // Travel lines show no quantity, although they do show a date.
                         return _item.Quantity.ToHumanReadable();
                     default:

@@ -232,10 +232,10 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 if (_isMultiRepairmen)
                 {
-                    return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditAllInterventionReportItem)
+                    return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                        && connectedUser.R.Id != modifiedBy
                        && item.Validator != null
-                           || connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditAllInterventionReportItem)
+                           || connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                        && connectedUser.R.Id == modifiedBy
                            || item.Creator == null
                            || item.Creator != null && connectedUser.R.Id == createdBy
@@ -245,7 +245,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                        && item.Validator != null;
                 }
 
-                return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditAllInterventionReportItem)
+                return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                     || item.Creator == null || connectedUser.R.Id == createdBy;
             }
 
@@ -258,7 +258,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             
             if (connectedUser.IsRight)
             {
-                return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.DeleteAllInterventionReportItem)
+                return connectedUser.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators)
                     || item.Creator == null || connectedUser.R.Id == createdBy;
             }
 

@@ -228,7 +228,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                     // creator-or-validated check.
                     if (_isMultiRepairmen)
                     {
-                        return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesChecking)
+                        return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                             && _items.All(i => CheckIfUserIsModifierOrItemValidated(i.Item))
                             || _items.All(i => CheckIfUserIsCreatorOrItemValidated(i.Item));
                     }
@@ -236,7 +236,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                     // With a single repairman, IgnoreLinesChecking alone allows reordering.
                     // Otherwise every line must have no creator, or have the user as creator or
                     // last modifier.
-                    return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesChecking)
+                    return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                         || _items.All(i => CheckIfUserIsCreatorOrModifier(i.Item));
                 }
 
@@ -380,7 +380,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                     CanValidateItems = false;
                     // Report validation with several repairmen also needs the ValidateTask right,
                     // at least one line, and a finished intervention.
-                    CanValidate = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateTask)
+                    CanValidate = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInterventionReportsInMultiRepairmen)
                         && _items.Any()
                         && _intervention.Status.IsDone();
                 }
@@ -649,7 +649,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                 // A user holding the right but failing the line checks is told lines must be
                 // validated. Without the right, the user is told the right is needed.
                 if (_connectedUser != null
-                    && _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesChecking))
+                    && _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators))
                 {
                     await _userMessageManager.Dialog.DisplayAlert(AppResources.ReorderLinesTitle,
                                                                   AppResources.AllLinesMustBeValidatedToReorganize,
@@ -679,7 +679,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                                                                      var items = arg.Select(i => _interventionReportItemSummaryViewModelFactory.CreateViewModel(i,
                                                                                                                                                                 _connectedUser,
                                                                                                                                                                 _isMultiRepairmen,
-                                                                                                                                                                AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
+                                                                                                                                                                Toolkit.AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
                                                                      // The reordered result replaces the whole list,
                                                                      // building new row view models.
                                                                      Items.ResetContent(items);
@@ -732,7 +732,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                 Items.Add(_interventionReportItemSummaryViewModelFactory.CreateViewModel(item,
                                                                                          _connectedUser,
                                                                                          _isMultiRepairmen,
-                                                                                         AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
+                                                                                         Toolkit.AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
                 UpdateValidation();
 
                 // Goes back to the report view itself, not just one page, so any search and add
@@ -764,7 +764,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                 Items.Add(_interventionReportItemSummaryViewModelFactory.CreateViewModel(item,
                                                                                          _connectedUser,
                                                                                          _isMultiRepairmen,
-                                                                                         AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
+                                                                                         Toolkit.AppSettings.AdvancedSettings.ShowLineDetailsInDocumentsEnabled));
             }
         }
 
@@ -1103,7 +1103,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             // it is.
             switch (_viewSource)
             {
-                case ViewSourceEnum.Home:
+                case ViewSourceEnum.Planning:
                     {
                         await _navigationManager.ShowHome(fromValidation: true);
                     }
@@ -1177,7 +1177,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 if (_isMultiRepairmen)
                 {
-                    bool canIgnoreLinesChecking = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesChecking);
+                    bool canIgnoreLinesChecking = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators);
 
                     // With several repairmen, IgnoreLinesChecking allows an edit when the user
                     // last modified the line, or when another user did and the line is validated.
@@ -1197,7 +1197,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
 
                 // With a single repairman, validation state does not matter. The right, a missing
                 // creator or being the creator is enough.
-                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesChecking)
+                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators)
                     || item.Creator == null
                     || _connectedUser.Id == creatorId;
             }
@@ -1214,7 +1214,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 // Deletion uses its own right, IgnoreLinesDeletionChecking, and never looks at
                 // validation.
-                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.IgnoreLinesDeletionChecking)
+                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators)
                     || item.Creator == null
                     || _connectedUser.Id == creatorId;
             }
@@ -1227,7 +1227,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             // The missing right is reported first. The unvalidated-line reason is given only to
             // users who hold the right.
             if (_connectedUser != null && !_connectedUser.AuthorizedActions
-                                                         .Contains(UserAuthorizedActionEnum.IgnoreLinesChecking))
+                                                         .Contains(UserAuthorizedActionEnum.EditEntriesOtherCollaborators))
             {
                 return AppResources.ProhibitEditItemsOtherCollaborators;
             }
@@ -1243,7 +1243,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
         private string ReasonCannotDelete()
         {
             if (_connectedUser != null && !_connectedUser.AuthorizedActions
-                                                         .Contains(UserAuthorizedActionEnum.IgnoreLinesDeletionChecking))
+                                                         .Contains(UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators))
             {
                 return AppResources.ProhibitDeleteItemsOtherCollaborators;
             }

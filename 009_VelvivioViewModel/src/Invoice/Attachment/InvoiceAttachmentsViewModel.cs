@@ -193,7 +193,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
                 // on a fresh instance, so adding stays disabled.
                 if (userResponse.IsRight)
                 {
-                    CanManageAttachments = userResponse.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoiceAttachment);
+                    CanManageAttachments = userResponse.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices);
                 }
 
                 // Get invoice
@@ -204,7 +204,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
                 {
                     IsValidated = invoiceResponse.R.Status switch
                     {
-                        InvoiceStatusEnum.Draft or InvoiceStatusEnum.Pending => false,
+                        InvoiceStatusEnum.InProgress or InvoiceStatusEnum.ToCharge => false,
                         _ => true
                     };
                 }
@@ -250,7 +250,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             var fileType = FileTypeHelper.ToEnum(extension);
 
             // Add invoice attachments
-            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Preview, FileTypeHelper.CanAddedInAppendix(fileType));
+            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Thumbnail, FileTypeHelper.CanAddedInAppendix(fileType));
 
             // Write file
             var file_info = _attachmentService.GetFileInfo(attachment);
@@ -314,7 +314,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             var fileType = FileTypeHelper.ToEnum(extension);
 
             // Add invoice attachments
-            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Preview, FileTypeHelper.CanAddedInAppendix(fileType));
+            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Thumbnail, FileTypeHelper.CanAddedInAppendix(fileType));
 
             // Write file
             var file_info = _attachmentService.GetFileInfo(attachment);
@@ -342,7 +342,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             var extension = file.Path.GetExtension();
 
             // Add invoice attachments
-            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Preview, true);
+            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Thumbnail, true);
 
             // Write file
             var file_info = _attachmentService.GetFileInfo(attachment);
@@ -384,7 +384,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             var extension = file.Path.GetExtension();
 
             // Add invoice attachments
-            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Preview, true);
+            var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, attachmentName, extension, AttachmentDisplayTypeEnum.Thumbnail, true);
 
             // Write file
             var file_info = _attachmentService.GetFileInfo(attachment);
@@ -410,7 +410,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             try
             {
                 // Add invoice attachments
-                var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, string.Empty, string.Empty, AttachmentDisplayTypeEnum.Preview, true);
+                var attachment = new InvoiceAttachmentInfo(Guid.NewGuid(), _invoiceId, string.Empty, string.Empty, AttachmentDisplayTypeEnum.Thumbnail, true);
 
                 // Write file
                 var file_info = _attachmentService.GetFileInfo(attachment);

@@ -253,22 +253,22 @@ namespace Velvivio.ViewModel.Invoice.Item
 
             switch (interventionType.VatRateType)
             {
-                case VatRateTypeEnum.Single:
+                case VatRateTypeEnum.SingleRate:
                     if (interventionType.Vat != null && interventionType.Vat.Count == 1)
                     {
                         return GetIndexOfTaxRate(interventionType.Vat.ElementAt(0));
                     }
                     return defaultIndex;
 
-                case VatRateTypeEnum.Multi:
+                case VatRateTypeEnum.MultipleRate:
                     if (interventionType.Vat != null && interventionType.Vat.Count == 5)
                     {
                         return itemType switch
                         {
-                            InvoiceItemTypeEnum.PartsPrice => GetIndexOfTaxRate(interventionType.Vat.ElementAt(0)),
-                            InvoiceItemTypeEnum.DeliveringPrice => GetIndexOfTaxRate(interventionType.Vat.ElementAt(1)),
-                            InvoiceItemTypeEnum.PackingPrice => GetIndexOfTaxRate(interventionType.Vat.ElementAt(2)),
-                            InvoiceItemTypeEnum.RepairingPrice => GetIndexOfTaxRate(interventionType.Vat.ElementAt(3)),
+                            InvoiceItemTypeEnum.Part => GetIndexOfTaxRate(interventionType.Vat.ElementAt(0)),
+                            InvoiceItemTypeEnum.ServiceDelivery => GetIndexOfTaxRate(interventionType.Vat.ElementAt(1)),
+                            InvoiceItemTypeEnum.TravelPackage => GetIndexOfTaxRate(interventionType.Vat.ElementAt(2)),
+                            InvoiceItemTypeEnum.LaborPrice => GetIndexOfTaxRate(interventionType.Vat.ElementAt(3)),
                             InvoiceItemTypeEnum.Discount => GetIndexOfTaxRate(interventionType.Vat.ElementAt(4)),
                             _ => defaultIndex
                         };

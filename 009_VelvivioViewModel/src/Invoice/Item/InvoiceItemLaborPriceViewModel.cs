@@ -149,7 +149,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             Designation = AppResources.LaborPriceInHour;
             Quantity = "1";
             UnitPrice = string.Empty;
-            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.RepairingPrice);
+            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.LaborPrice);
             _laborPriceId = default(Guid?);
             UpdateSelectedTime(1, 0);
 
@@ -211,7 +211,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             IsUpdated = true;
             Designation = item.Designation;
             UnitPrice = item.UnitPrice.ToString(CultureInfo.InvariantCulture);
-            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.RepairingPrice, item.TaxRate);
+            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.LaborPrice, item.TaxRate);
             _laborPriceId = item.ItemTypeAssocId;
             await _navigationManager.ShowPrevious(1);
         }
@@ -220,7 +220,7 @@ namespace Velvivio.ViewModel.Invoice.Item
         {
             Designation = item.Designation;
             UnitPrice = item.UnitPrice.ToString(CultureInfo.InvariantCulture);
-            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.RepairingPrice, item.TaxRate);
+            TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.LaborPrice, item.TaxRate);
             _laborPriceId = item.ItemTypeAssocId;
         }
 
@@ -251,7 +251,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 IsActionRunning = true;
 
-                Item.Type.ItemType = InvoiceItemTypeEnum.RepairingPrice;
+                Item.Type.ItemType = InvoiceItemTypeEnum.LaborPrice;
                 // An empty Guid is stored as no link at all.
                 Item.Type.ItemTypeAssocId = !_laborPriceId.Equals(Guid.Empty) ? _laborPriceId : default(Guid?);
 

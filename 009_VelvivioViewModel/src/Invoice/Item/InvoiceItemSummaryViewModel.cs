@@ -72,7 +72,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 if (_isMultiRepairmen)
                 {
-                    bool isValidator = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.Validator);
+                    bool isValidator = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen);
 
                     if (Item.Modifier is null)
                     {
@@ -108,14 +108,14 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 switch (_item.Type.ItemType)
                 {
-                    case InvoiceItemTypeEnum.WorkTime:
+                    case InvoiceItemTypeEnum.LaborPrice:
                         // The quantity holds minutes. Days are folded into hours, so 1530 minutes
                         // shows "25 h 30".
                         TimeSpan interval = TimeSpan.FromMinutes(_item.Quantity);
                         return String.Format("{0:D2} h {1:D2}", (interval.Days * 24) + interval.Hours, interval.Minutes);
 
                     case InvoiceItemTypeEnum.Part:
-                    case InvoiceItemTypeEnum.Delivery:
+                    case InvoiceItemTypeEnum.TravelPackage:
                     case InvoiceItemTypeEnum.ServiceDelivery:
                         return _item.Quantity.ToHumanReadable();
 
@@ -132,8 +132,8 @@ namespace Velvivio.ViewModel.Invoice.Item
                 switch (_item.Type.ItemType)
                 {
                     case InvoiceItemTypeEnum.Part:
-                    case InvoiceItemTypeEnum.WorkTime:
-                    case InvoiceItemTypeEnum.Delivery:
+                    case InvoiceItemTypeEnum.LaborPrice:
+                    case InvoiceItemTypeEnum.TravelPackage:
                     case InvoiceItemTypeEnum.ServiceDelivery:
                         return _item.UnitPrice.ToHumanReadable(Service.Context.Instance.CurrencyType.ToSymbol());
 
@@ -184,8 +184,8 @@ namespace Velvivio.ViewModel.Invoice.Item
                 switch (_item.Type.ItemType)
                 {
                     case InvoiceItemTypeEnum.Part:
-                    case InvoiceItemTypeEnum.Delivery:
-                    case InvoiceItemTypeEnum.WorkTime:
+                    case InvoiceItemTypeEnum.TravelPackage:
+                    case InvoiceItemTypeEnum.LaborPrice:
                     case InvoiceItemTypeEnum.ServiceDelivery:
 
                         if (!_item.Designation.IsNullOrEmpty())
@@ -198,7 +198,7 @@ namespace Velvivio.ViewModel.Invoice.Item
 
                         break;
 
-                    case InvoiceItemTypeEnum.WorkTimeComment:
+                    case InvoiceItemTypeEnum.Comment:
                     case InvoiceItemTypeEnum.Discount:
                         if (!_item.Designation.IsNullOrEmpty())
                         {
@@ -237,7 +237,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 switch (_item.Type.ItemType)
                 {
-                    case InvoiceItemTypeEnum.WorkTime:
+                    case InvoiceItemTypeEnum.LaborPrice:
                         // Minutes are turned into hours for an hourly rate: 90 minutes at 40 gives
                         // 60.
                         TimeSpan interval = TimeSpan.FromMinutes(_item.Quantity);
@@ -252,7 +252,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                     case InvoiceItemTypeEnum.Discount:
                         return _item.UnitPrice * -1;
 
-                    case InvoiceItemTypeEnum.Delivery:
+                    case InvoiceItemTypeEnum.TravelPackage:
                         return _item.UnitPrice;
 
                     default:

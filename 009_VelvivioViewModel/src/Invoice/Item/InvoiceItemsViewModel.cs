@@ -320,14 +320,14 @@ namespace Velvivio.ViewModel.Invoice.Item
                     // as creator, or have been validated after someone else changed it.
                     if (_isMultiRepairmen)
                     {
-                        return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToValidateInvoices)
+                        return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                                && Items.All(i => CheckIfUserIsModifierOrItemValidated(i.Item))
                                || Items.All(i => CheckIfUserIsCreatorOrItemValidated(i.Item));
                     }
 
                     // With one technician, the validation right alone is enough. Otherwise the
                     // user must have created or modified every line.
-                    return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToValidateInvoices)
+                    return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                            || Items.All(i => CheckIfUserIsCreatorOrModifier(i.Item));
                 }
                 return Items.All(i => i.Item.Creator == null);
@@ -429,7 +429,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                     CanValidateItems = false;
                     // Finalizing also needs the finalize right, at least one line, a non-negative
                     // inclusive total, and a finished intervention.
-                    CanValidate = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToFinalizeDocumentValidation)
+                    CanValidate = _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                                 && Items.Any()
                                 && CalculateTotalPrice(inclTax: true, inclDiscount: true) >= 0
                                 && _isInterventionDone;
@@ -665,7 +665,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 if (_connectedUser != null 
                     && _connectedUser.AuthorizedActions
-                        .Contains(UserAuthorizedActionEnum.AllowToValidateInvoices))
+                        .Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen))
                     await _userMessageManager.Dialog.DisplayAlert(AppResources.ReorderLinesTitle, AppResources.AllLinesMustBeValidatedToReorganize, AppResources.Ok);
                 else
                     await _userMessageManager.Dialog.DisplayAlert(AppResources.ReorderLinesTitle, AppResources.LinesReorganizationRequiresRight, AppResources.Ok);
@@ -772,7 +772,7 @@ namespace Velvivio.ViewModel.Invoice.Item
         /// </summary>
         private async Task<bool> BecomesInProgress()
         {
-            if (_invoice.Status == InvoiceStatusEnum.New)
+            if (_invoice.Status == InvoiceStatusEnum.ToCharge)
             {
                 if (!await _invoiceService.BecomesInProgress(_invoice).RunOnThread())
                     return false;
@@ -1257,10 +1257,10 @@ namespace Velvivio.ViewModel.Invoice.Item
         {
             switch (_viewSource)
             {
-                case ViewSourceEnum.ActivityView:
+                case ViewSourceEnum.Activity:
                     await _navigationManager.ShowPrevious<IActivityView>();
                     break;
-                case ViewSourceEnum.HomePage:
+                case ViewSourceEnum.Planning:
                     await _navigationManager.ShowHome(cleanNavigation: true);
                     break;
             }
@@ -1282,14 +1282,14 @@ namespace Velvivio.ViewModel.Invoice.Item
                 // line while it is unchanged by others, or once it has been validated after such a
                 // change.
                 if (_isMultiRepairmen)
-                    return (_connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToValidateInvoices) && _connectedUser.Id != modifierUserId && item.Validator != null)
-                          || (_connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToValidateInvoices) && _connectedUser.Id == modifierUserId)
+                    return (_connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen) && _connectedUser.Id != modifierUserId && item.Validator != null)
+                          || (_connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen) && _connectedUser.Id == modifierUserId)
                           || item.Creator == null
                           || (_connectedUser.Id == creatorUserId && creatorUserId == modifierUserId)
                           || (_connectedUser.Id == creatorUserId && creatorUserId != modifierUserId && item.Validator != null);
 
                 // With one technician, the validation right or being the creator is enough.
-                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToValidateInvoices)
+                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                    || item.Creator == null
                    || _connectedUser.Id == creatorUserId;
             }
@@ -1306,7 +1306,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             var creatorUserId = item.Creator != null ? item.Creator.UserId : Guid.Empty;
 
             if (_connectedUser != null)
-                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.AllowToDeleteInvoices)
+                return _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators)
                    || item.Creator == null
                    || _connectedUser.Id == creatorUserId;
 
@@ -1322,7 +1322,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             if (_connectedUser != null 
                     && ! _connectedUser
                        .AuthorizedActions
-                       .Contains(UserAuthorizedActionEnum.AllowToValidateInvoices)
+                       .Contains(UserAuthorizedActionEnum.ValidateInvoicesInMultiRepairmen)
                )
                 return AppResources.ProhibitEditItemsOtherCollaborators;
 
@@ -1337,7 +1337,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             if (_connectedUser != null
                     && ! _connectedUser
                         .AuthorizedActions
-                        .Contains(UserAuthorizedActionEnum.AllowToDeleteInvoices)
+                        .Contains(UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators)
             )
                 return AppResources.ProhibitDeleteItemsOtherCollaborators;
             

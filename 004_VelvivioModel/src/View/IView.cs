@@ -1,0 +1,9 @@
+namespace Velvivio.Model.View
+{
+    /// <summary>
+    /// A page the navigation pushes.
+    /// </summary>
+    public interface IView
+    {
+    }
+}

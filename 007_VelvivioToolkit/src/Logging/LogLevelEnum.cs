@@ -1,0 +1,9 @@
+namespace Velvivio.Toolkit.Logging
+{
+    public enum LogLevelEnum
+    {
+        Info,
+        Warning,
+        Error
+    }
+}
