@@ -392,9 +392,9 @@ namespace Velvivio.DataSource
                     var serializedObject = JsonConvert.DeserializeObject<THttpResult>(result.Data.ToString());
 
                     if (funcTransformData == null)
-                        return Either.Right(serializedObject.As<THttpResult, TResult>());
+                        return Either.Right<int, TResult>(serializedObject.As<THttpResult, TResult>());
 
-                    return Either.Right(funcTransformData(serializedObject));
+                    return Either.Right<int, TResult>(funcTransformData(serializedObject));
                 }
 
                 switch (result.Status)
@@ -421,7 +421,7 @@ namespace Velvivio.DataSource
                 var result = await response.Content.ReadAs<HttpResult<object>>().ConfigureAwait(false);
 
                 if (result.IsSuccess)
-                    return Either.Right(JsonConvert.DeserializeObject<THttpResult>(result.Data.ToString()));
+                    return Either.Right<int, THttpResult>(JsonConvert.DeserializeObject<THttpResult>(result.Data.ToString()));
 
                 if (result.Status == 401)
                     return Either.Left<int, THttpResult>(result.Status);
@@ -463,10 +463,10 @@ namespace Velvivio.DataSource
                 var responseString = await response.Content.ReadAsString().ConfigureAwait(false);
 
                 if (funcTransformData == null)
-                    return Either.Right(responseString.As<string, TResult>());
+                    return Either.Right<int, TResult>(responseString.As<string, TResult>());
                 else
                 {
-                    return Either.Right(funcTransformData(responseString));
+                    return Either.Right<int, TResult>(funcTransformData(responseString));
                 }
             }
             else

@@ -22,6 +22,11 @@ namespace Velvivio.Resource
 
         public static Uri ProdUrl => Url;
 
+        /// <summary>
+        /// How long a planning list counts as fresh before it is read again
+        /// </summary>
+        public static TimeSpan RefreshTimeIntervention { get; } = TimeSpan.FromMinutes(5);
+
         public static TimeSpan RequestTimeout { get; } = TimeSpan.FromSeconds(30);
 
         public static TimeSpan FileRequestTimeout { get; } = TimeSpan.FromMinutes(2);

@@ -34,7 +34,7 @@ namespace Velvivio.Service
             }
         }
 
-        public static async Task<FlyoutPage> GetFlyoutPage(bool withRenew)
+        public static async Task<FlyoutPage> GetFlyoutPage(bool withRenew = false)
         {
             // An existing flyout is returned even when withRenew is true; a rebuild has to go
             // through RenewFlyoutPage directly.

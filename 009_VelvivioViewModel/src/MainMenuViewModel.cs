@@ -309,30 +309,4 @@ namespace Velvivio.ViewModel
         /// </summary>
         private static readonly object Subscriber = new object();
     }
-
-    /// <summary>
-    /// Kind of Menu Item
-    /// </summary>
-    // ReSharper disable once InconsistentNaming
-    public enum MenuItemIdentifierEnum
-    {
-        /// <summary>
-        /// The first eight values identify main menu entries; the CustomerSearch values identify
-        /// the checkbox rows of the advanced customer search settings.
-        /// </summary>
-        MyPlanning,
-        MyActivity,
-        MyCalendar,
-        MyCustomers,
-        MyCatalogs,
-        Settings,
-        Changelog,
-        Logout,
-        CustomerSearchSimilarityEnabled,
-        CustomerSearchAddressEnabled,
-        CustomerSearchZipCodeEnabled,
-        CustomerSearchNameEnabled,
-        CustomerSearchPhoneNumberEnabled,
-        CustomerSearchCityEnabled
-    }
 }

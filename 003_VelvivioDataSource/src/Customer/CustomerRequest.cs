@@ -5,7 +5,7 @@ using Velvivio.Model;
 using Velvivio.Model.Customer;
 using Velvivio.Model.Customer.Json;
 using Velvivio.Model.Customer.Type;
-using Velvivio.Model.Exception;
+using Velvivio.Model;
 using Velvivio.Model.HttpRequest.Base;
 using Velvivio.Model.Json;
 using Velvivio.Resource;

@@ -4,6 +4,7 @@ using Velvivio.DataSource.Cache.Network;
 using Velvivio.Model;
 using Velvivio.Model.Event;
 using Velvivio.Model.Event.Json;
+using Velvivio.Model.Event.Status;
 using Velvivio.Model.HttpRequest.Base;
 using Velvivio.Resource;
 using Velvivio.Toolkit;

@@ -69,7 +69,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="intervention">The intervention</param>
         /// <param name="endDateTime">The end datetime for the appointment of type "planned"</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> WaitingForPayment(Uri serverUri, IIntervention intervention, DateTime endDateTime);
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> WaitingForPayment(Uri serverUri, IIntervention intervention, DateTime endDateTime);
         
         /// <summary>
         /// Change the status base on the "Waiting for payment" process
@@ -78,7 +78,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="interventionId">The intervention id</param>
         /// <param name="customerId">The customer id</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> WaitingForPayment(Uri serverUri, Guid interventionId, Guid customerId);
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> WaitingForPayment(Uri serverUri, Guid interventionId, Guid customerId);
 
         /// <summary>
         /// Change the status base on the "Paid" process
@@ -86,7 +86,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="serverUri">The server uri</param>
         /// <param name="intervention">The intervention</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> Paid(Uri serverUri, IIntervention intervention);
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> Paid(Uri serverUri, IIntervention intervention);
 
         /// <summary>
         /// Change the status base on the "Cancel all appointments" process
@@ -94,7 +94,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="serverUri">The server uri</param>
         /// <param name="intervention">The intervention</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> CancelAllAppointments(Uri serverUri,
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> CancelAllAppointments(Uri serverUri,
             IIntervention intervention);
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="appointment">The appointment of type "cancelled" to return at planned</param>
         /// <param name="endDateTime">The end datetime for the appointment of type "planned"</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> BackToPlan(Uri serverUri, IIntervention intervention, IAppointment appointment,
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> BackToPlan(Uri serverUri, IIntervention intervention, IAppointment appointment,
             DateTime endDateTime);
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="intervention">The intervention</param>
         /// <param name="appointment">The appointment of type "open" to address to repairman</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> StartToSchedule(Uri serverUri, IIntervention intervention,
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> StartToSchedule(Uri serverUri, IIntervention intervention,
             IAppointment appointment);
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Velvivio.DataSource.Intervention
         /// <param name="extendDeadlineContract">Extend the deadline of contract</param>
         /// <param name="disableRelaunchContract">Disable relaunch of contract</param>
         /// <returns>False and conflicts if one exist, True otherwise</returns>
-        Task<(RequestResultEnum, IRight<InterventionConflictJson>)> Cancel(Uri serverUri, IIntervention intervention,
+        Task<(RequestResultEnum result, IRight<InterventionConflictJson> conflictJson)> Cancel(Uri serverUri, IIntervention intervention,
             bool? extendDeadlineContract, bool? disableRelaunchContract);
     }
 }

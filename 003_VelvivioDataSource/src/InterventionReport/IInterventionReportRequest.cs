@@ -54,14 +54,14 @@ namespace Velvivio.DataSource.InterventionReport
         /// <param name="serverUri">The server uri</param>
         /// <param name="interventionReportToCreate">The intervention report to create</param>
         /// <returns>True if create done with success</returns>
-        Task<(RequestResultEnum, IRight<InterventionReportConflictJson>)> New(Uri serverUri, IInterventionReportToCreate interventionReportToCreate);
+        Task<(RequestResultEnum result, IRight<InterventionReportConflictJson> conflict)> New(Uri serverUri, IInterventionReportToCreate interventionReportToCreate);
         
         /// <summary>
         /// Transfer the given intervention report to an invoice. Like New, it returns a request
         /// result together with conflicts, but the conflicts are invoice conflicts rather than
         /// intervention report conflicts, because the outcome is an invoice.
         /// </summary>
-        Task<(RequestResultEnum, IRight<Model.Invoice.Json.InvoiceConflictJson>)> TransferToInvoice(Uri serverUri, IInterventionReportToTransfer interventionReportToTransfer);
+        Task<(RequestResultEnum result, IRight<Model.Invoice.Json.InvoiceConflictJson> conflict)> TransferToInvoice(Uri serverUri, IInterventionReportToTransfer interventionReportToTransfer);
         
         /// <summary>
         /// Validate the intervention report

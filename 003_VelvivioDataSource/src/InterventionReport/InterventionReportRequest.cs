@@ -12,7 +12,7 @@ using Velvivio.Model.HttpRequest.Base;
 using Velvivio.Model.InterventionReport;
 using Velvivio.Model.InterventionReport.Json;
 using Velvivio.Model.InterventionReport.Raw;
-using Velvivio.Model.InterventionReport.Report.Pdf;
+using Velvivio.Model.InterventionReport;
 using Velvivio.Model.Invoice.Json;
 using Velvivio.Resource;
 using Velvivio.Toolkit;
@@ -257,7 +257,7 @@ namespace Velvivio.DataSource.InterventionReport
                 RequestTypeEnum.Create,
                 serverUri,
                 route,
-                interventionReportToCreate.ToJson(),
+                InterventionReportJson.ToJson(interventionReportToCreate),
                 id,
                 interventionId
             );
@@ -280,7 +280,7 @@ namespace Velvivio.DataSource.InterventionReport
                 RequestTypeEnum.Create,
                 serverUri,
                 route,
-                interventionReportToTransfer.ToJson(),
+                InterventionReportToTransferJson.ToJson(interventionReportToTransfer),
                 interventionReportToTransfer.InterventionReportId,
                 interventionReportToTransfer.InvoiceId,
                 interventionReportToTransfer.InterventionId

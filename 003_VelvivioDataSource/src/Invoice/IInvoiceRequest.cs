@@ -55,7 +55,7 @@ namespace Velvivio.DataSource.Invoice
         /// <param name="serverUri">The server uri</param>
         /// <param name="invoiceToCreate">The invoice to create</param>
         /// <returns>True if create done with success</returns>
-        Task<(RequestResultEnum, IRight<InvoiceConflictJson>)> NewForIntervention(Uri serverUri, IInvoiceForInterventionToCreate invoiceToCreate);
+        Task<(RequestResultEnum result, IRight<InvoiceConflictJson> conflict)> NewForIntervention(Uri serverUri, IInvoiceForInterventionToCreate invoiceToCreate);
         
         /// <summary>
         /// Update the status of the given invoice

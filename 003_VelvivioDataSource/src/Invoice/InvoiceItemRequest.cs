@@ -70,7 +70,7 @@ namespace Velvivio.DataSource.Invoice
                     await GetToken(serverUri);
 
                 return await RequestPolicy
-                             .RefreshTokenPolicy(r => r.IsLeft && r.L == 401,
+                             .RefreshTokenPolicy<IEither<int, PaginateData<InvoiceItemJson>>>(r => r.IsLeft && r.L == 401,
                                                  () => RefreshToken(serverUri))
                              .ExecuteAsync(async context =>
                               {
@@ -131,7 +131,7 @@ namespace Velvivio.DataSource.Invoice
                 // Same refresh rule as the paged read: only a 401 Left triggers RefreshToken and a
                 // retry.
                 return await RequestPolicy
-                             .RefreshTokenPolicy(r => r.IsLeft && r.L == 401,
+                             .RefreshTokenPolicy<IEither<int, InvoicesItemsJson>>(r => r.IsLeft && r.L == 401,
                                                  () => RefreshToken(serverUri))
                              .ExecuteAsync(async context =>
                               {

@@ -58,7 +58,7 @@ namespace Velvivio.DataSource.LaborPrice
                 // Only a 401 Left refreshes the token and retries; other results pass straight
                 // through.
                 return await RequestPolicy
-                             .RefreshTokenPolicy(r => r.IsLeft && r.L == 401,
+                             .RefreshTokenPolicy<IEither<int, PaginateData<LaborPriceRaw>>>(r => r.IsLeft && r.L == 401,
                                                  () => RefreshToken(serverUri))
                              .ExecuteAsync(async context =>
                               {

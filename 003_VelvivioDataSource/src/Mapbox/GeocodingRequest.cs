@@ -83,8 +83,12 @@ namespace Velvivio.DataSource.Mapbox
             }
             catch (Exception e)
             {
-                // Network-level exceptions map to NotConnected so the caller can tell them apart
-                // from bad responses.
+                // A request that runs out of time maps to Timeout; other network-level exceptions
+                // map to NotConnected so the caller can tell them apart from bad responses.
+                if (e is TimeoutException || e is TaskCanceledException)
+                    return Either.Left<ForwardGeocodeErrorEnum, ForwardGeocodeResponse>(
+                        ForwardGeocodeErrorEnum.Timeout);
+
                 if (_exceptionChecker.IsCommunicationException(e))
                     return Either.Left<ForwardGeocodeErrorEnum, ForwardGeocodeResponse>(
                         ForwardGeocodeErrorEnum.NotConnected);

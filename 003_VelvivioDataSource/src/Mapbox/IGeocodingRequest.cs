@@ -17,7 +17,12 @@ namespace Velvivio.DataSource.Mapbox
         /// <summary>
         /// Other issues
         /// </summary>
-        Other
+        Other,
+
+        /// <summary>
+        /// The service did not answer in time
+        /// </summary>
+        Timeout
     }
     
     /// <summary>

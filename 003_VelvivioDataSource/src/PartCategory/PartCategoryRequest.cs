@@ -66,7 +66,7 @@ namespace Velvivio.DataSource.PartCategory
                 // A 401 Left triggers RefreshToken and a re-run of the delegate; every other Left
                 // or Right is returned as is.
                 return await RequestPolicy
-                             .RefreshTokenPolicy(r => r.IsLeft && r.L == 401,
+                             .RefreshTokenPolicy<IEither<int, PaginateData<PartCategoryRaw>>>(r => r.IsLeft && r.L == 401,
                                                  () => RefreshToken(serverUri))
                              .ExecuteAsync(async context =>
                               {

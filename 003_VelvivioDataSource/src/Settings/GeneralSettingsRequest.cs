@@ -9,7 +9,7 @@ using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Velvivio.Model.ServerException;
+using Velvivio.Model;
 using Polly;
 using Velvivio.Toolkit.AppSettings;
 using Velvivio.Toolkit.Messaging.Application;

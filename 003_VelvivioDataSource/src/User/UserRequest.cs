@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
 using Velvivio.DataSource.Cache;
 using Velvivio.DataSource.Cache.Network;
-using Velvivio.Model.Message.Domain;
+using Velvivio.Model;
 using Velvivio.Model.User.Json;
 using Velvivio.Resource;
 using Velvivio.Toolkit;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
 using Velvivio.DataSource.Cache;
 using Velvivio.DataSource.Cache.Network;
-using Velvivio.Model.ServerException;
+using Velvivio.Model;
 using Velvivio.Model.Version;
 using Velvivio.Resource;
 using Velvivio.Toolkit;

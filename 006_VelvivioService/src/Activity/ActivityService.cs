@@ -67,7 +67,7 @@ namespace Velvivio.Service.Activity
         /// <summary>
         /// add and activities come from the cache as is, for the requested range.
         /// </summary>
-        public async Task<IEither<string, (bool add, IList<IActivity> activities)>> Get(DateTime date, IRight<Tuple<int, int>> range)
+        public async Task<IEither<string, (bool isEnd, IList<IActivity> activities)>> Get(DateTime date, IRight<Tuple<int, int>> range)
         {
             var connectedUser = await _userService.GetConnectedUser();
             if (connectedUser.IsLeft)

@@ -246,7 +246,7 @@ namespace Velvivio.Service.Appointment
             AppointmentScheduleTypeEnum modelScheduleType = scheduleType;
             AppointmentStartingPointEnum modelStartingPoint = startingPoint;
             DateTime? lastBreakEndDateTime = appointment.LastBreakEndDateTime?.DateTime;
-            string workedTime = appointment.WorkedTime;
+            float? workedTime = appointment.WorkedTime;
             return new AppointmentModel(
                 id,
                 interventionId,

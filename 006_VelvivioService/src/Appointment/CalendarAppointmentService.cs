@@ -159,29 +159,31 @@ namespace Velvivio.Service.Appointment
             // Appointment
 
             AppointmentStatusEnum status = AppointmentStatusHelper.ToEnum(appointment.Status);
-            // The date shown depends on the status. Planned appointments use the planned start,
-            // ended ones the executed end, and any other status the executed start.
-            DateTime? date = appointment.ExecutedStartDate?.DateTime;
+            // The entry spans the planned times while planned; once started it begins at the
+            // executed start, and an ended one stops at the executed end. An entry never ends
+            // before it starts.
+            DateTime? startDate = appointment.ExecutedStartDate?.DateTime;
+            DateTime? endDate = appointment.PlannedEndDate.DateTime;
             if (status == AppointmentStatusEnum.Planned)
             {
-                date = appointment.PlannedStartDate.DateTime;
+                startDate = appointment.PlannedStartDate.DateTime;
             }
             else if (status == AppointmentStatusEnum.Ended)
             {
-                date = appointment.ExecutedEndDate?.DateTime;
+                endDate = appointment.ExecutedEndDate?.DateTime;
             }
 
-            string comment = appointment.Comment;
-            AppointmentScheduleTypeEnum postponementType = AppointmentScheduleTypeHelper.ToEnum(appointment.ScheduleType);
-
-            // date.Value throws if the executed date needed for this status is missing.
+            // startDate.Value and endDate.Value throw if the executed date needed for this status
+            // is missing.
             return new CalendarInterventionAppointment(
+                Guid.Parse(appointment.Id),
                 intervention,
                 repairman,
+                startDate.Value,
+                endDate.Value < startDate.Value ? startDate.Value : endDate.Value,
                 status,
-                date.Value,
-                comment,
-                postponementType,
+                appointment.StartingPoint,
+                false,
                 isAdmin
             );
         }

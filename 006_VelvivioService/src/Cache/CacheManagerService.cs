@@ -3,7 +3,7 @@ using Velvivio.DataSource.Cache;
 using Velvivio.DataSource.Cache.SQLite;
 using Velvivio.Model.Cache;
 using Velvivio.Model.Data;
-using Velvivio.Model.Extensions;
+using Velvivio.Toolkit.Extensions;
 using Velvivio.Model.Settings;
 using Velvivio.Model.Synchronization;
 using Velvivio.Model.View;
@@ -27,7 +27,7 @@ using Velvivio.Service.Cache.Invoice;
 using Velvivio.Service.Cache.Part;
 using Velvivio.Service.Cache.Customer.History;
 using Velvivio.Service.Cache.PartCategory;
-using Velvivio.Service.Cache.Pat;
+using Velvivio.Service.Cache.Part;
 using Velvivio.Service.Cache.ServiceDelivery;
 using Velvivio.Service.Cache.Settings;
 using Velvivio.Service.Cache.Travel;
@@ -37,7 +37,7 @@ using Velvivio.Service.Cache.User;
 using Velvivio.Service.Data;
 using Velvivio.Service.Messaging.Cache;
 using Velvivio.Service.Messaging.Synchronization;
-using Velvivio.Service.Network;
+using Velvivio.Service.Cache.Network;
 using Velvivio.Service.Settings;
 using Velvivio.Service.User;
 using Velvivio.Toolkit;
@@ -140,15 +140,15 @@ namespace Velvivio.Service.Cache
             // the date from which its category is considered stale.
             _requests = new List<Tuple<RequestType, Func<DateTime, Task<bool>>>>()
             {
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.GeneralSetting, generalSettingsCacheService.Update),
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.PlanningSetting, planningSettingsCacheService.Update),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.GeneralSettings, generalSettingsCacheService.Update),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.PlanningSettings, planningSettingsCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.InterventionType, interventionTypeCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.CustomField, customFieldCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.EventType, eventTypeCacheService.Update),
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.ServiceDeliveryType, serviceDeliveryCacheService.Update),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.ServiceDelivery, serviceDeliveryCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.LaborPrice, laborPriceCacheService.Update),
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.Travel, travelOptionsCacheService.Update),
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.TravelType, travelPackageCacheService.Update),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.TravelOptions, travelOptionsCacheService.Update),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.TravelPackage, travelPackageCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.User, userCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.Customer, customerCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.CustomerHistory, customerHistoryCacheService.Update),
@@ -174,7 +174,7 @@ namespace Velvivio.Service.Cache
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.EquipmentType, equipmentTypeCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.Equipment, equipmentCacheService.Update),
                 new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.EquipmentAttachment, equipmentAttachmentCacheService.Update),
-                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.Cleaner, cleanerCacheService.Cleanup),
+                new Tuple<RequestType, Func<DateTime, Task<bool>>>(RequestType.Cleanup, cleanerCacheService.Cleanup),
             };
             #endregion
         }

@@ -1,10 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using Velvivio.Model.Extensions;
+using Velvivio.Toolkit.Extensions;
 using Velvivio.DataSource.Cache.SQLite;
 using Velvivio.Model.Cache;
 using Velvivio.Service.Settings;
-using Velvivio.Model.Network;
+using Velvivio.Toolkit.Network;
 using Plugin.Media.Abstractions;
 using Velvivio.Toolkit.Extensions;
 using System.Globalization;

@@ -2,7 +2,7 @@ using Diacritics.Extensions;
 using Velvivio.DataSource.Cache.Customer;
 using Velvivio.DataSource.Customer;
 using Velvivio.Model.Customer;
-using Velvivio.Model.Customer.Mutable;
+using AppSettings = Velvivio.Toolkit.AppSettings;
 using Velvivio.Model.Customer.Raw;
 using Velvivio.Model.Global;
 using Velvivio.Model.Raw;

@@ -23,6 +23,11 @@ namespace Velvivio.Service.Intervention
 		/// </summary>
 		Task<IEither<string, IIntervention>> Get(Guid interventionId, bool includeAppointments);
 		/// <summary>
+		/// The intervention a calendar entry shows, read from the cache without its appointment
+		/// lists.
+		/// </summary>
+		Task<IEither<string, IIntervention>> GetForCalendarInterventionAppointment(Guid interventionId);
+		/// <summary>
 		/// Rebuilds a local intervention from the server copy returned in a conflict.
 		/// </summary>
 		Task<IIntervention> GetFromConflict(IUser connectedUser, Guid? currentAppointmentId, InterventionConflictJson intervention);

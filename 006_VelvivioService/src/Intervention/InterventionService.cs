@@ -82,15 +82,22 @@ namespace Velvivio.Service.Intervention
             return Right<string, IIntervention>(intervention);
         }
 
+        public Task<IEither<string, IIntervention>> GetForCalendarInterventionAppointment(Guid interventionId)
+        {
+            // The calendar entry reads only the intervention's own fields, so the appointment
+            // lookups are spared.
+            return Get(interventionId, false);
+        }
+
         public async Task<IEither<string, (bool, IList<IScheduledTask>)>> GetActiveInterventions()
         {
             var today = DateTime.Now;
             var startDate = (DateTimeOffset) today.Date;
             var endDate = (DateTimeOffset) today.Date.EndOfDay();
 
-            var sPlanned = AsString(InterventionStatusEnum.Planned);
-            var sToSchedule = AsString(InterventionStatusEnum.ToSchedule);
-            var sOnGoing = AsString(InterventionStatusEnum.OnGoing);
+            var sPlanned = InterventionStatusHelper.AsString(InterventionStatusEnum.Planned);
+            var sToSchedule = InterventionStatusHelper.AsString(InterventionStatusEnum.ToSchedule);
+            var sOnGoing = InterventionStatusHelper.AsString(InterventionStatusEnum.OnGoing);
 
             // Only planned, to-schedule and on-going interventions count as active;
             // BuildIntervention then drops any whose current appointment does not fall in today's
@@ -106,7 +113,7 @@ namespace Velvivio.Service.Intervention
 
         public async Task<IEither<string, (bool, IList<IScheduledTask>)>> GetToScheduleInterventions(IRight<Tuple<int, int>> range, string search)
         {
-            var sToSchedule = AsString(InterventionStatusEnum.ToSchedule);
+            var sToSchedule = InterventionStatusHelper.AsString(InterventionStatusEnum.ToSchedule);
 
             Expression<Func<InterventionRaw, bool>> predicateExpr = i => i.Status == sToSchedule;
 
@@ -142,7 +149,7 @@ namespace Velvivio.Service.Intervention
             var endDate = (DateTimeOffset) date.Date.EndOfDay();
 
             var sConnectedUserId = connectedUser.Id.ToString();
-            var sPlanned = AsString(InterventionStatusEnum.Planned);
+            var sPlanned = InterventionStatusHelper.AsString(InterventionStatusEnum.Planned);
             // Seeing everyone's appointments needs both administrator rights and the advanced
             // setting; either one alone is not enough.
             var showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
@@ -193,7 +200,7 @@ namespace Velvivio.Service.Intervention
             var showAll = connectedUser.IsAdministrator && Toolkit.AppSettings.AdvancedSettings.ShowAllScheduledTasksEnabled;
             var showUnaffectedInterventions = connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum.ShowUnaffectedInterventionsMobile);
 
-            var sEnded = AsString(AppointmentStatusEnum.Ended);
+            var sEnded = AppointmentStatusHelper.AsString(AppointmentStatusEnum.Ended);
 
             // The real end date wins when it is set; the planned end is used only when no real end
             // was recorded, so an appointment is never counted on both days.
@@ -419,8 +426,8 @@ namespace Velvivio.Service.Intervention
             var serviceDeliveryId = Guid.TryParse(intervention.ServiceDeliveryId, out var otSd) ? (Guid?) otSd : null;
             var maintenanceContractId = Guid.TryParse(intervention.MaintenanceContractId, out var otCm) ? (Guid?) otCm : null;
             var type = new InterventionTypeSelected(intervention.Type);
-            var status = intervention.Status!.Value.ToEnum();
-            var priority = intervention.Priority!.Value.ToEnum();
+            var status = InterventionStatusHelper.ToEnum(intervention.Status!.Value);
+            var priority = InterventionPriorityHelper.ToEnum(intervention.Priority!.Value);
             var owner = await GetOwner(ownerId);
             var customerInfo = await _customerService.Get(customerId).ConfigureAwait(false);
             var customer = customerInfo.IsLeft ? null : customerInfo.R.ToCustomerIntervention();

@@ -6,7 +6,7 @@ using Velvivio.Model.Intervention.Type;
 using Velvivio.Model.InterventionReport.Item;
 using Velvivio.Model.InterventionReport.Item.Raw;
 using Velvivio.Model.InterventionReport.ItemType;
-using Velvivio.Model.InterventionReport.ItemType.Raw;
+using Velvivio.Model.InterventionReport.ItemType.Json;
 using Velvivio.Model.LaborPrice;
 using Velvivio.Model.ServiceDelivery;
 using Velvivio.Model.Travel;
@@ -64,17 +64,17 @@ namespace Velvivio.Service.InterventionReport
             // Items come back ordered by LineNumber. The report id is compared as a string, in
             // Guid.ToString() form.
             return await _interventionReportItemCache.Select(
-                expression: e => e.InterventionReportId == sInterventionReportId,
-                orderBy: x => x.LineNumber,
-                @select: BuildInterventionReportItem)
+                predicateExpr: e => e.InterventionReportId == sInterventionReportId,
+                orderExpr: x => x.LineNumber,
+                builder: BuildInterventionReportItem)
                     .ConfigureAwait(continueOnCapturedContext: false);
         }
 
         public async Task<IEither<String, IInterventionReportItem>> GetItem(Guid interventionReportItemId)
         {
             var interventionReportItem = await _interventionReportItemCache.Get(
-                key: interventionReportItemId,
-                @select: BuildInterventionReportItem).ConfigureAwait(continueOnCapturedContext: false);
+                id: interventionReportItemId,
+                builder: BuildInterventionReportItem).ConfigureAwait(continueOnCapturedContext: false);
 
             // An item missing from the cache becomes a Left holding a localized message, not an
             // exception.
@@ -89,14 +89,14 @@ namespace Velvivio.Service.InterventionReport
         public async Task<bool> New(IInterventionReportItem item)
         {
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(continueOnCapturedContext: false);
-            var result = await _interventionReportItemRequest.New(serverUri, interventionReportItem: item).ConfigureAwait(continueOnCapturedContext: false);
+            var result = await _interventionReportItemRequest.New(serverUri, item: item).ConfigureAwait(continueOnCapturedContext: false);
 
             // The cache is updated only after the server accepts the item, so a failed request
             // leaves the cache untouched.
             if (result)
             {
                 // This Insert is not given ConfigureAwait(false), unlike the other cache writes.
-                await _interventionReportItemCache.Insert(item: item.ToRaw());
+                await _interventionReportItemCache.Insert(interventionReportItem: item.ToRaw());
             }
 
             return result;
@@ -105,11 +105,11 @@ namespace Velvivio.Service.InterventionReport
         public async Task<bool> Update(IInterventionReportItem item)
         {
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(continueOnCapturedContext: false);
-            var result = await _interventionReportItemRequest.Update(serverUri, interventionReportItem: item).ConfigureAwait(continueOnCapturedContext: false);
+            var result = await _interventionReportItemRequest.Update(serverUri, item: item).ConfigureAwait(continueOnCapturedContext: false);
 
             if (result)
             {
-                await _interventionReportItemCache.Insert(item: item.ToRaw()).ConfigureAwait(continueOnCapturedContext: false);
+                await _interventionReportItemCache.Insert(interventionReportItem: item.ToRaw()).ConfigureAwait(continueOnCapturedContext: false);
             }
 
             return result;
@@ -124,7 +124,7 @@ namespace Velvivio.Service.InterventionReport
             {
                 // Writes back the items as given. Their line numbers are expected to already hold
                 // the new order.
-                await _interventionReportItemCache.Insert(items: items.Select(i => i.ToRaw())).ConfigureAwait(continueOnCapturedContext: false);
+                await _interventionReportItemCache.Insert(interventionReportItems: items.Select(i => i.ToRaw())).ConfigureAwait(continueOnCapturedContext: false);
             }
 
             return result;
@@ -137,7 +137,7 @@ namespace Velvivio.Service.InterventionReport
 
             if (result)
             {
-                await _interventionReportItemCache.Insert(items: items.Select(i => i.ToRaw())).ConfigureAwait(continueOnCapturedContext: false);
+                await _interventionReportItemCache.Insert(interventionReportItems: items.Select(i => i.ToRaw())).ConfigureAwait(continueOnCapturedContext: false);
             }
 
             return result;
@@ -146,7 +146,7 @@ namespace Velvivio.Service.InterventionReport
         public async Task<bool> Delete(IInterventionReportItem item)
         {
             var serverUri = await _settingsService.GetServerUri().ConfigureAwait(continueOnCapturedContext: false);
-            var result = await _interventionReportItemRequest.Delete(serverUri, interventionReportItem: item).ConfigureAwait(continueOnCapturedContext: false);
+            var result = await _interventionReportItemRequest.Delete(serverUri, item: item).ConfigureAwait(continueOnCapturedContext: false);
 
             if (result)
             {
@@ -215,9 +215,9 @@ namespace Velvivio.Service.InterventionReport
                             // If no minimum time spent is set, 0 hours are added.
                             var minimumTimeSpent = interventionType.MinimumTimeSpent ?? 0;
                             elapsedTime.Add(a.ElapsedTime.RoundTimeSpent(
-                                roundedUnitType: roundedUnitType,
-                                roundedUnitTypeOffered: roundedUnitTypeOffered,
-                                hoursToAdd: minimumTimeSpent));
+                                roundedValue: roundedUnitType,
+                                roundedValueOffered: roundedUnitTypeOffered,
+                                minimumTimeSpent: minimumTimeSpent));
                             break;                        
                     }
                 });
@@ -320,15 +320,15 @@ namespace Velvivio.Service.InterventionReport
             var nextLineNumber = items.Count + 1;
 
             var itemType = new InterventionReportItemType(
-                interventionReportItemType: InterventionReportItemTypeEnum.ServiceDelivery,
-                itemAssocId: serviceDelivery.R.ServiceDeliveryId);
+                itemType: InterventionReportItemTypeEnum.ServiceDelivery,
+                itemTypeAssocId: serviceDelivery.R.ServiceDeliveryId);
 
             var item = new InterventionReportItem(
-                interventionReportItemId: Guid.NewGuid(),
+                id: Guid.NewGuid(),
                 interventionReportId: interventionReportId,
                 lineNumber: nextLineNumber,
                 date: Today,
-                itemType: itemType,
+                type: itemType,
                 designation: serviceDelivery.R.Description,
                 quantity: 1,
                 creator: currentUser,
@@ -373,15 +373,15 @@ namespace Velvivio.Service.InterventionReport
             if (defaultLaborPrice == null)
             {
                 var itemType = new InterventionReportItemType(
-                    interventionReportItemType: InterventionReportItemTypeEnum.LaborPrice,
-                    itemAssocId: null);
+                    itemType: InterventionReportItemTypeEnum.LaborPrice,
+                    itemTypeAssocId: null);
 
                 interventionReportItem = new InterventionReportItem(
-                    interventionReportItemId: Guid.NewGuid(),
+                    id: Guid.NewGuid(),
                     interventionReportId: interventionReportId,
                     lineNumber: nextLineNumber,
                     date: Today,
-                    itemType: itemType,
+                    type: itemType,
                     designation: AppResources.LaborPriceInHour,
                     quantity: elapsedTime,
                     creator: creator,
@@ -391,15 +391,15 @@ namespace Velvivio.Service.InterventionReport
             else
             {
                 var itemType = new InterventionReportItemType(
-                    interventionReportItemType: InterventionReportItemTypeEnum.LaborPrice,
-                    itemAssocId: defaultLaborPrice.LaborPriceId);
+                    itemType: InterventionReportItemTypeEnum.LaborPrice,
+                    itemTypeAssocId: defaultLaborPrice.LaborPriceId);
 
                 interventionReportItem = new InterventionReportItem(
-                    interventionReportItemId: Guid.NewGuid(),
+                    id: Guid.NewGuid(),
                     interventionReportId: interventionReportId,
                     lineNumber: nextLineNumber,
                     date: Today,
-                    itemType: itemType,
+                    type: itemType,
                     designation: defaultLaborPrice.Description,
                     quantity: elapsedTime,
                     creator: creator,
@@ -426,15 +426,15 @@ namespace Velvivio.Service.InterventionReport
             var nextLineNumber = items.Count + 1;
 
             var itemType = new InterventionReportItemType(
-                interventionReportItemType: InterventionReportItemTypeEnum.TravelPackage,
-                itemAssocId: travelPackage.TravelPackageId);
+                itemType: InterventionReportItemTypeEnum.TravelPackage,
+                itemTypeAssocId: travelPackage.TravelPackageId);
 
             var interventionReportItem = new InterventionReportItem(
-                interventionReportItemId: Guid.NewGuid(),
+                id: Guid.NewGuid(),
                 interventionReportId: interventionReportId,
                 lineNumber: nextLineNumber,
                 date: Today,
-                itemType: itemType,
+                type: itemType,
                 designation: travelPackage.Description,
                 quantity: quantity,
                 creator: creator,
@@ -461,27 +461,27 @@ namespace Velvivio.Service.InterventionReport
             // null.
             if (!string.IsNullOrEmpty(interventionReportItem.Creator))
             {
-                creator = new UserSummary(userRaw: JsonConvert.DeserializeObject<UserSummaryRaw>(value: interventionReportItem.Creator));
+                creator = new UserSummary(user: JsonConvert.DeserializeObject<UserSummaryRaw>(value: interventionReportItem.Creator));
             }
 
             IUserSummary modifier = null;
             if (!string.IsNullOrEmpty(interventionReportItem.Modifier))
             {
-                modifier = new UserSummary(userRaw: JsonConvert.DeserializeObject<UserSummaryRaw>(value: interventionReportItem.Modifier));
+                modifier = new UserSummary(user: JsonConvert.DeserializeObject<UserSummaryRaw>(value: interventionReportItem.Modifier));
             }
 
             IValidatorSummary validator = null;
             if (!string.IsNullOrEmpty(interventionReportItem.Validator))
             {
-                validator = new ValidatorSummary(validatorRaw: JsonConvert.DeserializeObject<ValidatorSummaryRaw>(value: interventionReportItem.Validator));
+                validator = new ValidatorSummary(validator: JsonConvert.DeserializeObject<ValidatorSummaryRaw>(value: interventionReportItem.Validator));
             }
 
             return new InterventionReportItem(
-                interventionReportItemId: id,
+                id: id,
                 interventionReportId: interventionReportId,
                 lineNumber: interventionReportItem.LineNumber,
                 date: date,
-                itemType: interventionReportItemType,
+                type: interventionReportItemType,
                 designation: interventionReportItem.Designation.TryTrim(),
                 quantity: interventionReportItem.Quantity,
                 creator: creator,

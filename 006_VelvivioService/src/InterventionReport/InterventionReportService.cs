@@ -255,78 +255,24 @@ namespace Velvivio.Service.InterventionReport
 
             var techincians = await _userService.GetTechnicians().ConfigureAwait(false);
 
-            // Only validated appointments with an assigned repairman count. A repairman with
-            // several appointments is listed once.
-            var appointments = intervention.Appointments.Where(a => a.Status == AppointmentStatusEnum.Ended && a.RepairmanId.HasValue).ToList();
-
-            var repairmenIds = appointments.Select(a => a.RepairmanId.Value)
-                .Distinct()
+            // Only validated appointments with an assigned repairman count, grouped per repairman.
+            // Repairmen missing from the technician list still get lines, without creator or
+            // validator.
+            var appointmentsByRepairmen = intervention.Appointments.Where(a => a.Status == AppointmentStatusEnum.Ended && a.RepairmanId.HasValue)
+                .GroupBy(a => a.RepairmanId.Value)
                 .ToList();
-
-            // Repairmen missing from the technician list are left out of the item.
-            var repairmen = techincians.Where(t => repairmenIds.Contains(t.Id))
-                .Select(t => new InterventionReportItemRepairman(t.Id, t.Name))
-                .ToList();
-
-            const int breakTimeMinutes = 0;
-            const int itemLineNumber = 1;
-            // The full intervention duration is truncated to whole minutes, e.g. 90.7 minutes
-            // gives 90. It is used as the time for both default items.
-            var totalTimeMinutes = (int)intervention.CompleteDuration.TotalMinutes;
 
             var interventionTypes = await _interventionTypeService.Get().ConfigureAwait(false);
             var interventionType = interventionTypes.FirstOrDefault(x => x.Name == intervention.Type.Name);
 
-            // The travel line is line 1, with no break time and an empty text.
-            var travelTime = new TravelMinuteInterventionReportItemType(itemLineNumber, 0, breakTimeMinutes, "", appointments.Select(a => a.Id).ToList(), repairmen);
-
             var creator = connectedUser == null ? null : new UserSummary(connectedUser);
 
-            var tsItemTravel = new InterventionReportItemCreation(
-                Guid.NewGuid(),
-                interventionReportId,
-                itemLineNumber,
-                travelTime,
-                totalTimeMinutes,
-                breakTimeMinutes,
-                "Deplacement Techniciens",
-                appointments.Select(a => a.Id).ToList(),
-                repairmen,
-                creator);
-
-            // The part of the intervention type names the labor line; a fixed default part is used
-            // when the type is not found by name.
-            var part = this.GetBasePartInfo(interventionType);
-
-            var tsItemLaborTimeMinutes = new LaborTimeMinuteInterventionReportItemType(
-                totalTimeMinutes,
-                breakTimeMinutes,
-                null,
-                null,
-                null,
-                appointments.Select(a => a.Id).ToList(),
-                repairmen);
-
-            // The labor line always follows the travel line as line 2.
-            const int itemLaborTimeLineNumber = 2;
-            var tsItemLaborTime = new InterventionReportItemCreation(
-                Guid.NewGuid(),
-                interventionReportId,
-                itemLaborTimeLineNumber,
-                tsItemLaborTimeMinutes,
-                totalTimeMinutes,
-                breakTimeMinutes,
-                part.Designation,
-                appointments.Select(a => a.Id).ToList(),
-                repairmen,
-                creator);
-
-            // The labor item is created only after the travel item succeeds. If either fails, the
-            // report already created stays, but the caller gets a failure.
-            var isSuccess = await _interventionReportItemService.Create(tsItemTravel);
+            // The travel lines come first, then the labor lines. If either fails, the report
+            // already created stays, but the caller gets a failure.
+            var isSuccess = await _interventionReportItemService.AddDefaultTravelPackageItems(reportResult.Value, techincians, appointmentsByRepairmen, intervention, interventionType, creator).ConfigureAwait(false);
             if (isSuccess)
             {
-                isSuccess = await _interventionReportItemService.Create(tsItemLaborTime);
+                isSuccess = await _interventionReportItemService.AddDefaultLaborPriceItems(reportResult.Value, techincians, appointmentsByRepairmen, intervention, interventionType, creator).ConfigureAwait(false);
                 if (isSuccess)
                 {
                     return Either.Right<Guid>(reportResult.Value);
@@ -666,25 +612,6 @@ namespace Velvivio.Service.InterventionReport
             catch
             {
                 return null;
-            }
-        }
-
-        private IBasePartInfo GetBasePartInfo(IInterventionType interventionType)
-        {
-            if (interventionType != null)
-            {
-                var part = new BasePartInfoDb
-                {
-                    Id = interventionType.Part.Id,
-                    Designation = interventionType.Part.Designation
-                };
-                return part;
-            }
-            else
-            {
-                // Fallback part used when the intervention type is unknown.
-                var part = new BasePartInfoDb { Id = new Guid("522b985d-987f-4c2e-a0a2-7800e9e7b791"), Designation = "Depannage réseau" };
-                return part;
             }
         }
 

@@ -29,6 +29,11 @@ namespace Velvivio.Service.Invoice
 
     Task<IRight<Stream>> DownloadPdf(Guid invoiceId);
 
+    /// <summary>
+    /// The invoice's PDF as the server prints it.
+    /// </summary>
+    Task<IRight<Stream>> GetPdfContent(IInvoice invoice);
+
     Task<IRight<Guid>> Create(IIntervention intervention, IUser connectedUSer);
 
     /// <summary>

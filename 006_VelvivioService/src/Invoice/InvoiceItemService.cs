@@ -309,7 +309,7 @@ namespace Velvivio.Service.Invoice
             // shown on the invoice.
             if (laborPrice == null)
             { 
-                var type = new InvoiceItemType(InvoiceItemTypeEnum.LaborPrice);
+                var type = new InvoiceItemType(InvoiceItemTypeEnum.LaborPrice, null);
                 var description = AppResources.LaborPriceInHour;
                 var defaultTaxRate = 0f;
                 
@@ -362,7 +362,7 @@ namespace Velvivio.Service.Invoice
             
             var id = Guid.Parse(invoiceItem.Id);
             var invoiceId = Guid.Parse(invoiceItem.InvoiceId);
-            var type = new InvoiceItemType(invoiceItem.ItemType.ToEnum(), itemTypeAssocId);
+            var type = new InvoiceItemType(InvoiceItemTypeHelper.ToEnum(invoiceItem.ItemType), itemTypeAssocId);
 
             UserSummary creator = null;
             if (!string.IsNullOrEmpty(invoiceItem.Creator))

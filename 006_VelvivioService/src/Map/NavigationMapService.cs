@@ -33,7 +33,7 @@ namespace Velvivio.Service.Map
         /// </summary>
         public async Task Launch(ILocation location, string name)
         {
-            var loc = new Location(location.Latitude, location.Longitude);
+            var loc = new Xamarin.Essentials.Location(location.Latitude, location.Longitude);
 
             var options = new MapLaunchOptions
             {

@@ -36,7 +36,7 @@ namespace Velvivio.Service.Media
         /// extension. For a fileInfo of "/data/x/photo1" the picture is written to
         /// "/data/x/photo1.png".
         /// </summary>
-        public async Task<IRight<(string Uri, string Base64Encoded, string Extension)>> TakePicture(FileInfo fileInfo)
+        public async Task<IRight<(string path, string folderPath, string newExtension)>> TakePicture(FileInfo fileInfo)
         {
             try
             {

@@ -9,9 +9,9 @@ namespace Velvivio.Service.Media
   public interface ICameraService
   {
     /// <summary>
-    /// Returns the stored picture as full path, folder and file name, all inside IRight.
+    /// Returns the stored picture as full path, folder and file extension, all inside IRight.
     /// </summary>
-    Task<IRight<(string path, string folderPath, string name)>> TakePicture(FileInfo fileInfo);
+    Task<IRight<(string path, string folderPath, string newExtension)>> TakePicture(FileInfo fileInfo);
 
     /// <summary>
     /// Lets the user pick several pictures from the gallery.

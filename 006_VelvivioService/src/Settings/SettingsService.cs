@@ -167,7 +167,7 @@ namespace Velvivio.Service.Settings
             Address address = new Address(settingsDetail.Address.TryTrim(), settingsDetail.Zipcode.TryTrim(), settingsDetail.City.TryTrim(), settingsDetail.CountryCode);
             // Tax rates arrive as a JSON array; duplicates are dropped and the rest sorted
             // ascending, so [20, 5.5, 20] becomes [5.5, 20].
-            List<float> vatList = JsonConvert.DeserializeObject<List<float>>(settingsDetail.TaxRates).DistinctBy(FunctionHelper.Id).OrderBy(FunctionHelper.Id).ToList();
+            List<float> vatList = MoreLinq.Extensions.DistinctByExtension.DistinctBy(JsonConvert.DeserializeObject<List<float>>(settingsDetail.TaxRates), FunctionHelper.Id).OrderBy(FunctionHelper.Id).ToList();
             return new GeneralSettings(settingsDetail.CompanyName.TryTrim(), address, settingsDetail.Phone.TryTrim(), settingsDetail.MobilePhone.TryTrim(), settingsDetail.Fax.TryTrim(),
                 settingsDetail.Email.TryTrim(), settingsDetail.Website.TryTrim(), settingsDetail.DefaultCountryCode, currency, settingsDetail.TaxName.TryTrim(), vatList);
         }

@@ -18,5 +18,20 @@ namespace Velvivio.Service.User
     Task<IList<IUser>> GetUsers();    
 
     Task<IUser> Get(Guid id);
+
+    /// <summary>
+    /// The cached user with this id, or null when none is cached.
+    /// </summary>
+    Task<IUser> GetOrDefault(Guid id);
+
+    /// <summary>
+    /// The activated users that can be assigned to interventions.
+    /// </summary>
+    Task<IList<IUser>> GetTechnicians();
+
+    /// <summary>
+    /// The signed-in user, as GetConnectedUser gives it.
+    /// </summary>
+    Task<IEither<string, IUser>> GetCurrent();
   }
 }

@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Velvivio.Service.User
@@ -81,6 +82,24 @@ namespace Velvivio.Service.User
         public async Task<IUser> Get(Guid id)
         {
             return await _userCache.Get(id, BuildUser).ConfigureAwait(false);
+        }
+
+        public async Task<IUser> GetOrDefault(Guid id)
+        {
+            // The cache gives null for an id it does not hold.
+            return await _userCache.Get(id, BuildUser).ConfigureAwait(false);
+        }
+
+        public async Task<IList<IUser>> GetTechnicians()
+        {
+            var users = await GetUsers().ConfigureAwait(false);
+
+            return users.Where(u => u.IsActivated && u.IsAssignableToInterventions).ToList();
+        }
+
+        public Task<IEither<string, IUser>> GetCurrent()
+        {
+            return GetConnectedUser();
         }
 
         private IUser BuildUser(UserRaw user)

@@ -20,29 +20,30 @@ namespace Velvivio.Toolkit.ActionSheet
         static ActionSheetHelper()
         {
             // The initializer adds each entry, so two resources with the same text throw during
-            // static construction. After that, every use of this class fails. Several
-            // item-specific labels map to UpdateItem or DeleteItem, so the result names the verb
-            // but not the item kind.
+            // static construction. After that, every use of this class fails. The update and
+            // delete labels of items, attachments, custom fields and equipment (and Update only of
+            // the synchronisation) map to Update or Delete, the values the view models compare, so
+            // the result names the verb but not the thing acted on.
             Actions = new Dictionary<string, ActionSheetEnum>
             {
                 { AppResources.ActionCancel, ActionSheetEnum.Cancel },
                 { AppResources.ActionNothing, ActionSheetEnum.Nothing },
                 { AppResources.ActionCreateEvent, ActionSheetEnum.CreateEvent },
                 { AppResources.ActionCreateIntervention, ActionSheetEnum.CreateIntervention },
-                { AppResources.ActionUpdateItem, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdateTravelPackage, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdateServiceDelivery, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdatePart, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdateLaborPrice, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdateDiscount, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionUpdateComment, ActionSheetEnum.UpdateItem },
-                { AppResources.ActionDeleteItem, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeleteTravelPackage, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeleteServiceDelivery, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeletePart, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeleteLaborPrice, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeleteDiscount, ActionSheetEnum.DeleteItem },
-                { AppResources.ActionDeleteComment, ActionSheetEnum.DeleteItem },
+                { AppResources.ActionUpdateItem, ActionSheetEnum.Update },
+                { AppResources.ActionUpdateTravelPackage, ActionSheetEnum.Update },
+                { AppResources.ActionUpdateServiceDelivery, ActionSheetEnum.Update },
+                { AppResources.ActionUpdatePart, ActionSheetEnum.Update },
+                { AppResources.ActionUpdateLaborPrice, ActionSheetEnum.Update },
+                { AppResources.ActionUpdateDiscount, ActionSheetEnum.Update },
+                { AppResources.ActionUpdateComment, ActionSheetEnum.Update },
+                { AppResources.ActionDeleteItem, ActionSheetEnum.Delete },
+                { AppResources.ActionDeleteTravelPackage, ActionSheetEnum.Delete },
+                { AppResources.ActionDeleteServiceDelivery, ActionSheetEnum.Delete },
+                { AppResources.ActionDeletePart, ActionSheetEnum.Delete },
+                { AppResources.ActionDeleteLaborPrice, ActionSheetEnum.Delete },
+                { AppResources.ActionDeleteDiscount, ActionSheetEnum.Delete },
+                { AppResources.ActionDeleteComment, ActionSheetEnum.Delete },
                 { AppResources.ActionEndOfAppointment, ActionSheetEnum.EndOfAppointment },
                 { AppResources.ActionScheduleAppointment, ActionSheetEnum.ScheduleAppointment },
                 { AppResources.ActionUpdateAppointment, ActionSheetEnum.UpdateAppointment },
@@ -67,7 +68,7 @@ namespace Velvivio.Toolkit.ActionSheet
                 { AppResources.ActionEndOfIntervention, ActionSheetEnum.EndOfIntervention },
                 { AppResources.ActionSuspendAppointment, ActionSheetEnum.SuspendAppointment },
                 { AppResources.ActionResumeAppointment, ActionSheetEnum.ResumeAppointment },
-                { AppResources.ActionUpdateOnly, ActionSheetEnum.UpdateOnly },
+                { AppResources.ActionUpdateOnly, ActionSheetEnum.Update },
                 { AppResources.ActionReset, ActionSheetEnum.Reset },
                 { AppResources.ActionPart, ActionSheetEnum.AddPartItem },
                 { AppResources.ActionLaborPrice, ActionSheetEnum.AddLaborPriceItem },
@@ -80,14 +81,14 @@ namespace Velvivio.Toolkit.ActionSheet
                 { AppResources.ActionShowInterventionReport, ActionSheetEnum.ShowInterventionReport },
                 { AppResources.ActionShowEquipment, ActionSheetEnum.ShowEquipment },
                 { AppResources.ActionDuplicateEquipment, ActionSheetEnum.DuplicateEquipment },
-                { AppResources.ActionDeleteEquipment, ActionSheetEnum.DeleteEquipment },
+                { AppResources.ActionDeleteEquipment, ActionSheetEnum.Delete },
                 { AppResources.ActionUnlinkEquipment, ActionSheetEnum.UnlinkEquipment },
                 { AppResources.ActionShowAttachment, ActionSheetEnum.ShowAttachment },
-                { AppResources.ActionUpdateAttachment, ActionSheetEnum.UpdateAttachment },
+                { AppResources.ActionUpdateAttachment, ActionSheetEnum.Update },
                 { AppResources.ActionEditAttachmentContent, ActionSheetEnum.EditAttachmentContent },
-                { AppResources.ActionDeleteAttachment, ActionSheetEnum.DeleteAttachment },
-                { AppResources.ActionUpdateCustomFieldValue, ActionSheetEnum.UpdateCustomFieldValue },
-                { AppResources.ActionDeleteCustomFieldValue, ActionSheetEnum.DeleteCustomFieldValue },
+                { AppResources.ActionDeleteAttachment, ActionSheetEnum.Delete },
+                { AppResources.ActionUpdateCustomFieldValue, ActionSheetEnum.Update },
+                { AppResources.ActionDeleteCustomFieldValue, ActionSheetEnum.Delete },
                 { AppResources.ActionEndEvent, ActionSheetEnum.EndEvent },
                 { AppResources.ActionCommentEvent, ActionSheetEnum.CommentEvent },
                 { AppResources.ActionCancelEvent, ActionSheetEnum.CancelEvent },

@@ -68,7 +68,7 @@ namespace Velvivio.ViewModel.Appointment
         private IList<CalendarScheduledTask> _appointments;
         private ScheduledTaskTypeEnum _scheduledTaskType;
         private IIntervention _intervention;
-        private IAppointment _appointmentToUpdate;
+        private Model.Appointment.IAppointment _appointmentToUpdate;
 
         private List<string> _fetchedWeeks;
         private List<string> _fetchedMonths;
@@ -381,7 +381,7 @@ namespace Velvivio.ViewModel.Appointment
 
         public async Task InitializeForIntervention(
             IIntervention intervention,
-            IAppointment appointmentToUpdate,
+            Model.Appointment.IAppointment appointmentToUpdate,
             bool showCurrentIntervention,
             bool showAppointmentIsInParameter)
         {

@@ -36,7 +36,7 @@ namespace Velvivio.ViewModel.Appointment
 		/// The flags choose whether the intervention and the appointment being updated are shown on
 		/// the calendar.
 		/// </summary>
-		Task InitializeForIntervention(IIntervention intervention, IAppointment appointmentToUpdate, bool showCurrentIntervention, bool showAppointmentIsInParameter);
+		Task InitializeForIntervention(IIntervention intervention, Model.Appointment.IAppointment appointmentToUpdate, bool showCurrentIntervention, bool showAppointmentIsInParameter);
 
 		Task InitializeForEvent();
 	}

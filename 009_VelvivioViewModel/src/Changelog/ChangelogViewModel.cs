@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Velvivio.Model.Version;
 using Velvivio.Resource;
 using Velvivio.Service.Application;
-using Velvivio.Service.LocatorPage;
+using static Velvivio.Service.LocatorPage;
 using Velvivio.Service.Settings;
 using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.ViewModel;

@@ -1,10 +1,10 @@
 using Velvivio.Model.Customer;
 using Velvivio.Model.Customer.Type;
 using Velvivio.Model.View;
-using Velvivio.Model.View.Constant;
+using Velvivio.Model.View;
 using Velvivio.Resource;
 using Velvivio.Service.Customer;
-using Velvivio.Service.Task;
+using Velvivio.Service;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Command;
 using Velvivio.Toolkit.Controls;

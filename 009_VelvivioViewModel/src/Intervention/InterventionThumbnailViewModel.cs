@@ -8,7 +8,7 @@ using Velvivio.Model.Invoice;
 using Velvivio.Model.Invoice.PaymentMethod;
 using Velvivio.Model.Invoice.Status;
 using Velvivio.Model.InterventionReport;
-using Velvivio.Model.InterventionReport.Status;
+using Velvivio.Model.InterventionReport;
 using Velvivio.Model.Phone;
 using Velvivio.Model.Settings.CurrencyType;
 using Velvivio.Model.User;

@@ -8,7 +8,7 @@ using Velvivio.Model.Intervention.Status;
 using Velvivio.Model.Invoice;
 using Velvivio.Model.Invoice.PaymentMethod;
 using Velvivio.Model.Invoice.Status;
-using Velvivio.Model.Permissions;
+using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Resource;
 using Velvivio.Service.Appointment;
 using Velvivio.Service.Customer;
@@ -224,18 +224,14 @@ namespace Velvivio.ViewModel.Invoice
         {
             _invoiceId = invoiceId;
 
-            var userResult = await _userService.GetCurrent();
+            var userResult = await _userService.GetConnectedUser();
 
             // If the current user cannot be loaded, CanManageInvoice keeps its false value, so
             // payment validation stays off.
             if (userResult.IsRight)
             {
-                // Features must be unique here, because ToDictionary throws on a duplicate key.
-                var permissions = userResult.R.Role.Permissions.ToDictionary(p => p.Feature, p => p);
-
-                // A missing entry, or any access below ReadWrite, means the invoice cannot be
-                // managed.
-                CanManageInvoice = permissions.TryGetValue(Feature.ManageInvoice, out var p) && p.Access == AccessLevel.ReadWrite;
+                // Without the manage-invoices right, the invoice cannot be managed.
+                CanManageInvoice = userResult.R.AuthorizedActions.Contains(UserAuthorizedActionEnum.ManageInvoices);
             }
 
             var invoiceResult = await _invoiceService.Get(invoiceId);
@@ -244,10 +240,10 @@ namespace Velvivio.ViewModel.Invoice
             {
                 // A missing invoice still yields a Right, wrapping a null document, rather than a
                 // Left. Callers must check for null.
-                return new Right<DocumentSource>(null);
+                return Either.Right<DocumentSource>(null);
             }
 
-            // Payment can be recorded only by a ReadWrite user and only while the invoice is
+            // Payment can be recorded only by a user with the manage right and only while the invoice is
             // WaitingForPayment.
             CanValidatePayment = CanManageInvoice && invoiceResult.R.Status == InvoiceStatusEnum.WaitingForPayment;
 
@@ -259,10 +255,10 @@ namespace Velvivio.ViewModel.Invoice
 
                 // Parsing runs inside Task.Run so the import does not block the caller. The raw
                 // stream is also kept in _pdfStream, which Share, Print and SendMail copy from.
-                return new Right<DocumentSource>(await Task.Run(() => new FixedDocumentSource(new PdfFormatProvider().Import(contentResult.R))));
+                return Either.Right<DocumentSource>(await Task.Run(() => new FixedDocumentSource(new PdfFormatProvider().Import(contentResult.R))));
             }
 
-            return new Right<DocumentSource>(null);
+            return Either.Right<DocumentSource>(null);
         }
 
         private async void Share(View element)
@@ -449,15 +445,15 @@ namespace Velvivio.ViewModel.Invoice
 
                 switch (mailResult)
                 {
-                    case MailResult.Error:
+                    case MailResult.CannotSend:
                         _userMessageManager.Notifier.ShowSnackbar(AppResources.UnableSendMailInvoice);
 
                         break;
-                    case MailResult.Unsupported:
+                    case MailResult.NotSupported:
                         _userMessageManager.Notifier.ShowSnackbar(AppResources.SendMailUnsupported);
 
                         break;
-                    // Status handling follows only a reported send. Error and Unsupported leave
+                    // Status handling follows only a reported send. CannotSend and NotSupported leave
                     // the invoice as it is.
                     case MailResult.Sent:
                         if (Configuration.IsReadonly) break;

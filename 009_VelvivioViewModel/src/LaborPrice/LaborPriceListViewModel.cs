@@ -60,8 +60,8 @@ namespace Velvivio.ViewModel.LaborPrice
             {
                 _isActionRunning = value;
                 RaisePropertyChanged();
-                RaisePropertyChanged(() => CanAddCustomDescription);
-                RaisePropertyChanged(() => IsResultFound);
+                RaisePropertyChanged(nameof(CanAddCustomDescription));
+                RaisePropertyChanged(nameof(IsResultFound));
             }
         }
 
@@ -72,7 +72,7 @@ namespace Velvivio.ViewModel.LaborPrice
             {
                 _laborPrices = value;
                 RaisePropertyChanged();
-                RaisePropertyChanged(() => IsResultFound);
+                RaisePropertyChanged(nameof(IsResultFound));
             }
         }
 
@@ -95,8 +95,8 @@ namespace Velvivio.ViewModel.LaborPrice
             {
                 _search = value;
                 RaisePropertyChanged();
-                RaisePropertyChanged(() => CanAddCustomDescription);
-                RaisePropertyChanged(() => IsResultFound);
+                RaisePropertyChanged(nameof(CanAddCustomDescription));
+                RaisePropertyChanged(nameof(IsResultFound));
 
                 // Every assignment, keystrokes included, starts a search.
                 ExecuteSearch(value);

@@ -20,12 +20,12 @@ using Velvivio.Model.Part;
 using Velvivio.Model.User;
 using Velvivio.Model.Version;
 using Velvivio.ViewModel.Appointment;
-using Velvivio.ViewModel.Appointment.Calendar;
+using Velvivio.ViewModel.Appointment;
 using Velvivio.ViewModel.Customer;
 using Velvivio.ViewModel.Event;
 using Velvivio.ViewModel.Intervention;
-using Velvivio.ViewModel.Intervention.Attachment;
-using Velvivio.ViewModel.Intervention.Equipment;
+using Velvivio.ViewModel.Intervention.Detail;
+using Velvivio.ViewModel.Intervention.Detail;
 using Velvivio.ViewModel.Invoice.Attachment;
 using Velvivio.ViewModel.Invoice.Item;
 using Velvivio.ViewModel.InterventionReport.Attachment;
@@ -85,16 +85,16 @@ namespace Velvivio.ViewModel.Navigation
         /// <summary>
         /// In select mode the search returns a chosen part instead of only browsing.
         /// </summary>
-        Task ShowPartSearch(bool isSelectMode);
+        Task ShowPartSearch(bool isSelectMode = false);
         Task ShowPartCard(IPart part);
 
-        Task ShowServiceDeliveriesSearchView(bool isSelectMode);
+        Task ShowServiceDeliveriesSearchView(bool isSelectMode = false);
         Task ShowLaborPricesSearchView(bool isSelectMode);
         /// <summary>
         /// showCalcuatedPackage controls whether the calculated package is listed; the spelling
         /// matches the list view model.
         /// </summary>
-        Task ShowTravelPackagesSearchView(bool isSelectMode, bool showCalcuatedPackage);
+        Task ShowTravelPackagesSearchView(bool isSelectMode = false, bool showCalcuatedPackage = false);
 
         Task ShowPartManufacturers(string manufacturerSearched);
 
@@ -147,7 +147,7 @@ namespace Velvivio.ViewModel.Navigation
         /// <summary>
         /// showAsPopup chooses between showing the content in a popup and showing it as a page.
         /// </summary>
-        Task ShowEditAttachmentContentPdf(Stream content, bool showAsPopup);
+        Task ShowEditAttachmentContentPdf(Stream content, bool showAsPopup = false);
 
         Task ShowCustomer(Guid customerId);
         Task ShowCreateCustomer();
@@ -171,7 +171,7 @@ namespace Velvivio.ViewModel.Navigation
         /// appointmentToUpdate is the appointment being moved. The two flags control what the
         /// calendar highlights.
         /// </summary>
-        Task ShowCalendarForIntervention(IIntervention intervention, IAppointment appointmentToUpdate, bool showCurrentIntervention, bool showAppointmentIsInParameter);
+        Task ShowCalendarForIntervention(IIntervention intervention, IAppointment appointmentToUpdate = null, bool showCurrentIntervention = false, bool showAppointmentIsInParameter = true);
         Task ShowCalendarForEvent();
         Task ShowCalendar();
         /// <summary>

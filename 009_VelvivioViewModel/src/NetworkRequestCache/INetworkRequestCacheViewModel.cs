@@ -1,4 +1,4 @@
-using Velvivio.Model.NetworkRequestCache;
+using Velvivio.Model.HttpRequest.Base;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;

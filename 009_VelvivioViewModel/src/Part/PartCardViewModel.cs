@@ -143,7 +143,7 @@ namespace Velvivio.ViewModel.Part
                 // it.
                 if (resultConnectedUser.IsRight)
                 {
-                    HasInvoiceRights = resultConnectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.ViewInvoices);
+                    HasInvoiceRights = resultConnectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.ViewInvoices);
                 }
                 else
                 {

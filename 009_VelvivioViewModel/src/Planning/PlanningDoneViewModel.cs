@@ -13,6 +13,14 @@ using Velvivio.Model.InterventionReport;
 using Velvivio.Model.ScheduledTask;
 using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Resource;
+using Velvivio.Service.Appointment;
+using Velvivio.Service.Cache;
+using Velvivio.Service.Cache.Network;
+using Velvivio.Service.Event;
+using Velvivio.Service.Intervention;
+using Velvivio.Service.Messaging.Cache;
+using Velvivio.Service.Messaging.Event;
+using Velvivio.Service.ScheduledTask;
 using Velvivio.Service.Authentication;
 using Velvivio.Service.Call;
 using Velvivio.Service.Intervention.Attachment;
@@ -25,10 +33,14 @@ using Velvivio.Toolkit;
 using Velvivio.Toolkit.ActionSheet;
 using Velvivio.Toolkit.Command;
 using Velvivio.Toolkit.Extensions;
+using Velvivio.Toolkit.Messaging.Application;
+using Velvivio.Toolkit.UserMessage;
 using Velvivio.Toolkit.ViewModel;
 using Velvivio.ViewModel.Event;
 using Velvivio.ViewModel.Intervention;
 using Velvivio.ViewModel.Messaging.ActionInProgress;
+using Velvivio.ViewModel.Messaging.Appointment;
+using Velvivio.ViewModel.Messaging.Customer;
 using Velvivio.ViewModel.Messaging.Invoice;
 using Velvivio.ViewModel.Navigation;
 using Velvivio.ViewModel.ScheduledTask;
@@ -47,6 +59,65 @@ namespace Velvivio.ViewModel.Planning
         /// </summary>
         private static readonly object Subscriber = new object();
         private bool _isEndOfList;
+
+        public PlanningDoneViewModel(
+            INavigationManager navigationManager,
+            IScheduledTaskThumbnailViewModelFactory scheduledTaskThumbnailViewModelFactory,
+            IInterventionService interventionService,
+            IInterventionCustomFieldService customFieldService,
+            IAppointmentService appointmentService,
+            IInterventionEquipmentService equipmentService,
+            IInterventionAttachmentService attachmentService,
+            IEventService eventService,
+            IInvoiceService invoiceService,
+            IInvoiceItemService invoiceItemService,
+            IInterventionReportService interventionReportService,
+            IInterventionReportItemService interventionReportItemService,
+            ICacheManagerService cacheManagerService,
+            ICustomerMessagingService customerMessagingService,
+            IAppointmentMessagingService appointmentMessagingService,
+            INetworkRequestCacheService networkRequestCacheService,
+            IEventMessagingService eventMessagingService,
+            IActionInProgressMessagingService actionInProgressMessagingService,
+            IApplicationMessagingService applicationMessagingService,
+            ICacheMessagingService cacheMessagingService,
+            IUserMessageManager userMessageManager,
+            IUserService userService,
+            IScheduledTaskService scheduledTaskService)
+            : base(
+                navigationManager,
+                scheduledTaskThumbnailViewModelFactory,
+                interventionService,
+                customFieldService,
+                appointmentService,
+                equipmentService,
+                attachmentService,
+                eventService,
+                invoiceService,
+                invoiceItemService,
+                interventionReportService,
+                interventionReportItemService,
+                cacheManagerService,
+                customerMessagingService,
+                appointmentMessagingService,
+                eventMessagingService,
+                actionInProgressMessagingService,
+                applicationMessagingService,
+                cacheMessagingService,
+                networkRequestCacheService,
+                userMessageManager,
+                false,
+                Subscriber,
+                (user, date, range) => scheduledTaskService.GetDoneScheduledTasks(user, date, range),
+                userService)
+        {
+            IsActionRunning = false;
+            // The list starts marked as fully loaded, so load-on-demand is disabled until a
+            // refresh reports more pages.
+            IsEndOfList = true;
+
+            ActionInProgressMessagingService.BindAction(Subscriber, OnActionInProgress);
+        }
 
         public sealed override bool IsEndOfList
         {

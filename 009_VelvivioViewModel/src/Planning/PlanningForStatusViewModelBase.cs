@@ -9,7 +9,7 @@ using Velvivio.Model.Intervention.Json;
 using Velvivio.Model.Appointment;
 using Velvivio.Model.Appointment.Status;
 using Velvivio.Model.Appointment.Raw;
-using Velvivio.Model.Helper.Document;
+using Velvivio.Model.Document;
 using Velvivio.Model.Invoice;
 using Velvivio.Model.Invoice.Status;
 using Velvivio.Model.Document;
@@ -21,7 +21,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Velvivio.ViewModel.Intervention;
-using Velvivio.ViewModel.Scheduler;
+using Velvivio.ViewModel.ScheduledTask;
 using Velvivio.ViewModel.ScheduledTask;
 using Velvivio.ViewModel.Navigation;
 using Velvivio.ViewModel.Messaging.Customer;
@@ -31,6 +31,7 @@ using Velvivio.Service.Messaging.Cache;
 using Velvivio.Service.Invoice;
 using Velvivio.Service.InterventionReport;
 using Velvivio.Service.Intervention;
+using Velvivio.Service.Intervention.Notifier;
 using Velvivio.Service.Cache.Network;
 using Velvivio.Service.Cache;
 using Velvivio.Service.Intervention.CustomField;
@@ -532,6 +533,24 @@ namespace Velvivio.ViewModel.Planning
 
         protected Action<IList<IScheduledTaskNewed>, DateTime> CallbackWhenScheduledTasksUpdated { get; set; }
 
+        /// <summary>
+        /// Same rule as NewTodoTasksNotifier: once the list of this day has been shown, a task is
+        /// new when it was not in it, or was in it still marked new. Before that, nothing is new.
+        /// </summary>
+        private bool IsNewScheduledTask(ScheduledTaskThumbnailViewModel task)
+        {
+            Guid? id = task switch
+            {
+                InterventionThumbnailViewModel m => m.InterventionId,
+                EventThumbnailViewModel m => m.Event.Id,
+                _ => null
+            };
+
+            return id.HasValue
+                   && NewTodoTasksNotifier.CurrentDate.Date == Date.Date
+                   && NewTodoTasksNotifier.CurrentTodoTasks.FirstOrDefault(y => y.Id == id.Value) is null or { IsNew: true };
+        }
+
         private async Task PutNewTasks(IEnumerable<IScheduledTask> newTasks, ScheduledTaskRefreshTypeEnum refreshType)
         {
             try
@@ -545,12 +564,12 @@ namespace Velvivio.ViewModel.Planning
                 await Task.WhenAll(newTasksViewModel.Select(x => x.Initialize()));
 
                 // The new-task flag is set only when the subclass passes
-                // shouldFlagNewScheduledTask. It is set after Initialize, so it uses the
-                // UpdateDateTimeUtc value loaded during initialisation.
+                // shouldFlagNewScheduledTask. It is set after Initialize, so it uses the ids
+                // loaded during initialisation.
                 if (_shouldFlagNewScheduledTask)
                 {
                     newTasksViewModel
-                        .Where(x => IsNewScheduledTask(x.UpdateDateTimeUtc))
+                        .Where(IsNewScheduledTask)
                         .ForEach(x => x.SetAsNew());
                 }
 
@@ -709,19 +728,21 @@ namespace Velvivio.ViewModel.Planning
             var startDateTime = DateTime.Now;
 
             // A new appointment is built locally with a fresh id. It starts now, lasts two hours,
-            // is already confirmed and is marked occurring. Its id is used below to find it in a
-            // conflict response.
+            // is already executed from now and is marked started. Its id is used below to find it
+            // in a conflict response.
             var appointment = new AppointmentModel(
-                Id: Guid.NewGuid(),
-                InterventionId: intervention.Id,
-                EmployeeId: ConnectedUser.Id,
-                StartDateTime: startDateTime,
-                EndDateTime: startDateTime.AddHours(2),
-                ConfirmationDateTime: startDateTime,
-                NotificationDateTime: null,
-                Status: AppointmentStatusEnum.Started,
-                ScheduleType: Model.Appointment.ScheduleType.AppointmentScheduleTypeEnum.FixedHour,
-                StartingPoint: Model.Appointment.StartingPoint.AppointmentStartingPointEnum.NotSpecified);
+                Guid.NewGuid(),
+                intervention.Id,
+                ConnectedUser.Id,
+                startDateTime,
+                startDateTime.AddHours(2),
+                startDateTime,
+                null,
+                AppointmentStatusEnum.Started,
+                Model.Appointment.ScheduleType.AppointmentScheduleTypeEnum.FixedHour,
+                Model.Appointment.StartingPoint.AppointmentStartingPointEnum.NotSpecified,
+                null,
+                null);
 
             (RequestResultEnum Result, IRight<InterventionConflictJson>) result = await InterventionService
                 .CreateAndStartAppointment(intervention, appointment)
@@ -1947,12 +1968,12 @@ namespace Velvivio.ViewModel.Planning
 
             if (canShowCustomers && canCreateIntervention)
             {
-                createActions.Add(ActionCreateEvent);
+                createActions.Add(ActionCreateIntervention);
             }
 
             if (canCreateEvent)
             {
-                createActions.Add(ActionCreateIntervention);
+                createActions.Add(ActionCreateEvent);
             }
 
             return createActions.ToArray();

@@ -6,28 +6,37 @@ using Velvivio.Model.Intervention;
 using Velvivio.Model.Intervention.Type;
 using Velvivio.Model.InterventionReport;
 using Velvivio.Model.Invoice;
-using Velvivio.Model.Parameter;
+using Velvivio.Model;
 using Velvivio.Model.Planning;
 using Velvivio.Model.ScheduledTask;
 using Velvivio.Model.User;
 using Velvivio.Model.User.AuthorizedAction;
-using Velvivio.Model.User.TimeSlot;
+using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Model.UserSummary;
 using Velvivio.Model.View;
 using Velvivio.Resource;
 using Velvivio.Service.Customer;
 using Velvivio.Service.Intervention;
-using Velvivio.Service.Intervention.InterventionReport;
-using Velvivio.Service.Intervention.Invoice;
-using Velvivio.Service.Intervention.InvoiceItem;
-using Velvivio.Service.Intervention.Report;
-using Velvivio.Service.Intervention.ReportItem;
+using Velvivio.Service.InterventionReport;
+using Velvivio.Service.Invoice;
+using Velvivio.Service.Intervention.Attachment;
+using Velvivio.Service.Intervention.CustomField;
+using Velvivio.Service.Intervention.Equipment;
 using Velvivio.Service.InterventionType;
-using Velvivio.Service.LeaveManagementService;
-using Velvivio.Service.Parameter;
+using Velvivio.Service.Appointment;
+using Velvivio.Service.Cache;
 using Velvivio.Service.ScheduledTask;
-using Velvivio.Service.Tool;
+using Velvivio.Service.Event;
 using Velvivio.Service.User;
+using Velvivio.Service.Cache.Network;
+using Velvivio.Service.Messaging.Cache;
+using Velvivio.Service.Messaging.Event;
+using Velvivio.Toolkit.Messaging.Application;
+using Velvivio.Toolkit.UserMessage;
+using Velvivio.ViewModel.Messaging.ActionInProgress;
+using Velvivio.ViewModel.Messaging.Appointment;
+using Velvivio.ViewModel.Messaging.Customer;
+using Xamarin.Forms;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.ActionSheet;
 using Velvivio.Toolkit.Extensions;
@@ -39,7 +48,7 @@ using Velvivio.ViewModel.Intervention;
 using Velvivio.Toolkit.Planning;
 using Velvivio.ViewModel.Appointment;
 using Velvivio.ViewModel.Customer;
-using Velvivio.ViewModel.Customer.Common;
+using Velvivio.ViewModel.Navigation;
 using Velvivio.ViewModel.Intervention;
 using Velvivio.ViewModel.ScheduledTask;
 using Rg.Plugins.Popup.Extensions;
@@ -59,6 +68,77 @@ namespace Velvivio.ViewModel.Planning
         private string _search;
         
         private static readonly object Subscriber = new object();
+
+        public PlanningToScheduleViewModel(
+            INavigationManager navigationManager,
+            IScheduledTaskThumbnailViewModelFactory scheduledTaskThumbnailViewModelFactory,
+            IInterventionService interventionService,
+            IInterventionCustomFieldService customFieldService,
+            IAppointmentService appointmentService,
+            IInterventionEquipmentService equipmentService,
+            IInterventionAttachmentService attachmentService,
+            IEventService eventService,
+            IInvoiceService invoiceService,
+            IInvoiceItemService invoiceItemService,
+            IInterventionReportService interventionReportService,
+            IInterventionReportItemService interventionReportItemService,
+            ICacheManagerService cacheManagerService,
+            ICustomerMessagingService customerMessagingService,
+            IAppointmentMessagingService appointmentMessagingService,
+            INetworkRequestCacheService networkRequestCacheService,
+            IEventMessagingService eventMessagingService,
+            IActionInProgressMessagingService actionInProgressMessagingService,
+            IApplicationMessagingService applicationMessagingService,
+            ICacheMessagingService cacheMessagingService,
+            IUserMessageManager userMessageManager,
+            IUserService userService,
+            IInterventionTypeService interventionTypeService)
+            : base(
+                navigationManager,
+                scheduledTaskThumbnailViewModelFactory,
+                interventionService,
+                customFieldService,
+                appointmentService,
+                equipmentService,
+                attachmentService,
+                eventService,
+                invoiceService,
+                invoiceItemService,
+                interventionReportService,
+                interventionReportItemService,
+                cacheManagerService,
+                customerMessagingService,
+                appointmentMessagingService,
+                eventMessagingService,
+                actionInProgressMessagingService,
+                applicationMessagingService,
+                cacheMessagingService,
+                networkRequestCacheService,
+                userMessageManager,
+                false,
+                Subscriber,
+                null,
+                userService)
+        {
+            _interventionTypeService = interventionTypeService;
+
+            // Set here rather than passed to the base, because the search text is read from this
+            // instance at each load; the user and date are not used by this tab.
+            FuncGetTasks = (_, _, range) => interventionService.GetToScheduleInterventions(range, Search);
+            SearchCommand = new AsyncCommand(SearchInterventions);
+            OpenCreateScheduledTaskCommand = new AsyncCommand(
+                () => ShowCreateScheduledTask(CanShowCustomers, CanCreateIntervention, CanCreateEvent),
+                // Same rule as the to-do tab: customers and intervention rights together, or the
+                // event right alone.
+                () => CanShowCustomers && CanCreateIntervention || CanCreateEvent);
+
+            IsActionRunning = false;
+            // The list starts marked as fully loaded, so load-on-demand is disabled until a
+            // refresh reports more pages.
+            IsEndOfList = true;
+
+            ActionInProgressMessagingService.BindAction(Subscriber, (_, run) => Device.BeginInvokeOnMainThread(() => IsActionRunning = run));
+        }
 
         /// <summary>
         /// Reloads the list in search mode; the filter text is taken from Search.
@@ -638,7 +718,7 @@ namespace Velvivio.ViewModel.Planning
                     case ActionSheetEnum.DisplayCustomerCard:
                         await NavigationManager.ShowCustomer(interventionThumbnailViewModel.CustomerId);
                         break;
-                    case ActionSheetEnum.Cancel:
+                    case ActionSheetEnum.CancelIntervention:
                         // A maintenance intervention tied to a contract goes through three
                         // prompts. Only the first one can abort. The answers to the second and
                         // third are passed on as the contract options, and a No there is still a

@@ -21,7 +21,26 @@ using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.ActionSheet;
 using Velvivio.ViewModel.Intervention;
 using Velvivio.ViewModel.Event;
-using Velvivio.ViewModel.Scheduled;
+using Velvivio.ViewModel.ScheduledTask.Factory;
+using Velvivio.ViewModel.Messaging.Appointment;
+using Velvivio.ViewModel.Messaging.ActionInProgress;
+using Velvivio.ViewModel.Messaging.Customer;
+using Velvivio.ViewModel.Navigation;
+using Velvivio.Service.Appointment;
+using Velvivio.Service.Cache;
+using Velvivio.Service.Cache.Network;
+using Velvivio.Service.Event;
+using Velvivio.Service.Intervention;
+using Velvivio.Service.Intervention.Attachment;
+using Velvivio.Service.Intervention.CustomField;
+using Velvivio.Service.Intervention.Equipment;
+using Velvivio.Service.InterventionReport;
+using Velvivio.Service.Invoice;
+using Velvivio.Service.Messaging.Cache;
+using Velvivio.Service.Messaging.Event;
+using Velvivio.Service.ScheduledTask;
+using Velvivio.Service.User;
+using Velvivio.Toolkit.UserMessage;
 using Velvivio.ViewModel.ScheduledTask;
 using Velvivio.Toolkit.Messaging.Application;
 using InstallationReport = Velvivio.Model.InterventionReport.IInterventionReport;
@@ -41,6 +60,72 @@ namespace Velvivio.ViewModel.Planning
         private IUser _connectedUser;
 
         private bool _isEndOfList;
+
+        public PlanningTodoViewModel(
+            INavigationManager navigationManager,
+            IScheduledTaskThumbnailViewModelFactory scheduledTaskThumbnailViewModelFactory,
+            IInterventionService interventionService,
+            IInterventionCustomFieldService customFieldService,
+            IAppointmentService appointmentService,
+            IInterventionEquipmentService equipmentService,
+            IInterventionAttachmentService attachmentService,
+            IEventService eventService,
+            IInvoiceService invoiceService,
+            IInvoiceItemService invoiceItemService,
+            IInterventionReportService interventionReportService,
+            IInterventionReportItemService interventionReportItemService,
+            ICacheManagerService cacheManagerService,
+            ICustomerMessagingService customerMessagingService,
+            IAppointmentMessagingService appointmentMessagingService,
+            INetworkRequestCacheService networkRequestCacheService,
+            IEventMessagingService eventMessagingService,
+            IActionInProgressMessagingService actionInProgressMessagingService,
+            IApplicationMessagingService applicationMessagingService,
+            ICacheMessagingService cacheMessagingService,
+            IUserMessageManager userMessageManager,
+            IUserService userService,
+            IScheduledTaskService scheduledTaskService)
+            : base(
+                navigationManager,
+                scheduledTaskThumbnailViewModelFactory,
+                interventionService,
+                customFieldService,
+                appointmentService,
+                equipmentService,
+                attachmentService,
+                eventService,
+                invoiceService,
+                invoiceItemService,
+                interventionReportService,
+                interventionReportItemService,
+                cacheManagerService,
+                customerMessagingService,
+                appointmentMessagingService,
+                eventMessagingService,
+                actionInProgressMessagingService,
+                applicationMessagingService,
+                cacheMessagingService,
+                networkRequestCacheService,
+                userMessageManager,
+                true,
+                Subscriber,
+                (user, date, range) => scheduledTaskService.GetToDoScheduledTasks(user, date, range),
+                userService)
+        {
+            _applicationMessagingService = applicationMessagingService;
+
+            // The to-do tasks loaded for a day become the notifier's known tasks, so it only
+            // reports tasks the user has not seen yet.
+            CallbackWhenScheduledTasksUpdated = UpdateNewTodoTasks;
+            OpenCreateScheduledTaskCommand = new AsyncCommand(OpenCreateScheduledTask, CanOpenCreateScheduledTask);
+
+            IsActionRunning = false;
+            // The list starts marked as fully loaded, so load-on-demand is disabled until a
+            // refresh reports more pages.
+            IsEndOfList = true;
+
+            ActionInProgressMessagingService.BindAction(Subscriber, OnActionInProgress);
+        }
 
         /// <summary>
         /// Changing the user changes AuthorizedActions, so the permission-derived properties and
@@ -128,7 +213,7 @@ namespace Velvivio.ViewModel.Planning
 
                     // New items are merged in start-time order rather than appended, so a page
                     // whose tasks fall between existing ones still lands in the right place.
-                    ScheduledTasksList.AddSorted (newTasksViewModel, SortTaskByStartDateTime);
+                    ScheduledTasksList.AddSorted (newTasksViewModel, SortTaskByStartDateTime, true);
                 }
             }
             finally
@@ -234,7 +319,7 @@ namespace Velvivio.ViewModel.Planning
                         }
 
                         break;
-                    case ActionSheetEnum.EditInvoice:
+                    case ActionSheetEnum.CreateInvoice:
                         IsActionRunning = true;
                         try
                         {
@@ -266,7 +351,7 @@ namespace Velvivio.ViewModel.Planning
                         }
 
                         break;
-                    case ActionSheetEnum.UpdateInvoice:
+                    case ActionSheetEnum.EditInvoice:
                         IsActionRunning = true;
                         try
                         {
@@ -306,7 +391,7 @@ namespace Velvivio.ViewModel.Planning
                         }
 
                         break;
-                    case ActionSheetEnum.EditInterventionReport:
+                    case ActionSheetEnum.CreateInterventionReport:
                         IsActionRunning = true;
                         try
                         {
@@ -321,7 +406,7 @@ namespace Velvivio.ViewModel.Planning
                             IsActionRunning = false;
                         }
                         break;
-                    case ActionSheetEnum.UpdateInterventionReport:
+                    case ActionSheetEnum.EditInterventionReport:
                         IsActionRunning = true;
                         try
                         {
@@ -372,7 +457,7 @@ namespace Velvivio.ViewModel.Planning
                         break;
                     // When several cancellation options apply, the main sheet shows a single
                     // Cancel entry, and this second sheet lets the user pick among them.
-                    case ActionSheetEnum.CancelSomething:
+                    case ActionSheetEnum.Cancel:
                         {
                             buttons = CreateButtonsActionForCancellation(interventionThumbnailViewModel);
                             result = await UserMessageManager.Dialog.DisplayActionSheet(AppResources.ActionCancel, AppResources.ActionNothing, null, buttons);
@@ -395,7 +480,6 @@ namespace Velvivio.ViewModel.Planning
                         }
                         break;
 
-                    case ActionSheetEnum.Cancel:
                     case ActionSheetEnum.Delete:
                         break;
                     default:

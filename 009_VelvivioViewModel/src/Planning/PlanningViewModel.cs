@@ -1,7 +1,7 @@
 using Autofac;
 using Velvivio.DataSource;
 using Velvivio.Resource;
-using Velvivio.Resource.Lang;
+using Velvivio.Resource;
 using Velvivio.Service;
 using Velvivio.Toolkit.Command;
 using Velvivio.Toolkit.Logging;

@@ -555,7 +555,7 @@ namespace Velvivio.ViewModel.Planning
                     }
 
                     break;
-                case ActionSheetEnum.Intervention:
+                case ActionSheetEnum.CustomerCard:
                     await NavigationManager.ShowCustomer(interventionThumbnailViewModel.CustomerId);
                     break;
                 case ActionSheetEnum.Nothing:

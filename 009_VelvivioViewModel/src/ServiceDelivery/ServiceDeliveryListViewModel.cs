@@ -119,7 +119,7 @@ namespace Velvivio.ViewModel.ServiceDelivery
         public void ExecuteSearch(string search)
         {
             IsActionRunning = true;
-            Debouncer.Init(time: 500, () =>
+            Debouncer.Init(dueTime: 500, () =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -227,15 +227,15 @@ namespace Velvivio.ViewModel.ServiceDelivery
                 // Single throws when the id is not in the current results, for example after the
                 // list was refreshed.
                 var serviceDelivery = ServiceDeliveries.Single(s => s.ServiceDeliveryId == serviceDeliveryId);
-                var documentItem = new Model.Document.DocumentItem(documentItemId: Guid.Empty,
-                                                                   sequencePriority: 0,
-                                                                   startDate: DateTime.Today,
-                                                                   itemType: "service_delivery",
-                                                                   referenceId: serviceDeliveryId,
-                                                                   description: serviceDelivery.Description,
-                                                                   unitPrice: (double)serviceDelivery.Price,
-                                                                   vat: (double)serviceDelivery.Vat,
-                                                                   isArray: false);
+                var documentItem = new Model.Document.DocumentItem(Guid.Empty,
+                                                                   0,
+                                                                   DateTime.Today,
+                                                                   "service_delivery",
+                                                                   serviceDeliveryId,
+                                                                   serviceDelivery.Description,
+                                                                   (double)serviceDelivery.Price,
+                                                                   (double)serviceDelivery.Vat,
+                                                                   false);
 
                 // In select mode the item is sent as a new line; otherwise it replaces the type of
                 // the current line.
@@ -261,15 +261,15 @@ namespace Velvivio.ViewModel.ServiceDelivery
             try
             {
                 // Free text lines have no reference id and a zero price and VAT.
-                var documentItem = new Model.Document.DocumentItem(documentItemId: Guid.Empty,
-                                                                   sequencePriority: 0,
-                                                                   startDate: DateTime.Today,
-                                                                   itemType: "service_delivery",
-                                                                   referenceId: Guid.Empty,
-                                                                   description: description,
-                                                                   unitPrice: 0,
-                                                                   vat: 0,
-                                                                   isArray: false);
+                var documentItem = new Model.Document.DocumentItem(Guid.Empty,
+                                                                   0,
+                                                                   DateTime.Today,
+                                                                   "service_delivery",
+                                                                   Guid.Empty,
+                                                                   description,
+                                                                   0,
+                                                                   0,
+                                                                   false);
 
                 if (_isSelectMode)
                 {

@@ -64,13 +64,13 @@ namespace Velvivio.ViewModel.Settings
         {
             var menuItems = new List<MenuItem>
             {
-                new MenuItem(MenuItemIdentifierEnum.CustomerSearchSettings, AppResources.DefineCustomerSearch, "fa-user", hasNavigationIcon: true, hasCheckbox: false, false),
-                new MenuItem(MenuItemIdentifierEnum.CatalogFiltersEnabled, AppResources.ShowCatalogFilters, "fa-filter", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.CatalogFiltersEnabled),
-                new MenuItem(MenuItemIdentifierEnum.CatalogPictureViewEnabled, AppResources.ShowCatalogPictures, "fa-image", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.CatalogPictureViewEnabled),
-                new MenuItem(MenuItemIdentifierEnum.ShowLineDetailsInDocumentsEnabled, AppResources.ShowLineDetailsInDocuments, "fa-list", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.ShowLineDetailsInDocumentsEnabled),
-                new MenuItem(MenuItemIdentifierEnum.ShowEndedCalendarInterventionsEnabled, AppResources.ShowEndedCalendarInterventions, "fa-hourglass-end", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.ShowEndedCalendarInterventionsEnabled),
-                new MenuItem(MenuItemIdentifierEnum.ShowEventsEnabled, AppResources.ShowEvents, "fa-bell", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.ShowEventsEnabled),
-                new MenuItem(MenuItemIdentifierEnum.AlwaysFavorGeolocationData, AppResources.AlwaysFavorGeolocationData, "fa-crosshairs", hasNavigationIcon: true, hasCheckbox: true, AdvancedSettings.AlwaysFavorGeolocationData)
+                new MenuItem(MenuItemIdentifierEnum.CustomerSearchSettings, AppResources.DefineCustomerSearch, "fa-user", hasSeparatorAfter: false, hasCheckbox: false, false),
+                new MenuItem(MenuItemIdentifierEnum.CatalogFiltersEnabled, AppResources.ShowCatalogFilters, "fa-filter", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.CatalogFiltersEnabled),
+                new MenuItem(MenuItemIdentifierEnum.CatalogPictureViewEnabled, AppResources.ShowCatalogPictures, "fa-image", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.CatalogPictureViewEnabled),
+                new MenuItem(MenuItemIdentifierEnum.ShowLineDetailsInDocumentsEnabled, AppResources.ShowLineDetailsInDocuments, "fa-list", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.ShowLineDetailsInDocumentsEnabled),
+                new MenuItem(MenuItemIdentifierEnum.ShowEndedCalendarInterventionsEnabled, AppResources.ShowEndedCalendarInterventions, "fa-hourglass-end", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.ShowEndedCalendarInterventionsEnabled),
+                new MenuItem(MenuItemIdentifierEnum.ShowEventsEnabled, AppResources.ShowEvents, "fa-bell", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.ShowEventsEnabled),
+                new MenuItem(MenuItemIdentifierEnum.AlwaysFavorGeolocationData, AppResources.AlwaysFavorGeolocationData, "fa-crosshairs", hasSeparatorAfter: false, hasCheckbox: true, AdvancedSettings.AlwaysFavorGeolocationData)
             };
 
             Settings = new ObservableCollection<MenuItem>(menuItems);

@@ -111,15 +111,15 @@ namespace Velvivio.ViewModel.Settings
         /// </summary>
         public void Initialize()
         {
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Synchronize, AppResources.Synchronize, "fa-cloud-download", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.AppSettings, AppResources.AppSettings, GetAppSettingsIcon(), hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Logs, AppResources.Logs, "fa-file-text-o", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Database, AppResources.Database, "fa-database", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.NetworkRequestCache, AppResources.NetworkRequestCache, "fa-cloud-upload", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.About, AppResources.About, "fa-info", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.CheckUpdates, AppResources.CheckUpdates, "fa-refresh", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Cleanup, AppResources.DeleteDownloadedFiles, "fa-trash", hasNavigationIcon: true, hasCheckbox: false, false));
-            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.AdvancedSettings, AppResources.AdvancedSettings, "fa-cog", hasNavigationIcon: true, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Synchronize, AppResources.Synchronize, "fa-cloud-download", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.AppSettings, AppResources.AppSettings, GetAppSettingsIcon(), hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Logs, AppResources.Logs, "fa-file-text-o", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Database, AppResources.Database, "fa-database", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.NetworkRequestCache, AppResources.NetworkRequestCache, "fa-cloud-upload", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.About, AppResources.About, "fa-info", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.CheckUpdates, AppResources.CheckUpdates, "fa-refresh", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.Cleanup, AppResources.DeleteDownloadedFiles, "fa-trash", hasSeparatorAfter: false, hasCheckbox: false, false));
+            _settingsList.Add(new MenuItem(MenuItemIdentifierEnum.AdvancedSettings, AppResources.AdvancedSettings, "fa-cog", hasSeparatorAfter: false, hasCheckbox: false, false));
 
             RaisePropertyChanged(nameof(SettingsList));
         }
@@ -283,12 +283,12 @@ namespace Velvivio.ViewModel.Settings
             var mailResult = _mailService.ComposeMail(new List<IFileStream> { fileStream }, new string[] { "dev@support.example" }, AppResources.DatabaseMailSubject, bodyBuilder.ToString());
             switch (mailResult)
             {
-                case MailResult.Success:
+                case MailResult.Sent:
                     break;
-                case MailResult.UnableToSend:
+                case MailResult.CannotSend:
                     _userMessageManager.Notifier.ShowSnackbar(AppResources.UnableSendMailDatabase);
                     break;
-                case MailResult.UnsupportedPlatform:
+                case MailResult.NotSupported:
                     _userMessageManager.Notifier.ShowSnackbar(AppResources.SendMailUnsupported);
                     break;
             }

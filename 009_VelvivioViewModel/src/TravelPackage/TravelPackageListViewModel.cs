@@ -206,7 +206,7 @@ namespace Velvivio.ViewModel.TravelPackage
 
                     // The calculated package is offered only when the travel options define a
                     // starting point.
-                    _canAddCalculatedPackage = travelOptionsOrException.R.StartingPoint != StartingPointEnum.Disabled;
+                    _canAddCalculatedPackage = travelOptionsOrException.R.StartingPoint != Model.Travel.StartingPoint.StartingPointEnum.Disabled;
                 }
                 else
                 {

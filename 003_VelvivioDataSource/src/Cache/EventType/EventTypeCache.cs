@@ -34,7 +34,7 @@ namespace Velvivio.DataSource.Cache.EventType
             // Filter and ordering both go to the cache query, and the result keeps that order
             // after building.
             var eventTypes = await _sqliteCache
-                .SelectAsync(predicateExpr, orderExpr)
+                .SelectAsync(predicateExpr, orderExpr, true)
                 .ConfigureAwait(false);
 
             // Mapping runs on the thread pool; no rows gives an empty list.

@@ -10,29 +10,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Intervention
 {
-    /// <summary>
-    /// Cache for service jobs and their sync metadata. Jobs can be listed from their own rows or
-    /// from appointment rows, with optional paging.
-    /// </summary>
-    public interface IInterventionCache : IRemoveCache, IMetadataCache<InterventionMetadataRaw>
-    {
-        Task Insert(InterventionRaw intervention);
-
-        Task Insert(IEnumerable<InterventionRaw> interventions);
-
-        /// <summary>
-        /// Returns a flag telling whether the last page was reached, plus the ordered, possibly
-        /// paged list.
-        /// </summary>
-        Task<Tuple<bool, IList<IIntervention>>?> Select<TKey>(System.Linq.Expressions.Expression<Func<InterventionRaw, bool>> predicateExpr, Func<IIntervention, TKey> order, Func<InterventionRaw, Task<IIntervention?>> builder, IRight<Tuple<int, int>> range);
-
-        Task<Tuple<bool, IList<IIntervention>>?> Select<TKey>(System.Linq.Expressions.Expression<Func<AppointmentRaw, bool>> predicateExpr, Func<IIntervention, TKey> order, Func<AppointmentRaw, Task<IIntervention?>> builder, IRight<Tuple<int, int>> range);
-
-        Task<IIntervention?> Get(Guid id, Func<InterventionRaw, Task<IIntervention?>> builder);
-
-        Task<int> Count();
-    }
-
     public class InterventionCache : IInterventionCache
     {
         private readonly ISQLiteCache _sqliteCache;

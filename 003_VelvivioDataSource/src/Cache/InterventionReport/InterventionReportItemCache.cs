@@ -50,7 +50,7 @@ namespace Velvivio.DataSource.Cache.InterventionReport
             // Ordering is handed to the cache query along with the filter, so the built list keeps
             // the order the query returns.
             var interventionReportItems = await _sqliteCache
-                .SelectAsync(predicateExpr, orderExpr)
+                .SelectAsync(predicateExpr, orderExpr, true)
                 .ConfigureAwait(false);
 
             // Building happens on the thread pool after the query finishes; an empty result yields

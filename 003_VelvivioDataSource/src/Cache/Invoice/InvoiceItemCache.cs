@@ -8,21 +8,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Invoice
 {
-    /// <summary>
-    /// Cache for invoice lines and their sync metadata, backed by the SQLite cache and keyed by the
-    /// line id as a string.
-    /// </summary>
-    public interface IInvoiceItemCache : IRemoveCache, IMetadataCache<InvoiceItemMetadataRaw>
-    {
-        Task Insert(InvoiceItemRaw invoiceItem);
-
-        Task Insert(IEnumerable<InvoiceItemRaw> invoiceItems);
-
-        Task<IList<IInvoiceItem>> Select<TKey>(System.Linq.Expressions.Expression<Func<InvoiceItemRaw, bool>> predicateExpr, System.Linq.Expressions.Expression<Func<InvoiceItemRaw, TKey>> orderExpr, Func<InvoiceItemRaw, IInvoiceItem> builder);
-
-        Task<IInvoiceItem?> Get(Guid id, Func<InvoiceItemRaw, IInvoiceItem> builder);
-    }
-
     public class InvoiceItemCache : IInvoiceItemCache
     {
         private readonly ISQLiteCache _sqliteCache;

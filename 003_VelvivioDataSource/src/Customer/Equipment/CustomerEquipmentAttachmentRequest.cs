@@ -5,7 +5,7 @@ using Velvivio.Model;
 using Velvivio.Model.Customer.Equipment;
 using Velvivio.Model.Customer.Raw;
 using Velvivio.Model.HttpRequest.Base;
-using Velvivio.Resource.Extension;
+using Velvivio.Resource;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;

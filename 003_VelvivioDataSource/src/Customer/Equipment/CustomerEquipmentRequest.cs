@@ -87,7 +87,7 @@ namespace Velvivio.DataSource.Customer.Equipment
         {
             var path = $"command/{IRequestVersion.V1}/client/{info.ClientId}/equipment/{info.Id}";
 
-            var request = HttpRequestFactory.CreateCustomerEquipment(RequestTypeEnum.Update, serverUri, path, info.ToJson(), info.Id,
+            var request = HttpRequestFactory.CreateCustomerEquipment(RequestTypeEnum.Update, serverUri, path, info.ToJson(false), info.Id,
                 info.ClientId, info.MarkId, info.TypeId, info.CategoryId, true);
 
             return await TryExecute(request).ConfigureAwait(false) == RequestResultEnum.Success;

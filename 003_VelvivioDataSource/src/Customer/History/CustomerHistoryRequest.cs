@@ -3,7 +3,7 @@ using Velvivio.DataSource.Cache.Network;
 using Velvivio.DataSource.Customer.History;
 using Velvivio.Model;
 using Velvivio.Model.Customer.Raw;
-using Velvivio.Resource.Extension;
+using Velvivio.Resource;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;

@@ -9,7 +9,7 @@ using Velvivio.Model;
 using Velvivio.Model.HttpRequest.Base;
 using Velvivio.Model.InterventionReport.Attachment;
 using Velvivio.Model.InterventionReport.Attachment.Json;
-using Velvivio.Model.InterventionReport.Report.Pdf;
+using Velvivio.Model.InterventionReport;
 using Velvivio.Resource;
 using Velvivio.Toolkit;
 using Velvivio.Toolkit;

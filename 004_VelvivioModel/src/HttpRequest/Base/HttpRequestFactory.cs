@@ -38,7 +38,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// Request keyed by customer only. CheckIfBodyEmpty is stored as given; this factory does
         /// not inspect the content.
         /// </summary>
-        public static IHttpRequest CreateCustomer(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid customerId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateCustomer(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid customerId, bool checkIfBodyEmpty = true)
         {
             return new HttpCustomerRequest
             {
@@ -59,7 +59,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <summary>
         /// Request for a calendar event, keyed by the event id alone.
         /// </summary>
-        public static IHttpRequest CreateEvent(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid eventId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateEvent(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid eventId, bool checkIfBodyEmpty = true)
         {
             return new HttpEventRequest
             {
@@ -80,7 +80,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// Use this overload when no appointment is involved. It sets AppointmentId to null
         /// explicitly so that the request carries no appointment link.
         /// </summary>
-        public static IHttpRequest CreateIntervention(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionId, Guid customerId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateIntervention(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionId, Guid customerId, bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionRequest
             {
@@ -108,7 +108,7 @@ namespace Velvivio.Model.HttpRequest.Base
                                                       Guid interventionId, 
                                                       Guid customerId, 
                                                       Guid appointmentId, 
-                                                      bool checkIfBodyEmpty)
+                                                      bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionRequest
             {
@@ -131,7 +131,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <summary>
         /// Attachment request scoped to its parent intervention through InterventionId.
         /// </summary>
-        public static IHttpRequest CreateInterventionAttachment(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid attachmentId, Guid interventionId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateInterventionAttachment(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid attachmentId, Guid interventionId, bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionAttachmentRequest
             {
@@ -159,7 +159,7 @@ namespace Velvivio.Model.HttpRequest.Base
                                                                string content,
                                                                Guid equipmentId,
                                                                Guid interventionId,
-                                                               bool checkIfBodyEmpty)
+                                                               bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionEquipmentRequest
             {
@@ -188,7 +188,7 @@ namespace Velvivio.Model.HttpRequest.Base
                                                                  string content,
                                                                  string internalName,
                                                                  Guid interventionId,
-                                                                 bool checkIfBodyEmpty)
+                                                                 bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionCustomFieldRequest
             {
@@ -210,7 +210,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// Only this overload and the other invoice and report variants set AllowCachedRequests.
         /// Every other factory leaves it at its default.
         /// </summary>
-        public static IHttpRequest CreateInvoice(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid invoiceId, bool checkIfBodyEmpty, bool allowCachedRequests)
+        public static IHttpRequest CreateInvoice(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid invoiceId, bool checkIfBodyEmpty = true, bool allowCachedRequests = true)
         {
             return new HttpInvoiceRequest
             {
@@ -274,7 +274,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <summary>
         /// Invoice line item request, keyed by its own id and its parent invoice.
         /// </summary>
-        public static IHttpRequest CreateInvoiceItem(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid invoiceItemId, Guid invoiceId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateInvoiceItem(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid invoiceItemId, Guid invoiceId, bool checkIfBodyEmpty = true)
         {
             return new HttpInvoiceItemRequest
             {
@@ -317,7 +317,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <summary>
         /// Report request with a body and a link to its intervention.
         /// </summary>
-        public static IHttpRequest CreateInterventionReport(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionReportId, Guid interventionId, bool checkIfBodyEmpty, bool allowCachedRequests)
+        public static IHttpRequest CreateInterventionReport(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionReportId, Guid interventionId, bool checkIfBodyEmpty = true, bool allowCachedRequests = false)
         {
             return new HttpInterventionReportRequest
             {
@@ -356,7 +356,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// Links three ids (report, target invoice, intervention) on a separate request type from a
         /// plain report request.
         /// </summary>
-        public static IHttpRequest TransferInterventionReportToInvoice(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionReportId, Guid invoiceId, Guid interventionId, bool checkIfBodyEmpty)
+        public static IHttpRequest TransferInterventionReportToInvoice(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid interventionReportId, Guid invoiceId, Guid interventionId, bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionReportTransferRequest
             {
@@ -401,7 +401,7 @@ namespace Velvivio.Model.HttpRequest.Base
         /// <summary>
         /// Report attachment request scoped to its report.
         /// </summary>
-        public static IHttpRequest CreateInterventionReportAttachment(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid attachmentId, Guid interventionReportId, bool checkIfBodyEmpty)
+        public static IHttpRequest CreateInterventionReportAttachment(RequestTypeEnum type, Uri baseAddress, string requestUrl, string content, Guid attachmentId, Guid interventionReportId, bool checkIfBodyEmpty = true)
         {
             return new HttpInterventionReportAttachmentRequest
             {

@@ -430,7 +430,7 @@ namespace Velvivio.Service.Cache.Network
                 // travels through the Polly context under the key "token", which is why the lambda
                 // reads it from the context instead of capturing a variable.
                 var httpResult = await RequestPolicy
-                    .RefreshTokenPolicy(r => r.IsLeft && r.L.Status == 401, () => _authenticationService.GetTokenAsString(false))
+                    .RefreshTokenPolicy<ILeft<Model.Authentication.HttpResult<object>>>(r => r.IsLeft && r.L.Status == 401, () => _authenticationService.GetTokenAsString(false))
                     .ExecuteAsync(async context =>
                     {
                         var tokenAsString = string.Empty;

@@ -6,7 +6,7 @@ using Velvivio.DataSource.Cache.Part;
 using Velvivio.DataSource.Catalog;
 using Velvivio.Model;
 using Velvivio.Model.Catalog.Raw;
-using Velvivio.Service.Cache.Pat;
+using Velvivio.Service.Cache.Part;
 using Velvivio.Service.Settings;
 
 namespace Velvivio.Service.Cache.Part

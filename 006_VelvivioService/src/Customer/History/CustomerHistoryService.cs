@@ -1,6 +1,6 @@
 using Velvivio.DataSource.Cache.Customer.History;
 using Velvivio.Model.Customer.History;
-using Velvivio.Model.Customer.History.Mutable;
+using Velvivio.Model.Customer.History;
 using Velvivio.Model.Customer.Raw;
 using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Toolkit.Extensions;

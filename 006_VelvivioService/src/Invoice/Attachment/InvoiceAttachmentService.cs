@@ -40,8 +40,8 @@ namespace Velvivio.Service.Invoice.Attachment
             // than inside the predicate for every row.
             var sInvoiceId = invoiceId.ToString();
             return await _attachmentCache.Select(
-                predicate: e => e.InvoiceId == sInvoiceId,
-                converter: BuildAttachmentInfo)
+                predicateExpr: e => e.InvoiceId == sInvoiceId,
+                builder: BuildAttachmentInfo)
                 .ConfigureAwait(false);
         }
 
@@ -49,7 +49,7 @@ namespace Velvivio.Service.Invoice.Attachment
         {
             return await _attachmentCache.Find(
                 id: attachmentId,
-                converter: BuildAttachmentInfo)
+                builder: BuildAttachmentInfo)
                 .ConfigureAwait(false);
         }
 
@@ -114,8 +114,8 @@ namespace Velvivio.Service.Invoice.Attachment
 
             return await _attachmentRequest.Update(
                 serverUri: serverUri,
-                info: attachment,
-                fileBytes: fileBytes)
+                attachment: attachment,
+                fileContent: fileBytes)
                 .ConfigureAwait(false);
         }
 
@@ -136,8 +136,8 @@ namespace Velvivio.Service.Invoice.Attachment
             
             if (!await _attachmentRequest.New(
                 serverUri: serverUri, 
-                info: attachment, 
-                fileBytes: fileBytes)
+                attachment: attachment, 
+                fileContent: fileBytes)
                 .ConfigureAwait(false))
             {
                 return false;
@@ -154,8 +154,8 @@ namespace Velvivio.Service.Invoice.Attachment
             // Null file bytes send only the details, leaving the server file as it is.
             if (!await _attachmentRequest.Update(
                 serverUri: serverUri,
-                info: attachment,
-                fileBytes: null)
+                attachment: attachment,
+                fileContent: null)
                 .ConfigureAwait(false))
             {
                 return false;
@@ -176,7 +176,7 @@ namespace Velvivio.Service.Invoice.Attachment
 
             if (!await _attachmentRequest.Delete(
                 serverUri: serverUri,
-                info: attachment)
+                attachment: attachment)
                 .ConfigureAwait(false))
             {
                 return false;

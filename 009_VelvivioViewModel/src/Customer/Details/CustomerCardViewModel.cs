@@ -335,7 +335,7 @@ namespace Velvivio.ViewModel.Customer.Details
                         this.IsActionRunning = false;
                         // A failed user lookup leaves intervention creation disabled rather than
                         // raising an error.
-                        this.CanCreateIntervention = user.IsRight && user.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.CreateInterventionsMobile);
+                        this.CanCreateIntervention = user.IsRight && user.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.CreateInterventionsMobile);
                         // A customer with tenants, or one that is a tenant of another, cannot be
                         // switched to edit mode from this card.
                         this.IsEnabledChange = !this.CustomerViewModel.HasTenants && this.CustomerViewModel.TenantOf is null;

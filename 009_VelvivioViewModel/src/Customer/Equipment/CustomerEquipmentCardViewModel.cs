@@ -983,37 +983,37 @@ namespace Velvivio.ViewModel.Customer.Equipment
             // Index 0 is treated like -1, as "nothing chosen", so the first entry of each list
             // never takes part in the name. Example: mark 2, type 0, category 3 gives "<mark>
             // <category>" through the third rule below.
-            if (MarkIndex.IsNotEquals(-1, 0) && TypeIndex.IsNotEquals(-1, 0) && CategoryIndex.IsNotEquals(-1, 0))
+            if (MarkIndex.IsNotEquals(new[] { -1, 0 }) && TypeIndex.IsNotEquals(new[] { -1, 0 }) && CategoryIndex.IsNotEquals(new[] { -1, 0 }))
             {
                 name = Marks[MarkIndex].Name + " " + Types[TypeIndex].Name + " " + Categories[CategoryIndex].Name;
             }
 
-            if (MarkIndex.IsEquals(-1, 0) && TypeIndex.IsNotEquals(-1, 0) && CategoryIndex.IsNotEquals(-1, 0))
+            if (MarkIndex.IsEquals(new[] { -1, 0 }) && TypeIndex.IsNotEquals(new[] { -1, 0 }) && CategoryIndex.IsNotEquals(new[] { -1, 0 }))
             {
                 name = Types[TypeIndex].Name + " " + Categories[CategoryIndex].Name;
             }
 
-            if (MarkIndex.IsNotEquals(-1, 0) && TypeIndex.IsEquals(-1, 0) && CategoryIndex.IsNotEquals(-1, 0))
+            if (MarkIndex.IsNotEquals(new[] { -1, 0 }) && TypeIndex.IsEquals(new[] { -1, 0 }) && CategoryIndex.IsNotEquals(new[] { -1, 0 }))
             {
                 name = Marks[MarkIndex].Name + " " + Categories[CategoryIndex].Name;
             }
 
-            if (MarkIndex.IsNotEquals(-1, 0) && TypeIndex.IsNotEquals(-1, 0) && CategoryIndex.IsEquals(-1, 0))
+            if (MarkIndex.IsNotEquals(new[] { -1, 0 }) && TypeIndex.IsNotEquals(new[] { -1, 0 }) && CategoryIndex.IsEquals(new[] { -1, 0 }))
             {
                 name = Marks[MarkIndex].Name + " " + Types[TypeIndex].Name;
             }
 
-            if (MarkIndex.IsNotEquals(-1, 0) && TypeIndex.IsEquals(-1, 0) && CategoryIndex.IsEquals(-1, 0))
+            if (MarkIndex.IsNotEquals(new[] { -1, 0 }) && TypeIndex.IsEquals(new[] { -1, 0 }) && CategoryIndex.IsEquals(new[] { -1, 0 }))
             {
                 name = Marks[MarkIndex].Name ?? "";
             }
 
-            if (MarkIndex.IsEquals(-1, 0) && TypeIndex.IsNotEquals(-1, 0) && CategoryIndex.IsEquals(-1, 0))
+            if (MarkIndex.IsEquals(new[] { -1, 0 }) && TypeIndex.IsNotEquals(new[] { -1, 0 }) && CategoryIndex.IsEquals(new[] { -1, 0 }))
             {
                 name = Types[TypeIndex].Name ?? "";
             }
 
-            if (MarkIndex.IsEquals(-1, 0) && TypeIndex.IsEquals(-1, 0) && CategoryIndex.IsNotEquals(-1, 0))
+            if (MarkIndex.IsEquals(new[] { -1, 0 }) && TypeIndex.IsEquals(new[] { -1, 0 }) && CategoryIndex.IsNotEquals(new[] { -1, 0 }))
             {
                 name = Categories[CategoryIndex].Name ?? "";
             }

@@ -198,11 +198,11 @@ namespace Velvivio.ViewModel.Intervention.Detail
                     HasAttachments = Attachments.Any();
                     CountAttachments = Attachments.Count > 0 ? Attachments.Count.ToString() : string.Empty;
 
-                    // Editing is allowed with the extended-edit right or when the connected user
+                    // Editing is allowed with the attachment-edit right or when the connected user
                     // created the job.
                     CanEditAttachments =
                         _connectedUser.AuthorizedActions.Contains(UserAuthorizedActionEnum
-                            .InternInterventionEditCustom4) ||
+                            .EditAttachmentsInterventionsMobile) ||
                         _intervention.Owner?.Id == _connectedUser.Id;
 
                     SortAttachments();
@@ -364,7 +364,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
                 _attachmentMessagingService.BindAttachmentNameConfirmed(async (sender, arg) =>
                 {
                     attachment.Name = BuildAttachmentName(arg);
-                    attachment.FileExtension = result.R.newExtension;
+                    attachment.FileExtension = result.R.Item3;
 
                     if (!await AddAttachment(attachment))
                     {
@@ -374,7 +374,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
                     await _navigationManager.ShowModalPrevious(1);
                 });
 
-                await _navigationManager.ShowInterventionAttachmentValidationPopup(result.R.newTempPath, result.R.name,
+                await _navigationManager.ShowInterventionAttachmentValidationPopup(result.R.Item1, result.R.Item2,
                     Attachments.Select(p => p.Attachment).ToList());
             }
             finally

@@ -243,7 +243,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             // The user may edit if they own the intervention or hold the permission for all
             // interventions; with no owner, only the permission counts.
             this.CanEditCustomFields = this._intervention.Owner?.Id == connectedUser.Id
-                || connectedUser.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditCustomFieldsInterventionsMobile);
+                || connectedUser.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditCustomFieldsInterventionsMobile);
         }
 
         /// <summary>

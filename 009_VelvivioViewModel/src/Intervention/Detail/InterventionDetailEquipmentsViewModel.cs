@@ -313,7 +313,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
                     // arrive.
                     this._connectedUser = connectedUser.R;
                     this.CanEditEquipments = this._intervention.Owner?.Id == connectedUser.R.Id
-                        || connectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditEquipmentsInterventionsMobile);
+                        || connectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditEquipmentsInterventionsMobile);
 
                     // Loads list of equipments
                     List<IInterventionEquipmentViewModel> viewModels = new List<IInterventionEquipmentViewModel>();

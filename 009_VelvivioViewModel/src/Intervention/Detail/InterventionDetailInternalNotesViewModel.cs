@@ -178,7 +178,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             this.InternalNotes = this._intervention.InternalNotes.EnsureValidHtml();
             // Editing needs ownership or the permission for all interventions' notes; an
             // intervention with no owner needs the permission.
-            this.CanEditInternalNotes = intervention.Owner?.Id == connectedUser.Id || connectedUser.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditInternalNotesInterventionsMobile);
+            this.CanEditInternalNotes = intervention.Owner?.Id == connectedUser.Id || connectedUser.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditInternalNotesInterventionsMobile);
         }
 
         /// <summary>

@@ -210,7 +210,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             // equipment changes, and the user either holds the change-equipment right or owns the
             // intervention.
             if (!Configuration.IsReadonly && _intervention.CanChangeEquipment &&
-                (_connectedUser.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditEquipmentsInterventionsMobile) ||
+                (_connectedUser.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditEquipmentsInterventionsMobile) ||
                  _intervention.Owner?.Id == _connectedUser.Id))
             {
                 buttons.Add(AppResources.ActionUnlinkEquipment);

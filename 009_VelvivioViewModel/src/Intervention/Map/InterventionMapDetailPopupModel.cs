@@ -224,7 +224,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                                     ).ConfigureAwait(false);
 
                                     // Display appropriate message to end-user
-                                    switch (response.R.Status.Value.ToEnum())
+                                    switch (InterventionStatusHelper.ToEnum(response.R.Status.Value))
                                     {
                                         // An intervention that has ended can no longer be
                                         // scheduled. WaitingForPayment, Processed and Paid share one
@@ -244,7 +244,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                                             // The appointment exists on the server but already has
                                             // a status, so the booking was overtaken by another
                                             // change to that appointment.
-                                            if (response.R.Appointments.Any(t => t.Id == e.L.Id.ToString() && t.Status.Value.ToEnum() != AppointmentStatusEnum.Unknown))
+                                            if (response.R.Appointments.Any(t => t.Id == e.L.Id.ToString() && AppointmentStatusHelper.ToEnum(t.Status.Value) != AppointmentStatusEnum.Unknown))
                                             {
                                                 await _userMessageManager.Dialog.DisplayAlert(AppResources.ActionScheduleAppointment, AppResources.NewAppointmentIsInterruptedDueToStatusAppointment, AppResources.Ok);
                                             }
@@ -280,7 +280,7 @@ namespace Velvivio.ViewModel.Intervention.Map
 
                                     // The local status is aligned with the server after messaging,
                                     // whichever branch was taken above.
-                                    _intervention.UpdateStatus(response.R.Status.Value.ToEnum());
+                                    _intervention.UpdateStatus(InterventionStatusHelper.ToEnum(response.R.Status.Value));
 
                                     // Send update message
                                     _interventionMessagingService.OnUpdateIntervention(this, _intervention);

@@ -160,7 +160,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                 {
                     var locationExtended = intervention.Contact.Location == null
                         ? await _geocodingService.GetLocation(intervention.Contact.Address).RunOnThread()
-                        : new LocationExtended(intervention.Contact.Location);
+                        : new LocationExtended(intervention.Contact.Location, false);
                     // Empty geocoding results are skipped. An intervention whose location equals
                     // an existing pin's is dropped, so the first one seen at a point wins.
                     if (!locationExtended.IsEmpty && pins.All(p => !locationExtended.Location.Equals(new Model.Global.Location(p.Position.Longitude, p.Position.Latitude))))

@@ -121,7 +121,7 @@ namespace Velvivio.ViewModel.InterventionReport.Attachment
                         break;
                     }
                 case ActionSheetEnum.Update:
-                    await _navigationManager.ShowEditInterventionReportAttachment(Attachment, canModify: false);
+                    await _navigationManager.ShowEditInterventionReportAttachment(Attachment, false);
                     break;
                 case ActionSheetEnum.EditContent:
                     // The type is checked again because only PDF content can be edited, even

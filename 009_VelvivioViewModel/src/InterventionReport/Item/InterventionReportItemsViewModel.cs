@@ -1,18 +1,18 @@
 using Velvivio.Model.Document;
-using Velvivio.Model.Document.Item;
+using Velvivio.Model.Document.Attachment;
 using Velvivio.Model.Intervention;
 using Velvivio.Model.Intervention.Status;
 using Velvivio.Model.InterventionReport;
 using Velvivio.Model.InterventionReport.Item;
 using Velvivio.Model.InterventionReport.ItemType;
-using Velvivio.Model.ToolkitDrawing;
+using Velvivio.Model;
 using Velvivio.Model.User;
 using Velvivio.Model.User.AuthorizedAction;
 using Velvivio.Service.Cache.Network;
-using Velvivio.Service.Document.Item;
+using Velvivio.Service;
 using Velvivio.Service.Intervention;
 using Velvivio.Service.InterventionReport;
-using Velvivio.Service.RegulatoryNote;
+using Velvivio.Service.Cache;
 using Velvivio.Service.Travel;
 using Velvivio.Service.User;
 using Velvivio.ViewModel.InterventionReport.Item.Factory;
@@ -475,7 +475,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             _documentItemMessagingService.BindSelectItemType(async (sender,
                                                                     arg) =>
                                                              {
-                                                                 switch (arg.ItemType.ToEnum())
+                                                                 switch (InterventionReportItemTypeHelper.ToEnum(arg.ItemType))
                                                                  {
                                                                      case InterventionReportItemTypeEnum.TravelPackage:
                                                                         {
@@ -1105,7 +1105,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
             {
                 case ViewSourceEnum.Planning:
                     {
-                        await _navigationManager.ShowHome(fromValidation: true);
+                        await _navigationManager.ShowHome(true);
                     }
                     break;
 

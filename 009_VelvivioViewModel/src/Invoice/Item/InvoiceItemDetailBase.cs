@@ -41,6 +41,11 @@ namespace Velvivio.ViewModel.Invoice.Item
         protected bool IsMultiRepairmen { get; private set; }
         protected bool IsNewItem { get; private set; }
         protected bool IsUpdated { get; set; }
+        /// <summary>
+        /// Results of the last parse of Quantity and UnitPrice made by Validate.
+        /// </summary>
+        protected bool IsQuantityParsed { get; set; }
+        protected bool IsUnitPriceParsed { get; set; }
 
         public bool IsActionRunning
         {
@@ -213,14 +218,14 @@ namespace Velvivio.ViewModel.Invoice.Item
 
             var (key, value) = _taxRatesDictionary.SingleOrDefault(x => Math.Abs(x.Key - vat) < double.Epsilon);
             // A missing key gives a default pair with a null label, which marks "not found".
-            return value != null ? _taxRatesDictionary.IndexOf(key) : GetIndexOfHighestTaxRate();
+            return value != null ? _taxRatesDictionary.Keys.ToList().IndexOf(key) : GetIndexOfHighestTaxRate();
         }
 
         protected int GetIndexOfHighestTaxRate()
         {
             // Throws if the dictionary is empty.
             var highestTaxRate = _taxRatesDictionary.OrderBy(x => x.Key).Last();
-            return _taxRatesDictionary.IndexOf(highestTaxRate.Key);
+            return _taxRatesDictionary.Keys.ToList().IndexOf(highestTaxRate.Key);
         }
 
         protected bool TryGetTaxRate(out float taxRate)

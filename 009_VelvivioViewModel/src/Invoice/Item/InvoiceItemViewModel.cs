@@ -241,12 +241,12 @@ namespace Velvivio.ViewModel.Invoice.Item
                 // changed, or validated lines. Lines with no creator are open to all.
                 return _isMultiRepairmen
                     ?
-                    connectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) && connectedUser.R.Id != modifierId && item.Validator != null ||
-                    connectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) && connectedUser.R.Id == modifierId ||
+                    connectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) && connectedUser.R.Id != modifierId && item.Validator != null ||
+                    connectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) && connectedUser.R.Id == modifierId ||
                     item.Creator == null || connectedUser.R.Id == creatorId && creatorId == modifierId ||
                     connectedUser.R.Id == creatorId && creatorId != modifierId && item.Validator != null
                     :
-                    connectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) ||
+                    connectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.EditEntriesOtherCollaborators) ||
                     item.Creator == null ||
                     connectedUser.R.Id == creatorId;
             }
@@ -261,7 +261,7 @@ namespace Velvivio.ViewModel.Invoice.Item
 
             if (connectedUser.IsRight)
             {
-                return connectedUser.R.AuthorizedActions.Contains(AuthorizedAction.UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators) ||
+                return connectedUser.R.AuthorizedActions.Contains(Model.User.AuthorizedAction.UserAuthorizedActionEnum.DeleteEntriesOtherCollaborators) ||
                        item.Creator == null ||
                        connectedUser.R.Id == creatorId;
             }

@@ -621,7 +621,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                     await _navigationManager.ShowLaborPricesSearchView(true);
                     break;
                 case ActionSheetEnum.TravelPackage:
-                    await _navigationManager.ShowTravelPackagesSearchView(true, manualAdded: true);
+                    await _navigationManager.ShowTravelPackagesSearchView(true, true);
                     break;
                 case ActionSheetEnum.Comment:
                     IsActionRunning = true;
@@ -1261,7 +1261,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                     await _navigationManager.ShowPrevious<IActivityView>();
                     break;
                 case ViewSourceEnum.Planning:
-                    await _navigationManager.ShowHome(cleanNavigation: true);
+                    await _navigationManager.ShowHome(true);
                     break;
             }
         }

@@ -9,6 +9,6 @@ namespace Velvivio.ViewModel.Messaging.ActionInProgress
 	{
 		void BindAction(object subscriber, Action<object, bool> callback);
 
-		void OnAction(object sender, bool flag);
+		void OnAction(object sender, bool flag = false);
 	}
 }

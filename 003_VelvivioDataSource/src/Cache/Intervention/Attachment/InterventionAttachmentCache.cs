@@ -8,20 +8,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Intervention.Attachment
 {
-    /// <summary>
-    /// Cache for service job attachment descriptions and their sync metadata.
-    /// </summary>
-    public interface IInterventionAttachmentCache : IRemoveCache, IMetadataCache<InterventionAttachmentMetadataRaw>
-    {
-        Task Insert(IEnumerable<InterventionAttachmentRaw> attachments);
-
-        Task Insert(InterventionAttachmentRaw attachment);
-
-        Task<IList<IInterventionAttachmentInfo>> Select(System.Linq.Expressions.Expression<Func<InterventionAttachmentRaw, bool>> predicateExpr, Func<InterventionAttachmentRaw, IInterventionAttachmentInfo> builder);
-
-        Task<IInterventionAttachmentInfo?> Find(Guid id, Func<InterventionAttachmentRaw, IInterventionAttachmentInfo> builder);
-    }
-
     public class InterventionAttachmentCache : IInterventionAttachmentCache
     {
         private readonly ISQLiteCache _sqliteCache;

@@ -7,27 +7,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Intervention.CustomField
 {
-    /// <summary>
-    /// Cache for the custom fields of a service job. One row holds the whole field list for a job,
-    /// and it keeps no sync metadata.
-    /// </summary>
-    public interface IInterventionCustomFieldCache : IRemoveCache
-    {
-        Task Insert(IEnumerable<InterventionCustomFieldsRaw> customFields);
-
-        Task Insert(InterventionCustomFieldsRaw customFields);
-
-        /// <summary>
-        /// Never returns null: a missing row gives an empty list.
-        /// </summary>
-        Task<IList<IInterventionCustomField>> Find(Guid id, Func<InterventionCustomFieldsRaw, IList<IInterventionCustomField>> builder);
-
-        /// <summary>
-        /// Takes the job id as a string, unlike the Guid-based removal in the other caches.
-        /// </summary>
-        Task Remove(string interventionId);
-    }
-
     public class InterventionCustomFieldCache : IInterventionCustomFieldCache
     {
         private readonly ISQLiteCache _sqliteCache;

@@ -8,21 +8,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Intervention.Equipment
 {
-    /// <summary>
-    /// Cache for service job equipment and its sync metadata.
-    /// </summary>
-    public interface IInterventionEquipmentCache : IRemoveCache, IMetadataCache<InterventionEquipmentMetadataRaw>
-    {
-        Task Insert(InterventionEquipmentRaw equipment);
-
-        Task Insert(IEnumerable<InterventionEquipmentRaw> equipments);
-
-        /// <summary>
-        /// The builder is asynchronous and is run for every selected row.
-        /// </summary>
-        Task<IList<IInterventionEquipmentInfo>> Select(System.Linq.Expressions.Expression<Func<InterventionEquipmentRaw, bool>> predicateExpr, Func<InterventionEquipmentRaw, Task<IInterventionEquipmentInfo>> builder);
-    }
-
     public class InterventionEquipmentCache : IInterventionEquipmentCache
     {
         private readonly ISQLiteCache _sqliteCache;

@@ -8,21 +8,6 @@ using System.Threading.Tasks;
 
 namespace Velvivio.DataSource.Cache.Invoice.Attachment
 {
-    /// <summary>
-    /// Cache for invoice attachment descriptions and their sync metadata, keyed by the attachment
-    /// id as a string.
-    /// </summary>
-    public interface IInvoiceAttachmentCache : IRemoveCache, IMetadataCache<InvoiceAttachmentMetadataRaw>
-    {
-        Task Insert(IEnumerable<InvoiceAttachmentRaw> attachmentInfos);
-
-        Task Insert(InvoiceAttachmentRaw attachmentInfo);
-
-        Task<IList<IInvoiceAttachmentInfo>> Select(System.Linq.Expressions.Expression<Func<InvoiceAttachmentRaw, bool>> predicateExpr, Func<InvoiceAttachmentRaw, IInvoiceAttachmentInfo> builder);
-
-        Task<IInvoiceAttachmentInfo> Find(Guid id, Func<InvoiceAttachmentRaw, IInvoiceAttachmentInfo> builder);
-    }
-
     public class InvoiceAttachmentCache : IInvoiceAttachmentCache
     {
         private readonly ISQLiteCache _sqliteCache;

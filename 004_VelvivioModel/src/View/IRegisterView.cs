@@ -1,0 +1,9 @@
+namespace Velvivio.Model.View
+{
+    /// <summary>
+    /// Creates an account.
+    /// </summary>
+    public interface IRegisterView : IView
+    {
+    }
+}

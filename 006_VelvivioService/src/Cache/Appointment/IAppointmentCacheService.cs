@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Appointment
+{
+	public interface IAppointmentCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Catalog
+{
+	public interface ICatalogCacheService : ICacheService
+	{
+	}
+}

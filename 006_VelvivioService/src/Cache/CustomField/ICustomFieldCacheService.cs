@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.CustomField
+{
+	public interface ICustomFieldCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Customer.Equipment
+{
+	public interface ICustomerEquipmentTypeCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Customer.History
+{
+	public interface ICustomerHistoryCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Customer
+{
+	public interface ICustomerCacheService : ICacheService
+	{
+	}
+}

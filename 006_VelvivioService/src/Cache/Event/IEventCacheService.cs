@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Event
+{
+	public interface IEventCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.EventType
+{
+	public interface IEventTypeCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Intervention.Attachment
+{
+	public interface IInterventionAttachmentCacheService : ICacheService
+	{
+	}
+}

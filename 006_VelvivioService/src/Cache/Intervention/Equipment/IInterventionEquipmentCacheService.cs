@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Intervention.Equipment
+{
+	public interface IInterventionEquipmentCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Intervention
+{
+	public interface IInterventionCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.InterventionReport.Attachment
+{
+	public interface IInterventionReportAttachmentCacheService : ICacheService
+	{
+	}
+}

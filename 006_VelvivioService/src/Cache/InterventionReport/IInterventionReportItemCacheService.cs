@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.InterventionReport
+{
+	public interface IInterventionReportItemCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.InterventionType
+{
+	public interface IInterventionTypeCacheService : ICacheService
+	{
+	}
+}

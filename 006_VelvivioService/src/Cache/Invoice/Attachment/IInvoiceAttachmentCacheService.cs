@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Invoice.Attachment
+{
+	public interface IInvoiceAttachmentCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Invoice
+{
+	public interface IInvoiceItemCacheService : ICacheService
+	{
+	}
+}

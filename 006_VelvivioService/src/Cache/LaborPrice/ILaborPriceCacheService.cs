@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.LaborPrice
+{
+	public interface ILaborPriceCacheService : ICacheService
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Part
+{
+	public interface IPartPictureCacheService : ICacheService
+	{
+	}
+}

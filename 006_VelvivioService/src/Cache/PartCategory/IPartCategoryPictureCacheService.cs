@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.PartCategory
+{
+	public interface IPartCategoryPictureCacheService : ICacheService
+	{
+	}
+}

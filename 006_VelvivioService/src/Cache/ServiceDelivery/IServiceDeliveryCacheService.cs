@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.ServiceDelivery
+{
+	public interface IServiceDeliveryCacheService : ICacheService
+	{
+	}
+}

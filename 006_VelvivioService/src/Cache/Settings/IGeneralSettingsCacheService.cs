@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Settings
+{
+	public interface IGeneralSettingsCacheService : ICacheService
+	{
+	}
+}

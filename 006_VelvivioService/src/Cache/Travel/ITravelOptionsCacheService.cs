@@ -1,0 +1,6 @@
+namespace Velvivio.Service.Cache.Travel
+{
+	public interface ITravelOptionsCacheService : ICacheService
+	{
+	}
+}
