@@ -104,7 +104,7 @@ using Velvivio.Service.Cache.Metadata;
 using Velvivio.Service.Cache.Network;
 using Velvivio.Service.Cache.Part;
 using Velvivio.Service.Cache.PartCategory;
-using Velvivio.Service.Cache.Pat;
+using Velvivio.Service.Cache.Part;
 using Velvivio.Service.Cache.ServiceDelivery;
 using Velvivio.Service.Cache.Settings;
 using Velvivio.Service.Cache.Travel;

@@ -50,7 +50,7 @@ namespace Velvivio.Toolkit.Extensions
         /// Repositions one item that has already changed, assuming the rest of the collection is
         /// still in order.
         /// </summary>
-        public static void Sort<TSource, TKey>(this ObservableCollection<TSource> collection, TSource item, Func<TSource, TKey> keySelector, bool isAscending)
+        public static void Sort<TSource, TKey>(this ObservableCollection<TSource> collection, TSource item, Func<TSource, TKey> keySelector, bool isAscending = true)
         {
             var orderedView = isAscending
                                 ? collection.OrderBy(keySelector).ToList()
@@ -101,7 +101,7 @@ namespace Velvivio.Toolkit.Extensions
             collection.Insert(newIndex, item);
         }
 
-        public static void AddSorted<TSource, TKey>(this ObservableCollection<TSource> collection, TSource item, Func<TSource, TKey> keySelector, bool isAscending)
+        public static void AddSorted<TSource, TKey>(this ObservableCollection<TSource> collection, TSource item, Func<TSource, TKey> keySelector, bool isAscending = true)
         {
             collection.AddSorted(new List<TSource> { item }, keySelector, isAscending);
         }

@@ -19,7 +19,7 @@ namespace Velvivio.View.Controls
     {
         public override AgendaAppointmentItemStyle SelectAppointmentItemStyle(AgendaAppointmentItem item)
         {
-            IAppointment appointment = item.Appointment;
+            Telerik.XamarinForms.Input.IAppointment appointment = item.Appointment;
             if (appointment is CalendarInterventionAppointment interventionAppointment)
             {
                 // Title colour on the first platform argument is derived from the entry colour at

@@ -73,7 +73,7 @@ namespace Velvivio.View.Customer
                     // only when the search box has text.
                     if (!CustomerSearch.Text.IsNullOrEmpty())
                     {
-                        _customerSearchViewModel.ExecuteSearch(_customerSearchViewModel.Search, showOffLine: true, useCache: true);
+                        _customerSearchViewModel.ExecuteSearch(_customerSearchViewModel.Search, true, true);
                     }
                 });
             }

@@ -1,6 +1,6 @@
 using Velvivio.Model.View;
 using Velvivio.Service.Messaging.Cache;
-using Velvivio.Service.Messaging.Navigation;
+using Velvivio.Service.Messaging.Cache;
 using Velvivio.ViewModel.LaborPrice;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

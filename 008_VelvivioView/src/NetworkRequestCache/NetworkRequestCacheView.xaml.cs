@@ -1,8 +1,8 @@
 using Autofac;
 using Velvivio.Model.View;
-using Velvivio.Resource.Localization;
+using Velvivio.Resource;
 using Velvivio.Service.Messaging.Cache;
-using Velvivio.Service.Messaging.Navigation;
+using Velvivio.Service.Messaging.Cache;
 using Velvivio.ViewModel.NetworkRequestCache;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;

@@ -44,6 +44,14 @@ namespace Velvivio.View.Planning
         }
 
         #endregion
+
+        /// <summary>
+        ///     Refresh data
+        /// </summary>
+        public async System.Threading.Tasks.Task RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum refreshType)
+        {
+            await ViewModel.RefreshScheduledTasks(refreshType).ConfigureAwait(true);
+        }
         
         #region Handles methods
 
@@ -76,8 +84,8 @@ namespace Velvivio.View.Planning
 
         private async void OnDateSelected(object sender, DateChangedEventArgs e)
         {
-            // Reloads on a date change only while the list view is the active planning view.
-            if (_planningViewManager.CurrentView != PlanningViewEnum.List)
+            // Reloads on a date change only while the done view is the active planning view.
+            if (_planningViewManager.CurrentView != PlanningViewEnum.Done)
                 return;
 
             await RefreshScheduledTasks(ScheduledTaskRefreshTypeEnum.DateSelected);

@@ -35,7 +35,6 @@ using TaskExtension = Velvivio.Toolkit.Extensions.TaskExtension;
 
 namespace Velvivio.View.Planning
 {
-    [XamlFilePath("Planning\\PlanningView.xaml")]
     public partial class PlanningView : TabbedPage, IPlanningView
     {
         private readonly IUserMessageManager _userMessageManager;

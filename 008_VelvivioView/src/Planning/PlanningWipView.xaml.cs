@@ -8,7 +8,7 @@ using Velvivio.ViewModel.Planning;
 using Velvivio.Toolkit.Extensions;
 using Velvivio.Toolkit.Network;
 using Velvivio.ViewModel.ScheduledTask;
-using Velvivio.Resource.Localization;
+using Velvivio.Resource;
 using Telerik.XamarinForms.DataControls.ListView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,7 @@
 // Stand-in for Telerik UI for Xamarin RadListView: a plain Xamarin.Forms ListView whose taps and pull-to-refresh come out as Telerik's events.
 using System;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using Telerik.XamarinForms.DataControls.ListView;
 
 namespace Telerik.XamarinForms.DataControls
@@ -10,7 +12,22 @@ namespace Telerik.XamarinForms.DataControls
         {
             base.ItemTapped += (sender, e) => ItemTapped?.Invoke(this, new ItemTapEventArgs(e.Item));
             Refreshing += (sender, e) => PullToRefreshRequested?.Invoke(this, new PullToRefreshRequestedEventArgs());
+            SelectedItems.CollectionChanged += (sender, e) => SelectionChanged?.Invoke(this, e);
+            ItemSelected += (sender, e) =>
+            {
+                if (e.SelectedItem != null && !SelectedItems.Contains(e.SelectedItem))
+                {
+                    SelectedItems.Clear();
+                    SelectedItems.Add(e.SelectedItem);
+                }
+            };
         }
+
+        /// <summary>The selected rows' items (one at most here).</summary>
+        public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
+
+        /// <summary>Raised when SelectedItems changes.</summary>
+        public event NotifyCollectionChangedEventHandler SelectionChanged;
 
         /// <summary>Raised when a row is tapped, with the row's item.</summary>
         public new event EventHandler<ItemTapEventArgs> ItemTapped;

@@ -118,34 +118,26 @@ namespace Velvivio.Host.Platform
             {
                 changed |= EnablePlatform(element);
             }
-            var page = window;
-            while (page != null)
+            // The window fills the screen; containers lay out their own pages (a flyout page by the
+            // bounds its renderer would give), and the page shown lays out its new elements.
+            if (window.Bounds != HostPlatform.Screen)
             {
-                if (page is IFlyoutPageController flyoutController)
+                window.Layout(HostPlatform.Screen);
+                changed = true;
+            }
+            foreach (var flyout in window.Descendants().Prepend(window).OfType<FlyoutPage>())
+            {
+                IFlyoutPageController controller = flyout;
+                var flyoutBounds = new Rectangle(0, 0, HostPlatform.Screen.Width * 0.8, HostPlatform.Screen.Height);
+                if (controller.FlyoutBounds != flyoutBounds || controller.DetailBounds != HostPlatform.Screen)
                 {
-                    flyoutController.FlyoutBounds = new Rectangle(0, 0, HostPlatform.Screen.Width * 0.8, HostPlatform.Screen.Height);
-                    flyoutController.DetailBounds = HostPlatform.Screen;
-                }
-                if (page.Bounds != HostPlatform.Screen)
-                {
-                    page.Layout(HostPlatform.Screen);
+                    controller.FlyoutBounds = flyoutBounds;
+                    controller.DetailBounds = HostPlatform.Screen;
+                    flyout.ForceLayout();
                     changed = true;
                 }
-                var inner = Innermost(page);
-                if (inner == page)
-                {
-                    page.ForceLayout();
-                    break;
-                }
-                page = page switch
-                {
-                    FlyoutPage flyout => flyout.IsPresented ? flyout.Flyout : flyout.Detail,
-                    NavigationPage navigation => navigation.CurrentPage,
-                    TabbedPage tabbed => tabbed.CurrentPage,
-                    CarouselPage carousel => carousel.CurrentPage,
-                    _ => null,
-                };
             }
+            Innermost(window)?.ForceLayout();
             return changed;
         }
 

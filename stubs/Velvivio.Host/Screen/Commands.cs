@@ -18,6 +18,8 @@ using Xamarin.Forms.Internals;
 
 namespace Velvivio.Host.Screen
 {
+    using View = Xamarin.Forms.View;
+
     public static class Commands
     {
         /// <summary>Runs one command; returns what went wrong, or null.</summary>
@@ -306,6 +308,12 @@ namespace Velvivio.Host.Screen
                 return null;
             }
             var main = HostApplication.Application.MainPage;
+            if (main is FlyoutPage flyout && flyout.IsPresented)
+            {
+                // The drawer's renderer closes an open menu before the pages see the key.
+                flyout.IsPresented = false;
+                return null;
+            }
             if (main == null || !main.SendBackButtonPressed())
             {
                 return "back on the first page: Android would leave the app";

@@ -16,6 +16,8 @@ using Xamarin.Forms.Internals;
 
 namespace Velvivio.Host.Screen
 {
+    using View = Xamarin.Forms.View;
+
     /// <summary>One element on screen with the name commands reach it by.</summary>
     public sealed class ScreenElement
     {

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Customer.Equipment
 {
-    [XamlFilePath("Customer\\Equipment\\CustomerEquipmentAttachmentsView.xaml")]
     public partial class CustomerEquipmentAttachmentsView : ContentPage, ICustomerEquipmentAttachmentsView
     {
         private readonly ICustomerEquipmentAttachmentsViewModel _equipmentAttachmentsViewModel;

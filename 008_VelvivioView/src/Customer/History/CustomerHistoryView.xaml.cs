@@ -1,3 +1,4 @@
+using System;
 using Velvivio.Model.View;
 using Velvivio.Resource;
 using Velvivio.View.Controls;
@@ -8,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Customer.History
 {
-    [XamlFilePath("Customer\\History\\CustomerHistoryView.xaml")]
     public partial class CustomerHistoryView : ContentPage, ICustomerHistoryView
     {
         /// <summary>

@@ -6,7 +6,7 @@ using Velvivio.Model.View;
 using Velvivio.Toolkit.Map;
 using Velvivio.ViewModel.Customer.Event;
 using Velvivio.ViewModel.Customer.Map;
-using Velvivio.ViewModel.ExtensionMethods;
+using Velvivio.ViewModel;
 using Mapsui;
 using Mapsui.UI.Forms;
 using Mapsui.UI.Objects;
@@ -16,7 +16,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Customer.Map
 {
-    [XamlFilePath("Customer\\Map\\CustomerMapView.xaml")]
     public partial class CustomerMapView : ContentPage, ICustomerMapView
     {
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Intervention.Detail
 {
-    [XamlFilePath("Intervention\\Detail\\InterventionAttachmentDetailsPopup.xaml")]
     public partial class InterventionAttachmentDetailsPopup : ContentPage, IInterventionAttachmentDetailsPopup
     {
         private readonly IInterventionAttachmentDetailsViewModel _attachmentDetailsViewModel;

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Intervention.Detail
 {
-    [XamlFilePath("Intervention\\Detail\\InterventionAttachmentValidationPopup.xaml")]
     public partial class InterventionAttachmentValidationPopup : ContentPage, IInterventionAttachmentValidationPopup
     {
         private readonly IInterventionAttachmentValidationViewModel _attachmentValidationViewModel;

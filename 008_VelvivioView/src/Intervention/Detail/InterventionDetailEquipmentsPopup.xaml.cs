@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvivio.View.Intervention.Detail
 {
-    [XamlFilePath("Intervention\\Detail\\InterventionDetailEquipmentsPopup.xaml")]
     public partial class InterventionDetailEquipmentsPopup : ContentPage
     {
         public InterventionDetailEquipmentsPopup(IInterventionDetailEquipmentsViewModel equipmentsViewModel)
