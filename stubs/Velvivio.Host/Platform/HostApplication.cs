@@ -178,9 +178,16 @@ namespace Velvivio.Host.Platform
             {
                 Realize(page);
                 page.SendAppearing();
+                // The page's renderer is attached once it is on screen, as Android's platform does.
+                if (page.GetValue(RendererProperty) == null)
+                {
+                    page.SetValue(RendererProperty, new object());
+                }
             }
             return gone.Count > 0 || come.Count > 0;
         }
+
+        private static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(HostApplication), null);
 
         private static List<Page> _visible = new List<Page>();
         private static bool _updateQueued;
