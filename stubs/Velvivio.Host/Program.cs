@@ -10,7 +10,13 @@ namespace Velvivio.Host
     {
         public static int Main()
         {
-            return CommandLoop.Run(() => new VelvivioApp(
+            return CommandLoop.Run(CreateApp, Console.In);
+        }
+
+        /// <summary>The app with the host's ten platform services, as the activity creates it.</summary>
+        public static VelvivioApp CreateApp()
+        {
+            return new VelvivioApp(
                 new UserNotificationHost(),
                 new ApplicationBadgeHost(),
                 new PrintServiceHost(),
@@ -20,7 +26,7 @@ namespace Velvivio.Host
                 new EnvironmentHost(),
                 new ConnectivityHost(),
                 new ExceptionCheckerHost(),
-                new ApplicationStoreManagerHost()), Console.In);
+                new ApplicationStoreManagerHost());
         }
     }
 }

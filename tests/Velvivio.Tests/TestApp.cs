@@ -1,34 +1,163 @@
 using System;
-using System.Net.Http;
-using Autofac;
-using Velvivio.Toolkit;
-using Velvivio.Toolkit.Ioc;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Velvivio.Host.Platform;
+using Xamarin.Forms;
 
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Joins the parts the tests drive, once per test run, as the app's start does.
+    /// The app, started once per test run in this process as the host stand-in starts it (its
+    /// Bootstrapper joins the parts), against a server stand-in of its own.
     /// </summary>
     public static class TestApp
     {
-        private static readonly object Lock = new object();
-
-        public static void Start()
+        private static readonly Lazy<ServerProcess> LazyServer = new Lazy<ServerProcess>(() =>
         {
-            lock (Lock)
+            var folder = NewFolder();
+            Environment.SetEnvironmentVariable("VELVIVIO_DATA", Path.Combine(folder, "data"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "xdg"));
+            var server = new ServerProcess();
+            Environment.SetEnvironmentVariable("VELVIVIO_SERVER_URL", server.Url);
+            var started = new ManualResetEventSlim();
+            var thread = new Thread(HostDispatcher.Main.Run) { IsBackground = true, Name = "main" };
+            HostDispatcher.Main.BeginInvoke(() =>
             {
-                if (Resolver.IsSet)
-                    return;
+                HostPlatform.Init();
+                HostApplication.Load(Velvivio.Host.Program.CreateApp());
+                started.Set();
+            });
+            thread.Start();
+            started.Wait(TimeSpan.FromMinutes(1));
+            return server;
+        });
 
-                var builder = new ContainerBuilder();
-                builder.RegisterInstance(new CommunicationChecker()).As<IExceptionChecker>();
-                Resolver.SetResolver(new AutofacResolver(builder.Build()));
+        /// <summary>The server the in-process app talks to.</summary>
+        public static ServerProcess Server => LazyServer.Value;
+
+        public static void Start() => _ = LazyServer.Value;
+
+        /// <summary>Runs on the app's main thread and waits for the result.</summary>
+        public static T OnMain<T>(Func<Task<T>> work)
+        {
+            Start();
+            var task = new TaskCompletionSource<Task<T>>();
+            HostDispatcher.Main.BeginInvoke(() => task.SetResult(work()));
+            return task.Task.Result.GetAwaiter().GetResult();
+        }
+
+        public static string Root
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "Velvivio.sln")))
+                    dir = dir.Parent;
+                return dir.FullName;
             }
         }
 
-        private sealed class CommunicationChecker : IExceptionChecker
+        public static string Built(string project) =>
+            Path.Combine(Root, "stubs", project, "bin", AppContext.BaseDirectory.Contains("/Release/") ? "Release" : "Debug", "net10.0", project + ".dll");
+
+        public static string NewFolder()
         {
-            public bool IsCommunicationException(Exception exception) => exception is HttpRequestException;
+            var folder = Path.Combine(Path.GetTempPath(), "velvivio-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
         }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>
+    /// The server stand-in with the example data, on a loopback port of its own.
+    /// </summary>
+    public sealed class ServerProcess : IDisposable
+    {
+        private readonly Process _process;
+
+        public ServerProcess()
+        {
+            Url = $"http://127.0.0.1:{TestApp.FreePort()}";
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var arg in new[] { TestApp.Built("Velvivio.Server"), "--urls", Url, Path.Combine(TestApp.Root, "stubs/Velvivio.Server/data/example.json") })
+                start.ArgumentList.Add(arg);
+            _process = Process.Start(start);
+            _process.OutputDataReceived += (s, e) => { };
+            _process.ErrorDataReceived += (s, e) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            var port = new Uri(Url).Port;
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using var client = new TcpClient("127.0.0.1", port);
+                    return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public string Url { get; }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+                _process.Kill();
+        }
+    }
+
+    /// <summary>
+    /// A run of the app on the host stand-in, as the README starts it: a script of typed lines in,
+    /// the screens printed out. Each session has its own phone (data folders) and, unless one is
+    /// given, its own server.
+    /// </summary>
+    public static class HostSession
+    {
+        public static string Run(string script, ServerProcess server = null, string dataFolder = null)
+        {
+            var own = server == null ? new ServerProcess() : null;
+            try
+            {
+                var folder = dataFolder ?? TestApp.NewFolder();
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                start.ArgumentList.Add(TestApp.Built("Velvivio.Host"));
+                start.Environment["VELVIVIO_SERVER_URL"] = (server ?? own).Url;
+                start.Environment["VELVIVIO_DATA"] = Path.Combine(folder, "data");
+                start.Environment["XDG_DATA_HOME"] = Path.Combine(folder, "xdg");
+                using var process = Process.Start(start);
+                var output = process.StandardOutput.ReadToEndAsync();
+                var errors = process.StandardError.ReadToEndAsync();
+                process.StandardInput.Write(script.Replace("\r", ""));
+                process.StandardInput.Close();
+                if (!process.WaitForExit(180_000))
+                    process.Kill();
+                return output.Result + errors.Result;
+            }
+            finally
+            {
+                own?.Dispose();
+            }
+        }
+
+        /// <summary>The lines that log a technician in from the login page.</summary>
+        public const string LogIn = "type UsernameField lmartin\ntype PasswordField Martin-2026\ntap Login\n";
     }
 }
