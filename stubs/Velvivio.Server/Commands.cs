@@ -339,11 +339,13 @@ namespace Velvivio.Server
         {
             var settings = S["planning_settings"].All.First();
             var prefix = (string)settings["prefix_intervention_display_id"] ?? "";
-            var next = (int?)settings["minimum_number_intervention_display_id"] ?? 1;
+            // The setting is the number's least count of digits (the app pads with zeros to it).
+            var digits = (int?)settings["minimum_number_intervention_display_id"] ?? 1;
+            var next = 1;
             foreach (var iv in S["interventions"].All)
                 if (((string)iv["display_id"])?.StartsWith(prefix) == true && int.TryParse(((string)iv["display_id"]).Substring(prefix.Length), out var n))
                     next = Math.Max(next, n + 1);
-            return prefix + next;
+            return prefix + next.ToString().PadLeft(digits, '0');
         }
 
         private static object UpdateIntervention(Req r)
@@ -431,10 +433,11 @@ namespace Velvivio.Server
             }
             a["status"] = target;
             Saved("appointments", a);
-            if (target == "cancelled" && !AppointmentsOf((string)iv["intervention_id"]).Any(x => Active.Contains((string)x["status"]))
-                && (Is(iv["intervention_status"], "planned") || Is(iv["intervention_status"], "ongoing")))
+            // After an end or a cancel the intervention follows its remaining appointments, as the app computes it.
+            if (target is "cancelled" or "ended" && (Is(iv["intervention_status"], "planned") || Is(iv["intervention_status"], "ongoing")))
             {
-                iv["intervention_status"] = "toschedule";
+                var rest = AppointmentsOf((string)iv["intervention_id"]).Select(x => (string)x["status"]).ToList();
+                iv["intervention_status"] = rest.Any(x => x is "started" or "onbreak") ? "ongoing" : rest.Contains("planned") ? "planned" : "toschedule";
                 Saved("interventions", iv);
             }
             return Ok;

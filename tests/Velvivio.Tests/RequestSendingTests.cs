@@ -16,6 +16,7 @@ namespace Velvivio.Tests
     /// Each queued command type goes out with its verb through the app's own HTTP client; the
     /// types the switch doesn't know are never sent.
     /// </summary>
+    [Collection(InProcessApp.Name)]
     public class RequestSendingTests
     {
         [Theory]

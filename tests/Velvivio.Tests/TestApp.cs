@@ -89,11 +89,12 @@ namespace Velvivio.Tests
     {
         private readonly Process _process;
 
-        public ServerProcess()
+        /// <param name="dataFile">The data file the server loads; the example data when none is given.</param>
+        public ServerProcess(string dataFile = null)
         {
             Url = $"http://127.0.0.1:{TestApp.FreePort()}";
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in new[] { TestApp.Built("Velvivio.Server"), "--urls", Url, Path.Combine(TestApp.Root, "stubs/Velvivio.Server/data/example.json") })
+            foreach (var arg in new[] { TestApp.Built("Velvivio.Server"), "--urls", Url, dataFile ?? Path.Combine(TestApp.Root, "stubs/Velvivio.Server/data/example.json") })
                 start.ArgumentList.Add(arg);
             _process = Process.Start(start);
             _process.OutputDataReceived += (s, e) => { };

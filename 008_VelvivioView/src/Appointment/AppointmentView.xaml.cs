@@ -161,6 +161,7 @@ namespace Velvivio.View.Appointment
 
             switch (Calendar.ViewMode)
             {
+                case CalendarViewMode.CompactDay:
                 case CalendarViewMode.Week:
                     if (previousDate.GetWeekOfYear() != newDate.GetWeekOfYear() || previousDate.Year != newDate.Year)
                     {
@@ -177,6 +178,7 @@ namespace Velvivio.View.Appointment
                     }
 
                     break;
+                case CalendarViewMode.Agenda:
                 case CalendarViewMode.Months:
                     if (previousDate.Month != newDate.Month || previousDate.Year != newDate.Year)
                     {
@@ -197,12 +199,14 @@ namespace Velvivio.View.Appointment
 
             switch (viewMode)
             {
+                case CalendarViewMode.CompactDay:
                 case CalendarViewMode.Week:
                     _appointmentViewModel.LoadDataWeek(_appointmentViewModel.SelectedDate ?? System.DateTime.Today).RunOnThread();
                     break;
                 case CalendarViewMode.Month:
                     _appointmentViewModel.LoadDataMonth(_appointmentViewModel.SelectedDate ?? System.DateTime.Today).RunOnThread();
                     break;
+                case CalendarViewMode.Agenda:
                 case CalendarViewMode.Months:
                     _appointmentViewModel.LoadDataMonths(_appointmentViewModel.SelectedDate ?? System.DateTime.Today).RunOnThread();
 

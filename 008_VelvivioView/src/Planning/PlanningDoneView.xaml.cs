@@ -41,6 +41,8 @@ namespace Velvivio.View.Planning
             ViewModel = planningDoneViewModel;
 
             BindingContext = ViewModel;
+
+            Appearing += (sender, e) => _planningViewManager.CurrentView = PlanningViewEnum.Done;
         }
 
         #endregion

@@ -37,6 +37,7 @@ namespace Velvivio.View.Planning
             this._planningViewManager = planningViewManager;
             ViewModel = planningTodoViewModel;
             BindingContext = ViewModel;
+            Appearing += (sender, e) => _planningViewManager.CurrentView = PlanningViewEnum.PLANNING_TODO;
         }
 
         #endregion

@@ -351,7 +351,7 @@ namespace Velvivio.ViewModel.Intervention
                         buttons
                     );
 
-                // Dismissing the sheet ("nothing" button) maps to Cancel, and it still saves the
+                // The sheet's "nothing" button (Nothing) is handled like Cancel: it still saves the
                 // job without an appointment, the same as CreateIntervention. Any label that
                 // cannot be converted ends in the not-implemented alert and saves nothing.
                 var actionSheetValue = ActionSheetHelper.Convert(action);
@@ -380,6 +380,7 @@ namespace Velvivio.ViewModel.Intervention
                     }    
                     case ActionSheetEnum.CreateIntervention:
                     case ActionSheetEnum.Cancel:
+                    case ActionSheetEnum.Nothing:
                     {
                         IsActionRunning = true;
                         try

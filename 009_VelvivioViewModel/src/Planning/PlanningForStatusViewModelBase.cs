@@ -1552,6 +1552,7 @@ namespace Velvivio.ViewModel.Planning
             {
                 case RequestResultEnum.Success:
                     intervention.CurrentAppointment.Cancel();
+                    intervention.AllAppointments.FirstOrDefault(a => a.Id == intervention.CurrentAppointment.Id)?.Cancel();
 
                     if (intervention.AllAppointments.Count(a => a.Status.OneOf(AppointmentStatusEnum.Started, AppointmentStatusEnum.OnBreak)) > 0)
                     {

@@ -201,7 +201,7 @@ namespace Velvivio.ViewModel.Settings
                             ShowUpdate(UpdateTypeEnum.Mandatory);
                             break;
                         case UpdateTypeEnum.Optional:
-                            ShowUpdate(UpdateTypeEnum.Mandatory);
+                            ShowUpdate(UpdateTypeEnum.Optional);
                             break;
                         case UpdateTypeEnum.NoUpdate:
                             break;

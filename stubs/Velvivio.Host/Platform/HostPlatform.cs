@@ -27,6 +27,8 @@ namespace Velvivio.Host.Platform
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
             Dialogs.Subscribe();
+            // A phone's local data folder always exists; .NET gives an empty path (the working folder) for a missing one.
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
         }
     }
 

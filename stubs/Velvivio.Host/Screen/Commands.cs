@@ -162,9 +162,22 @@ namespace Velvivio.Host.Screen
         private static string Tap(string name)
         {
             var screen = new ScreenReader();
+            // The open bubble over a map pin.
+            var callout = string.Equals(name, "callout", StringComparison.OrdinalIgnoreCase)
+                ? screen.Elements.Select(e => e.Target).OfType<MapView>().SelectMany(m => m.Pins).Select(p => p.Callout).FirstOrDefault(c => c.IsVisible)
+                : null;
+            if (callout != null)
+            {
+                callout.SendCalloutClicked();
+                return null;
+            }
             var element = screen.Elements.FirstOrDefault(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase))
                 ?? screen.Elements.Where(e => string.Equals(e.Text?.Trim(), name.Trim(), StringComparison.CurrentCultureIgnoreCase))
                     .OrderBy(e => IsTappable(e.Target) ? 0 : 1).FirstOrDefault();
+            if (element == null)
+            {
+                element = FindInRow(screen, name);
+            }
             if (element == null)
             {
                 return $"no element '{name}' on screen";
@@ -221,6 +234,50 @@ namespace Velvivio.Host.Screen
                 return null;
             }
             return $"{element.Name} cannot be tapped";
+        }
+
+        /// <summary>A button or tappable text inside a list row, as "TEXT" (first row) or "TEXT N" (row N of the first list that has it).</summary>
+        private static ScreenElement FindInRow(ScreenReader screen, string name)
+        {
+            var row = 1;
+            var space = name.TrimEnd().LastIndexOf(' ');
+            if (space > 0 && int.TryParse(name.Substring(space + 1), out var number))
+            {
+                row = number;
+                name = name.Substring(0, space).Trim();
+            }
+            foreach (var list in screen.Elements.Select(e => e.Target).OfType<ListView>())
+            {
+                var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>().ToList();
+                if (row < 1 || row > cells.Count)
+                {
+                    continue;
+                }
+                var hit = Descendants(cells[row - 1].View).FirstOrDefault(e =>
+                    (e is Button button && string.Equals(button.Text?.Trim(), name, StringComparison.CurrentCultureIgnoreCase))
+                    || (e is Label label && HasTapUp(label) && string.Equals(label.Text?.Trim(), name, StringComparison.CurrentCultureIgnoreCase)));
+                if (hit != null)
+                {
+                    return new ScreenElement(hit, $"{name} (row {row})", name);
+                }
+            }
+            return null;
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            if (element == null || (element is VisualElement visual && !visual.IsVisible))
+            {
+                yield break;
+            }
+            yield return element;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                foreach (var descendant in Descendants(child))
+                {
+                    yield return descendant;
+                }
+            }
         }
 
         private static string Item(string name, int number)

@@ -106,7 +106,8 @@ namespace Velvivio.Host.Screen
                 {
                     var name = NameOf(item) ?? AutoName(item);
                     Add(item, name, item.Text);
-                    return $"{name} [{item.Text}]{(item.IsEnabled ? string.Empty : " (disabled)")}";
+                    var icon = string.IsNullOrEmpty(item.Text) && item.IconImageSource is FileImageSource file ? " " + file.File : string.Empty;
+                    return $"{name} [{item.Text}]{icon}{(item.IsEnabled ? string.Empty : " (disabled)")}";
                 });
                 _text.AppendLine("toolbar: " + string.Join("  ", items));
             }
@@ -222,9 +223,11 @@ namespace Velvivio.Host.Screen
                         .Select(a => $"\n      {a.StartDate:t}-{a.EndDate:t} {a.Title}");
                     return $"{Label(null)} {calendar.ViewMode} shows {calendar.DisplayDate:d}, selected {calendar.SelectedDate:d}, {appointments.Count} appointments{string.Concat(lines)}";
                 case MapView map:
-                    return $"{Label(null)} {map.Pins.Count} pins" + string.Concat(map.Pins.Select((pin, i) => $"\n      {i + 1}. {pin.Label}{(pin.Address != null ? " — " + pin.Address : string.Empty)}"));
+                    return $"{Label(null)} {map.Pins.Count} pins" + string.Concat(map.Pins.Select((pin, i) => $"\n      {i + 1}. {pin.Label}{(pin.Address != null ? " — " + pin.Address : string.Empty)}{(pin.Callout.IsVisible ? " [callout]" : string.Empty)}"));
                 case SignaturePadView pad:
                     return $"{Label(null)} {(pad.IsBlank ? "blank" : "signed")}{flags}";
+                case WebView web:
+                    return $"{Label(null)} {(web.Source as UrlWebViewSource)?.Url}";
                 case Image image:
                     return name != null || flags.Length > 0 ? $"{Label(null)} (image){flags}" : null;
                 case View other when name != null || flags.Length > 0:

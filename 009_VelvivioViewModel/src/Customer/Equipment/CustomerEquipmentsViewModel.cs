@@ -64,7 +64,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
                 equipments[indexBook] = await _equipmentFactory.CreateViewModel(arg);
                 // AddRange receives the full list including existing items, so the list is rebuilt
                 // from the copy rather than appended to.
-                Equipments.AddRange(equipments);
+                Equipments.AddRange(equipments, true);
             });
 
             _customerEquipmentMessagingService.BindEquipmentCreated(async (sender, arg) =>
@@ -75,7 +75,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
                 var equipment = await _equipmentFactory.CreateViewModel(arg);
 
                 equipments.Add(equipment);
-                Equipments.AddRange(equipments);
+                Equipments.AddRange(equipments, true);
 
                 // A created item always leaves at least one entry, so the result flag can be set
                 // without counting.
@@ -92,7 +92,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
                     return;
 
                 equipments.RemoveAt(indexBook);
-                Equipments.AddRange(equipments);
+                Equipments.AddRange(equipments, true);
 
                 IsResultFound = equipments.Any();
                 // An empty list shows no count rather than "0", the same rule Initialization uses.
