@@ -22,6 +22,7 @@ namespace Velvivio.Tests
     /// needs before it is saved, what counts as a duplicate customer, and the equipment card's
     /// checks before an equipment is created.
     /// </summary>
+    [Collection(InProcessApp.Name)]
     public class CustomerRuleTests
     {
         private static CustomerInfo Customer(Guid id, string lastName, string zipCode, string city) =>

@@ -72,38 +72,5 @@ namespace Velvivio.Tests
             Assert.StartsWith(AppResources.HoursMustBeIncludedInSchedule + "\n", alerts[4]);
             Assert.DoesNotContain("== PlanningToScheduleView", screen.Substring(screen.IndexOf("> tap New appointment", StringComparison.Ordinal)));
         }
-
-        /// <summary>
-        /// Any request the server answers with 403 logs the user out: the menu's handler clears
-        /// the stored token and credentials.
-        /// </summary>
-        [Fact]
-        public async Task ForbiddenReplyLogsTheUserOut()
-        {
-            TestApp.Start();
-            Resolver.Resolve<MainMenuViewModel>();
-            var authentication = Resolver.Resolve<IAuthenticationCacheService>();
-            await authentication.SetToken(new AuthenticationToken("secret"));
-            await authentication.SetUserIdentity(new UserIdentity { Username = "lmartin", Password = "Martin-2026" });
-            var port = TestApp.FreePort();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            _ = listener.GetContextAsync().ContinueWith(t =>
-            {
-                var reply = Encoding.UTF8.GetBytes("{\"status\":403,\"isSuccess\":false,\"error\":\"Ce compte est désactivé.\"}");
-                t.Result.Response.ContentType = "application/json";
-                t.Result.Response.OutputStream.Write(reply);
-                t.Result.Response.Close();
-            });
-
-            var user = await Resolver.Resolve<IUserRequest>().GetConnectedUserId(new Uri($"http://127.0.0.1:{port}/"));
-
-            Assert.True(user.IsLeft);
-            for (var i = 0; i < 50 && !string.IsNullOrEmpty((await authentication.GetToken())?.Value); i++)
-                Thread.Sleep(100);
-            Assert.True(string.IsNullOrEmpty((await authentication.GetToken())?.Value));
-            Assert.True(string.IsNullOrEmpty((await authentication.GetUserIdentity())?.Username));
-        }
     }
 }

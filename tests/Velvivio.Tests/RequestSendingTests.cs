@@ -54,7 +54,7 @@ namespace Velvivio.Tests
 
             public RecordingServer()
             {
-                var port = new Random().Next(20000, 40000);
+                var port = TestApp.FreePort();
                 BaseAddress = new Uri($"http://127.0.0.1:{port}/");
                 _listener.Prefixes.Add(BaseAddress.ToString());
                 _listener.Start();

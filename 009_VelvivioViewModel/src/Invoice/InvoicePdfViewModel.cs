@@ -252,6 +252,8 @@ namespace Velvivio.ViewModel.Invoice
             if (contentResult.IsRight)
             {
                 _pdfStream = contentResult.R;
+                // With the file in hand it can be shared, printed and mailed.
+                CanSend = true;
 
                 // Parsing runs inside Task.Run so the import does not block the caller. The raw
                 // stream is also kept in _pdfStream, which Share, Print and SendMail copy from.

@@ -10,6 +10,7 @@ using System.Text;
 using Mapsui.UI.Forms;
 using SignaturePad.Forms;
 using Telerik.XamarinForms.Input;
+using Telerik.XamarinForms.PdfViewer;
 using Velvivio.Host.Platform;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -224,6 +225,8 @@ namespace Velvivio.Host.Screen
                     return $"{Label(null)} {calendar.ViewMode} shows {calendar.DisplayDate:d}, selected {calendar.SelectedDate:d}, {appointments.Count} appointments{string.Concat(lines)}";
                 case MapView map:
                     return $"{Label(null)} {map.Pins.Count} pins" + string.Concat(map.Pins.Select((pin, i) => $"\n      {i + 1}. {pin.Label}{(pin.Address != null ? " — " + pin.Address : string.Empty)}{(pin.Callout.IsVisible ? " [callout]" : string.Empty)}"));
+                case RadPdfViewer pdf:
+                    return $"{Label(null)} {(pdf.Document == null ? "no document" : $"PDF, {pdf.Document.Pages.Count} page(s)")}";
                 case SignaturePadView pad:
                     return $"{Label(null)} {(pad.IsBlank ? "blank" : "signed")}{flags}";
                 case WebView web:

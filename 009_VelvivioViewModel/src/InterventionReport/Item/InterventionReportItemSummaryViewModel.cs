@@ -72,6 +72,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
                 _item = value;
 
                 RaisePropertyChanged();
+                RaisePropertyChanged(nameof(Designation));
                 RaisePropertyChanged(nameof(Date));
                 RaisePropertyChanged(nameof(Quantity));
                 RaisePropertyChanged(nameof(TypeIcon));

@@ -53,6 +53,7 @@ namespace Velvivio.ViewModel.Invoice.Item
             {
                 _item = value;
                 RaisePropertyChanged(nameof(Item));
+                RaisePropertyChanged(nameof(Designation));
                 RaisePropertyChanged(nameof(Quantity));
                 RaisePropertyChanged(nameof(UnitPrice));
                 RaisePropertyChanged(nameof(TypeIcon));
@@ -245,14 +246,14 @@ namespace Velvivio.ViewModel.Invoice.Item
 
                     case InvoiceItemTypeEnum.Part:
                     case InvoiceItemTypeEnum.ServiceDelivery:
-                        // For a delivery the quantity is ignored and the unit price is the whole
-                        // line amount.
                         return _item.UnitPrice * _item.Quantity;
 
                     case InvoiceItemTypeEnum.Discount:
                         return _item.UnitPrice * -1;
 
                     case InvoiceItemTypeEnum.TravelPackage:
+                        // For a travel package the quantity is ignored and the unit price is the
+                        // whole line amount.
                         return _item.UnitPrice;
 
                     default:
