@@ -1031,12 +1031,12 @@ namespace Velvivio.ViewModel.Appointment
 
             if (CanShowCustomers && CanCreateIntervention)
             {
-                buttons.Add(AppResources.ActionCreateEvent);
+                buttons.Add(AppResources.ActionCreateIntervention);
             }
 
             if (CanCreateEvent)
             {
-                buttons.Add(AppResources.ActionCreateIntervention);
+                buttons.Add(AppResources.ActionCreateEvent);
             }
 
             return buttons.ToArray();
