@@ -175,9 +175,8 @@ namespace Velvivio.Service.Navigation
         }
 
         /// <summary>
-        /// Removes popCounter-1 pages from beneath the top and then pops the top. The removals are
-        /// queued and not awaited, and each index is read when the loop runs. A popCounter of 1 or
-        /// less pops just the top page.
+        /// Removes popCounter-1 pages from beneath the top and then pops the top. Each removal is
+        /// awaited before the next index is read. A popCounter of 1 or less pops just the top page.
         /// </summary>
         public async Task PopAsync(int popCounter)
         {
@@ -189,7 +188,7 @@ namespace Velvivio.Service.Navigation
                     // An index of 0 is never removed, so the root page stays in place.
                     if (idxPage > 0)
                     {
-                        Device.BeginInvokeOnMainThread(() =>
+                        await Device.InvokeOnMainThreadAsync(() =>
                                                        {
                                                            var previous = _nav.NavigationStack.ElementAtOrDefault(idxPage);
                                                            if (previous != null)
