@@ -45,6 +45,19 @@ namespace Velvivio.Tests
         }
 
         [Fact]
+        public void ScheduledInterventionReturnsToThePlanning()
+        {
+            var tomorrow = DateTime.Today.AddDays(1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            var screen = Run("tap Create\nanswer Action create intervention\nitem CustomersListView 2\ntap Validate\nanswer Action schedule appointment\n" +
+                             $"tap New appointment\ntype DatePicker#1 {tomorrow}\ntype TimePicker#1 09:00\ntype TimePicker#2 10:00\ntap Validate\ntap Next\n");
+
+            var scheduled = After(screen, "tap Validate");
+            Assert.Contains("[snackbar] Intervention created", scheduled);
+            Assert.StartsWith("== PlanningTodoView", scheduled.Substring(scheduled.IndexOf("== ", StringComparison.Ordinal)));
+            Assert.Contains("Boulangerie Lemoine | INT-", After(screen, "tap Next"));
+        }
+
+        [Fact]
         public void EventCreatedOnAPickedDayShowsInThatDaysPlanning()
         {
             var screen = Run("tap Create\nanswer Action create event\nitem EventTypePicker 2\ntap ValidateButton\ntap Next\ntap Button#4\n" +
