@@ -67,7 +67,7 @@ namespace Velvivio.Tests
             Assert.Contains("/24000000-0000-4000-8000-000000000001.png (101 bytes)", screen);
         }
 
-        /// <summary>Job 31–34: the report gets its default lines, a part (a zero quantity refused), a comment (then edited) and an attachment; a blank signature is refused, the client signs and its PDF is shown.</summary>
+        /// <summary>Job 31–34: the report gets its default lines, a part (a zero quantity refused), a comment (then edited and moved first) and an attachment; a blank signature is refused, the client signs and its PDF is shown.</summary>
         [Fact]
         public void ReportIsWrittenSignedAndShown()
         {
@@ -77,6 +77,7 @@ namespace Velvivio.Tests
                 + "tap Actions\ntap Add item\nanswer Action comment\ntype Editor Circulateur remplacé.\ntap Validate\n"
                 + "tap Add item\nanswer Action part\ntype SearchField lectrode\ntap Search\nitem PartsFoundListView 1\ntype Entry#2 0\ntap Validate\ntype Entry#2 2\ntap Validate\n"
                 + "item InterventionReportList 3\nanswer Action update comment\ntype Editor Circulateur Grundfos remplacé.\ntap Validate\n"
+                + "tap Reorder items\ndrag ItemsList 3 1\ntap Save\n"
                 + "item tabs 2\npick " + photo + "\ntap Pick file\nanswer Action from photo gallery\ntype Entry#1 Circulateur neuf\ntap Ok\nback\n"
                 + "item tabs 1\ntap Validate\nanswer Action validation by client\n"
                 + "tap ValidateButton\nanswer Yes\ntype PadView Hugo Bernard\ntap ValidateButton\nanswer Yes\nquit\n");
@@ -86,6 +87,7 @@ namespace Velvivio.Tests
             Assert.Contains("[snackbar] Complete all form", screen);
             Assert.Contains("4. Électrode d'allumage | ", screen);
             Assert.Contains("3. Circulateur Grundfos remplacé. | [Details]", screen);
+            Assert.Contains("1. Circulateur Grundfos remplacé. | [Details]", screen.Substring(screen.LastIndexOf("> tap Save", StringComparison.Ordinal)));
             Assert.Contains("1. Circulateur neuf", screen);
             Assert.Contains("[snackbar] Missing signature", screen);
             Assert.Contains("SignaturePadView PadView signed", screen);

@@ -1,5 +1,6 @@
 // Stand-in for Telerik UI for Xamarin RadListView: a plain Xamarin.Forms ListView whose taps and pull-to-refresh come out as Telerik's events.
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Telerik.XamarinForms.DataControls.ListView;
@@ -21,6 +22,27 @@ namespace Telerik.XamarinForms.DataControls
                     SelectedItems.Add(e.SelectedItem);
                 }
             };
+        }
+
+        public static readonly Xamarin.Forms.BindableProperty IsItemsReorderEnabledProperty =
+            Xamarin.Forms.BindableProperty.Create(nameof(IsItemsReorderEnabled), typeof(bool), typeof(RadListView), false);
+
+        /// <summary>Whether the user may drag rows to another place.</summary>
+        public bool IsItemsReorderEnabled
+        {
+            get => (bool)GetValue(IsItemsReorderEnabledProperty);
+            set => SetValue(IsItemsReorderEnabledProperty, value);
+        }
+
+        /// <summary>A row dragged from one place to another: the bound list itself is reordered.</summary>
+        public bool MoveItem(int from, int to)
+        {
+            if (!IsItemsReorderEnabled || !(ItemsSource is IList list) || from < 0 || to < 0 || from >= list.Count || to >= list.Count)
+                return false;
+            var item = list[from];
+            list.RemoveAt(from);
+            list.Insert(to, item);
+            return true;
         }
 
         /// <summary>The selected rows' items (one at most here).</summary>

@@ -41,6 +41,14 @@ namespace Velvivio.Host.Screen
                         return "usage: item NAME N";
                     }
                     return Item(Unquote(arguments.Substring(0, lastSpace).Trim()), number);
+                case "drag":
+                    var words = arguments.Trim().Split(' ');
+                    if (words.Length < 3 || !int.TryParse(words[^2], out var from) || !int.TryParse(words[^1], out var to))
+                    {
+                        return "usage: drag NAME FROM TO";
+                    }
+                    var rows = new ScreenReader().Find(string.Join(" ", words[..^2]))?.Target as Telerik.XamarinForms.DataControls.RadListView;
+                    return rows != null && rows.MoveItem(from - 1, to - 1) ? null : "no list there whose rows can be moved so";
                 case "answer":
                     return Dialogs.Answer(arguments);
                 case "back":
@@ -81,7 +89,7 @@ namespace Velvivio.Host.Screen
                             return "usage: network on|off";
                     }
                 default:
-                    return $"unknown command '{command}' (show, type, tap, item, answer, back, sleep, resume, notification, pick, locate, network, quit)";
+                    return $"unknown command '{command}' (show, type, tap, item, drag, answer, back, sleep, resume, notification, pick, locate, network, quit)";
             }
         }
 
