@@ -23,6 +23,7 @@ namespace Velvivio.Tests
             Environment.SetEnvironmentVariable("VELVIVIO_DATA", Path.Combine(folder, "data"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(folder, "xdg"));
             var server = new ServerProcess();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Dispose();
             Environment.SetEnvironmentVariable("VELVIVIO_SERVER_URL", server.Url);
             var started = new ManualResetEventSlim();
             var thread = new Thread(HostDispatcher.Main.Run) { IsBackground = true, Name = "main" };
