@@ -4,7 +4,6 @@ namespace Velvivio.Droid.Services
     using Velvivio.Model.File;
     using Velvivio.Service.Mail;
     using Velvivio.Toolkit.Extensions;
-    using Velvivio.Toolkit.Nullables;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -1,7 +1,8 @@
-// Stand-in for Telerik RadPdfProcessing PdfFormatProvider: reads a PDF's pages and page sizes with PdfPig.
+// Stand-in for Telerik RadPdfProcessing PdfFormatProvider: reads a PDF's pages, page sizes and text with PdfPig.
 using System.IO;
 using Telerik.Windows.Documents.Fixed.Model;
 using UglyToad.PdfPig;
+using UglyToad.PdfPig.DocumentLayoutAnalysis.TextExtractor;
 using Xamarin.Forms;
 
 namespace Telerik.Windows.Documents.Fixed.FormatProviders.Pdf
@@ -23,7 +24,7 @@ namespace Telerik.Windows.Documents.Fixed.FormatProviders.Pdf
             using (var pdf = PdfDocument.Open(source))
             {
                 foreach (var page in pdf.GetPages())
-                    document.Pages.Add(new RadFixedPage { Size = new Size(page.Width, page.Height) });
+                    document.Pages.Add(new RadFixedPage { Size = new Size(page.Width, page.Height), Text = ContentOrderTextExtractor.GetText(page) });
             }
 
             return document;

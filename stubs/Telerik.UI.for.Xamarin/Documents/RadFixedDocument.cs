@@ -1,4 +1,4 @@
-// Stand-in for Telerik RadPdfProcessing RadFixedDocument/RadFixedPage: a document's pages and their sizes.
+// Stand-in for Telerik RadPdfProcessing RadFixedDocument/RadFixedPage: a document's pages, their sizes and text.
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -13,5 +13,8 @@ namespace Telerik.Windows.Documents.Fixed.Model
     {
         /// <summary>Page size in points.</summary>
         public Size Size { get; set; }
+
+        /// <summary>The page's text as PdfPig reads it, which the host's screen prints.</summary>
+        public string Text { get; set; }
     }
 }

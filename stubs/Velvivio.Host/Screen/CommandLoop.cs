@@ -83,19 +83,21 @@ namespace Velvivio.Host.Screen
                 {
                     break;
                 }
+                var timers = Timer.ActiveCount;
                 var error = HostDispatcher.Main.Invoke(() => Commands.Execute(command, arguments));
                 if (error != null)
                 {
                     Console.WriteLine($"! {error}");
                 }
-                PrintScreen();
+                PrintScreen(timers);
             }
             Console.WriteLine("[host] bye");
         }
 
-        private static void PrintScreen()
+        /// <param name="timers">The timers active before the command: one it started (a search's debounce, a delay) is waited for a few seconds.</param>
+        private static void PrintScreen(long timers = long.MaxValue)
         {
-            if (!Settle())
+            if (!Settle(timers))
             {
                 Console.WriteLine($"[host] the app is still busy after {SettleLimit.TotalSeconds:0} s");
             }
@@ -109,9 +111,10 @@ namespace Velvivio.Host.Screen
         /// <summary>
         /// Waits until the main thread has been idle for a while, no HTTP request is in flight, the
         /// async work the command started has finished (or waits on a dialog, or has been quiet a few
-        /// seconds), and showing the pages brought nothing new.
+        /// seconds), the timers it started have fired (or a few seconds have passed), and showing the
+        /// pages brought nothing new.
         /// </summary>
-        private static bool Settle()
+        private static bool Settle(long timers)
         {
             var dispatcher = HostDispatcher.Main;
             var limit = SettleLimit;
@@ -124,6 +127,10 @@ namespace Velvivio.Host.Screen
                     continue;
                 }
                 if (dispatcher.PendingOperations > 0 && !Dialogs.HasPending && dispatcher.SinceLastWork < PendingGrace)
+                {
+                    continue;
+                }
+                if (Timer.ActiveCount > timers && clock.Elapsed < PendingGrace)
                 {
                     continue;
                 }

@@ -226,7 +226,8 @@ namespace Velvivio.Host.Screen
                 case MapView map:
                     return $"{Label(null)} {map.Pins.Count} pins" + string.Concat(map.Pins.Select((pin, i) => $"\n      {i + 1}. {pin.Label}{(pin.Address != null ? " — " + pin.Address : string.Empty)}{(pin.Callout.IsVisible ? " [callout]" : string.Empty)}"));
                 case RadPdfViewer pdf:
-                    return $"{Label(null)} {(pdf.Document == null ? "no document" : $"PDF, {pdf.Document.Pages.Count} page(s)")}";
+                    return $"{Label(null)} {(pdf.Document == null ? "no document" : $"PDF, {pdf.Document.Pages.Count} page(s)")}"
+                        + string.Concat(pdf.Document?.Pages.Select((page, i) => $"\n      page {i + 1}:" + string.Concat(page.Text.Split('\n').Select(line => "\n        " + line.TrimEnd()))) ?? Enumerable.Empty<string>());
                 case SignaturePadView pad:
                     return $"{Label(null)} {(pad.IsBlank ? "blank" : "signed")}{flags}";
                 case WebView web:
