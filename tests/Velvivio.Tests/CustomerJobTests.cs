@@ -106,15 +106,15 @@ namespace Velvivio.Tests
         [Fact]
         public void CustomersFoundByNameAndCity()
         {
-            var screen = Run(MyCustomers + "type CustomerSearch lemo\nshow\ntype CustomerSearch villeur\nshow\n");
+            var screen = Run(MyCustomers + "type CustomerSearch lemo\ntype CustomerSearch villeur\n");
 
-            // The search runs half a second after the last key, so the next screen shows it.
-            var byName = After(screen, "type CustomerSearch lemo").Split("> show")[1];
+            // The search runs half a second after the last key; the screen printed after typing shows it.
+            var byName = After(screen, "type CustomerSearch lemo").Split("\n> ")[0];
             Assert.Contains("Number of results: 1", byName);
             Assert.Contains("Boulangerie Lemoine", byName);
             Assert.DoesNotContain("Bernard", byName);
-            Assert.Contains("1. Mr Bernard Hugo", After(screen, "show"));
-            Assert.DoesNotContain("Lemoine", After(screen, "show"));
+            Assert.Contains("1. Mr Bernard Hugo", After(screen, "type CustomerSearch villeur"));
+            Assert.DoesNotContain("Lemoine", After(screen, "type CustomerSearch villeur"));
         }
 
         [Fact]
