@@ -114,7 +114,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
 
                     break;
 
-                case ActionSheetEnum.ActionDeleteAttachment:
+                case ActionSheetEnum.Delete:
                     var isOk = await _userMessageManager.Dialog.DisplayAlert(
                         AppResources.Attachment,
                         AppResources.ConfirmDeleteAttachment,
