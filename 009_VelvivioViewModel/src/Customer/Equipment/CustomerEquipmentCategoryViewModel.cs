@@ -73,7 +73,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             _userMessageManager = userMessageManager;
 
             CancelCommand = new AsyncCommand(async () => await _navigationManager.ShowPrevious());
-            ValidateCommand = new AsyncCommand(Validate);
+            ValidateCommand = new AsyncCommand(Validate, () => CanAdd);
         }
 
         public bool IsActionRunning
@@ -93,6 +93,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             {
                 _canAdd = value;
                 RaisePropertyChanged(nameof(CanAdd));
+                ValidateCommand?.ChangeCanExecute();
             }
         }
 

@@ -69,7 +69,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             _userMessageManager = userMessageManager;
 
             CancelCommand = new AsyncCommand(async () => await _navigationManager.ShowPrevious());
-            ValidateCommand = new AsyncCommand(Validate);
+            ValidateCommand = new AsyncCommand(Validate, () => CanAdd);
         }
 
         public bool IsActionRunning
@@ -89,6 +89,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             {
                 _canAdd = value;
                 RaisePropertyChanged(nameof(CanAdd));
+                ValidateCommand?.ChangeCanExecute();
             }
         }
 

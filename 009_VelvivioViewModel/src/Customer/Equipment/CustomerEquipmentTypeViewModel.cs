@@ -63,7 +63,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
             _userMessageManager = userMessageManager;
 
             CancelCommand = new AsyncCommand(() => _navigationManager.ShowPrevious(1));
-            ValidateCommand = new AsyncCommand(Validate);
+            ValidateCommand = new AsyncCommand(Validate, () => CanAdd);
         }
 
         public bool IsActionRunning
@@ -85,6 +85,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
                 _canAdd = value;
 
                 RaisePropertyChanged(nameof(CanAdd));
+                ValidateCommand?.ChangeCanExecute();
             }
         }
 
