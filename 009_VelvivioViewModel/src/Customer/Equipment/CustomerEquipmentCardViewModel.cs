@@ -798,6 +798,7 @@ namespace Velvivio.ViewModel.Customer.Equipment
 
                     if (result)
                     {
+                        EquipmentInfo = info;
                         _customerEquipmentMessagingService.OnEquipmentUpdated(this, info);
                     }
                     else
