@@ -57,7 +57,7 @@ namespace Velvivio.Service.Customer.Equipment
         }
 
         /// <summary>
-        /// New and Update only call the server. The cache is not written here.
+        /// New and Update write the equipment to the cache once the server accepts it.
         /// </summary>
         public async Task<bool> New(ICustomerEquipmentInfo equipmentInfo) => await InternalAction(equipmentInfo, _equipmentRequest.New);
 
@@ -114,7 +114,12 @@ namespace Velvivio.Service.Customer.Equipment
         private async Task<bool> InternalAction(ICustomerEquipmentInfo equipmentInfo, Func<Uri, ICustomerEquipmentInfo, Task<bool>> action)
         {
             var server = await _settingsService.GetServerUri();
-            return await action.Invoke(server, equipmentInfo);
+            var result = await action.Invoke(server, equipmentInfo);
+            if (result)
+            {
+                await _equipmentCache.Insert(equipmentInfo.ToRaw());
+            }
+            return result;
         }
 
         private ICustomerEquipmentInfo BuildEquipmentInfo(CustomerEquipmentInfoRaw equipmentInfo)
