@@ -13,12 +13,20 @@ namespace Telerik.XamarinForms.DataControls
         {
             base.ItemTapped += (sender, e) => ItemTapped?.Invoke(this, new ItemTapEventArgs(e.Item));
             Refreshing += (sender, e) => PullToRefreshRequested?.Invoke(this, new PullToRefreshRequestedEventArgs());
-            SelectedItems.CollectionChanged += (sender, e) => SelectionChanged?.Invoke(this, e);
+            SelectedItems.CollectionChanged += (sender, e) =>
+            {
+                // As in Telerik, clearing SelectedItems clears the selection (the base SelectedItem
+                // too), so the same row can be picked again.
+                if (e.Action == NotifyCollectionChangedAction.Reset)
+                    SelectedItem = null;
+                SelectionChanged?.Invoke(this, e);
+            };
             ItemSelected += (sender, e) =>
             {
                 if (e.SelectedItem != null && !SelectedItems.Contains(e.SelectedItem))
                 {
-                    SelectedItems.Clear();
+                    while (SelectedItems.Count > 0)
+                        SelectedItems.RemoveAt(0);
                     SelectedItems.Add(e.SelectedItem);
                 }
             };
