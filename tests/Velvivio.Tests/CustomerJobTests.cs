@@ -161,13 +161,25 @@ namespace Velvivio.Tests
         public void EquipmentCreatedOnceTheFormIsComplete()
         {
             var screen = Run(Fontaine + "item tabs 2\ntap CreateEquipmentButton\ntap CreateEquipmentButton\n" +
-                             "type Marks Atlantic\ntype Types Calypso\ntype Categories Chauffe-eau\nitem EnergyPicker 4\ntap CreateEquipmentButton\n");
+                             "tap AddMarkButton\ntap ValidateButton\nback\ntap AddCategoryButton\nback\n" +
+                             "type Marks Atlantic\ntype Types Calypso\ntype Categories Chauffe-eau\nitem EnergyPicker 4\ntap AddTypeButton\nback\ntap CreateEquipmentButton\n" +
+                             "back\nitem CustomersListView 3\nitem tabs 2\ntap Chaudière murale à condensation\nanswer Action show equipment\n" +
+                             "tap EditButton\ntype PowerEntry 28\ntap EditButton\ntap DuplicateButton\nanswer Yes\n");
 
             Assert.Contains("[snackbar] Complete all form", screen);
+            Assert.Contains("ValidateButton [Validate] (disabled)", After(screen, "tap AddMarkButton"));
+            Assert.Contains("ValidateButton [Validate] (disabled)", After(screen, "tap AddCategoryButton"));
+            Assert.Contains("ValidateButton [Validate] (disabled)", After(screen, "tap AddTypeButton"));
+            Assert.DoesNotContain("Able create equipment mark", screen);
             var created = After(screen, "tap CreateEquipmentButton");
             Assert.Contains("[snackbar] Able create equipment", created);
             Assert.Contains("EquipmentsListView (2 items)", created);
             Assert.Contains("2. [Atlantic Calypso Chauffe-eau] | Atlantic | Calypso | Chauffe-eau", created);
+            // The customer opened again (the same row tapped again) lists it from the phone's cache.
+            Assert.Contains("== CustomerCardView", After(screen, "item CustomersListView 3"));
+            Assert.Contains("2. [Atlantic Calypso Chauffe-eau]", After(screen, "item tabs 2"));
+            // The copy made after an edit has the saved values.
+            Assert.Contains("PowerEntry \"28\"", After(screen, "answer Yes"));
         }
 
         [Fact]
@@ -176,15 +188,26 @@ namespace Velvivio.Tests
             var picture = Path.Combine(TestApp.NewFolder(), "plaque.png");
             File.WriteAllBytes(picture, Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+            var notice = Path.Combine(Path.GetDirectoryName(picture), "notice.pdf");
+            File.WriteAllText(notice, "%PDF-1.4\n1 0 obj <</Type/Catalog/Pages 2 0 R>> endobj\n2 0 obj <</Type/Pages/Kids[3 0 R]/Count 1>> endobj\n" +
+                "3 0 obj <</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]/Contents 4 0 R/Resources<</Font<</F1 5 0 R>>>>>> endobj\n" +
+                "4 0 obj <</Length 37>> stream\nBT /F1 24 Tf 72 720 Td (Notice) Tj ET\nendstream endobj\n" +
+                "5 0 obj <</Type/Font/Subtype/Type1/BaseFont/Helvetica>> endobj\ntrailer <</Size 6/Root 1 0 R>>\n%%EOF\n");
             var screen = Run(Fontaine + "item tabs 2\ntap Chaudière murale à condensation\nanswer Action show equipment\ntap AttachmentsButton\n" +
                              $"pick {picture}\ntap PickFileButton\nanswer Action from file explorer\n" +
-                             "type NameEntry Plaque signalétique\ntype NameEntry Photo chaudière\ntap ConfirmButton\n");
+                             "type NameEntry Plaque signalétique\ntype NameEntry Photo chaudière\ntap ConfirmButton\n" +
+                             $"pick {notice}\ntap PickFileButton\nanswer Action from file explorer\ntap CancelButton\n" +
+                             "item AttachmentsListView 1\nanswer Action delete attachment\nanswer Ok\n");
 
-            Assert.Contains("NameEntry \"plaque\"", After(screen, "answer Action from file explorer"));
+            Assert.Contains("NameEntry \"plaque\"", screen);
             Assert.Contains("ConfirmButton [Ok] (disabled)", After(screen, "type NameEntry Plaque signalétique"));
             Assert.Contains("Name already used", After(screen, "type NameEntry Plaque signalétique"));
             Assert.Contains("AttachmentsListView (2 items)", After(screen, "tap ConfirmButton"));
             Assert.Contains("1. Photo chaudière", After(screen, "tap ConfirmButton"));
+            // A PDF of text alone is named too.
+            Assert.Contains("NameEntry \"notice\"", After(screen, "answer Action from file explorer"));
+            Assert.Contains("Confirm delete attachment", After(screen, "answer Action delete attachment"));
+            Assert.Contains("AttachmentsListView (1 item)", After(screen, "answer Ok"));
         }
 
         [Fact]
