@@ -775,7 +775,7 @@ namespace Velvivio.Server
             var vat = new SortedDictionary<double, double>();
             foreach (var i in items.Where(i => !Is(i["item_type"], "comment")))
             {
-                var line = ((double?)i["quantity"] ?? 0) * ((double?)i["unit_price"] ?? 0);
+                var line = Amount(i);
                 if (Is(i["item_type"], "discount"))
                     line = -Math.Abs(line);
                 var rate = (double?)i["tax_rate"] ?? 0;
@@ -784,6 +784,10 @@ namespace Velvivio.Server
             }
             return (Math.Round(net, 2), vat, Math.Round(net + vat.Values.Sum(), 2));
         }
+
+        /// <summary>Quantity times unit price; a labour quantity is minutes at an hourly price.</summary>
+        public static double Amount(JObject i) =>
+            ((double?)i["quantity"] ?? 0) / (Is(i["item_type"], "labor_price") ? 60 : 1) * ((double?)i["unit_price"] ?? 0);
 
         // ----- Customer history follows interventions and invoices -----
 

@@ -136,6 +136,9 @@ namespace Velvivio.Server
         private static string Day(JToken date) => Store.ParseDate((string)date)?.ToLocalTime().ToString("dd/MM/yyyy", Fr) ?? "";
         private static string When(JToken date) => Store.ParseDate((string)date)?.ToLocalTime().ToString("dd/MM/yyyy HH:mm", Fr) ?? "";
         private static double Num(JToken t) => (double?)t ?? 0;
+        private static string Duration(double minutes) => $"{(int)minutes / 60} h {(int)minutes % 60:00}";
+        /// <summary>A line's quantity: labour is kept in minutes and shown as hours and minutes.</summary>
+        private static string Quantity(JObject i) => (string)i["item_type"] == "labor_price" ? Duration(Num(i["quantity"])) : Num(i["quantity"]).ToString("0.##", Fr);
 
         /// <summary>Company header on the left, document title and number on the right, then the customer.</summary>
         private static Writer Header(string title, string number, JToken date, JObject intervention, string clientId)
@@ -229,8 +232,8 @@ namespace Velvivio.Server
                     w.Row(w.Regular, (Writer.Left, 515, (string)i["designation"], false));
                     continue;
                 }
-                var line = Num(i["quantity"]) * Num(i["unit_price"]) * ((string)i["item_type"] == "discount" ? -1 : 1);
-                w.Row(w.Regular, (Writer.Left, 250, (string)i["designation"], false), (295, 50, Num(i["quantity"]).ToString("0.##", Fr), true),
+                var line = Api.Amount(i) * ((string)i["item_type"] == "discount" ? -1 : 1);
+                w.Row(w.Regular, (Writer.Left, 250, (string)i["designation"], false), (295, 50, Quantity(i), true),
                     (350, 70, Money(Num(i["unit_price"])), true), (425, 45, Num(i["tax_rate"]).ToString("0.##", Fr) + " %", true), (475, 80, Money(line), true));
             }
             w.Rule();
@@ -257,7 +260,7 @@ namespace Velvivio.Server
             foreach (var a in Api.AppointmentsOf((string)report["intervention_id"]))
             {
                 var user = Api.S["users"].Get((string)a["repairman_id"]);
-                var worked = (double?)a["worked_time"] is { } minutes ? $"{(int)minutes / 60} h {(int)minutes % 60:00}" : "";
+                var worked = (double?)a["worked_time"] is { } minutes ? Duration(minutes) : "";
                 w.Row(w.Regular, (Writer.Left, 150, When(a["executed_start_date_time"] ?? a["planned_start_date_time"]), false),
                     (195, 170, user == null ? "" : $"{user["firstname"]} {user["lastname"]}", false), (370, 100, Label(a["status"]), false), (475, 80, worked, true));
             }
@@ -266,7 +269,7 @@ namespace Velvivio.Server
             w.Rule();
             foreach (var i in Api.ChildrenOf("intervention_report_items", "intervention_report_id", id))
                 w.Row(w.Regular, (Writer.Left, 70, Day(i["date"]), false), (115, 90, Label(i["item_type"]), false),
-                    (210, 280, (string)i["designation"], false), (495, 60, (string)i["item_type"] == "comment" ? "" : Num(i["quantity"]).ToString("0.##", Fr), true));
+                    (210, 280, (string)i["designation"], false), (495, 60, (string)i["item_type"] == "comment" ? "" : Quantity(i), true));
             w.Rule();
             if (!string.IsNullOrWhiteSpace((string)report["comment"]))
                 w.Line("Commentaire : " + report["comment"]);
