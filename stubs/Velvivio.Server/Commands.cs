@@ -677,7 +677,7 @@ namespace Velvivio.Server
             return Saved(kind.Table, doc);
         }
 
-        /// <summary>Company or client validation; a client signature validates a report.</summary>
+        /// <summary>Company or client validation; either validates a report.</summary>
         private static object Validate(DocKind kind, string id, string who, JObject b)
         {
             var doc = S[kind.Table].Need(id);
@@ -686,7 +686,7 @@ namespace Velvivio.Server
             meta[who + "_validation"] = new JObject { ["at"] = Store.Date(b["at"]), ["by"] = by };
             if (Str(b, "signature_content_file") is { Length: > 0 } signature)
                 S.Files["signature:" + id] = signature;
-            if (kind == Report && who == "client")
+            if (kind == Report)
                 doc["is_validated"] = true;
             Saved(kind.Table, doc);
             if (kind == Invoice)
