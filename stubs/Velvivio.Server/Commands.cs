@@ -145,7 +145,11 @@ namespace Velvivio.Server
             // Invoices and intervention reports share their item, attachment and validation commands.
             Cmd("command/v1/invoice", CreateInvoice);
             Cmd("command/v1/invoice/{id}/status", r => SetField("invoices", r["id"], "status", Str(Body(r), "value")));
-            Cmd("command/v1/invoice/{id}/payment", r => SetField("invoices", r["id"], "payment_method", Str(Body(r), "value")));
+            Cmd("command/v1/invoice/{id}/payment", r =>
+            {
+                SetField("invoices", r["id"], "payment_method", Str(Body(r), "value"));
+                return SetField("invoices", r["id"], "status", "paid");
+            });
             Cmd("command/v1/intervention/report", CreateReport);
             Cmd("command/v1/mobile/intervention/report/{id}/transfer", Transfer);
             foreach (var d in new[] { Invoice, Report })
