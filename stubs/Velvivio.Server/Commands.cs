@@ -345,10 +345,11 @@ namespace Velvivio.Server
             var prefix = (string)settings["prefix_intervention_display_id"] ?? "";
             // The setting is the number's least count of digits (the app pads with zeros to it).
             var digits = (int?)settings["minimum_number_intervention_display_id"] ?? 1;
-            var next = 1;
-            foreach (var iv in S["interventions"].All)
-                if (((string)iv["display_id"])?.StartsWith(prefix) == true && int.TryParse(((string)iv["display_id"]).Substring(prefix.Length), out var n))
-                    next = Math.Max(next, n + 1);
+            // The app does not send the id it shows; it numbers it as the count of interventions plus one
+            // (InterventionService.GetNextDisplayId), and so does this, skipping a number already taken.
+            var next = S["interventions"].All.Count() + 1;
+            while (S["interventions"].All.Any(iv => (string)iv["display_id"] == prefix + next.ToString().PadLeft(digits, '0')))
+                next++;
             return prefix + next.ToString().PadLeft(digits, '0');
         }
 
