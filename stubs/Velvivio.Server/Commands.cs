@@ -39,6 +39,13 @@ namespace Velvivio.Server
         {
             Cmd("command/auth/mobile/login", Login, anon: true);
             Cmd("command/auth/register", Register, anon: true);
+            // Back office: an account (de)activated while its phone is signed in, {"value": false}.
+            Cmd("command/v1/user/{id}/activation", r =>
+            {
+                var user = S["users"].Need(r["id"]);
+                user["is_activated"] = (bool?)V(Body(r), "value") ?? throw new ApiError(400, "Valeur manquante.");
+                return Saved("users", user);
+            });
 
             // Customers and their equipment.
             Cmd("command/v1/client/{type}", r => SaveCustomer(r, (string)Body(r)["id"]));
@@ -183,7 +190,7 @@ namespace Velvivio.Server
                 return Envelope(403, null, "Ce compte est désactivé.", httpStatus: 200);
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
             S.Tokens[token] = (string)user["user_id"];
-            return new JObject { ["token"] = token, ["is_readonly"] = false };
+            return new JObject { ["token"] = token, ["is_readonly"] = Maintenance };
         }
 
         private static object Register(Req r)

@@ -41,6 +41,8 @@ namespace Velvivio.Server
 
         private static readonly List<Route> Routes = new();
         public static Store S { get; private set; }
+        /// <summary>VELVIVIO_MAINTENANCE set: log-ins are answered read-only and commands 423.</summary>
+        public static bool Maintenance { get; } = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("VELVIVIO_MAINTENANCE"));
 
         public static void Main(string[] args)
         {
@@ -116,8 +118,12 @@ namespace Velvivio.Server
                         var token = auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? auth.Substring(7).Trim() : "";
                         if (!S.Tokens.TryGetValue(token, out var userId) || S["users"].Get(userId) is not JObject user)
                             return Envelope(401, null, "Jeton d'authentification absent ou expiré.");
+                        if ((bool?)user["is_activated"] == false)
+                            return Envelope(403, null, "Ce compte est désactivé.");
                         req.User = user;
                     }
+                    if (Maintenance && verb != "GET" && !route.Segs.Contains("login"))
+                        return Envelope(423, null, "Maintenance en cours : le serveur est en lecture seule.");
                     var result = route.Run(req);
                     if (result is IResult raw)
                         return raw;
