@@ -30,9 +30,10 @@ namespace Velvivio.Tests
         [Fact]
         public void InterventionCreatedAndStartedOrOnlyCreated()
         {
+            using var server = new ServerProcess();
             var screen = Run("tap Create\nanswer Action create intervention\nitem CustomersListView 2\n" +
                              "type CustomerRequestsEditor Four en panne\ntap Validate\nanswer Action start an appointment\n" +
-                             "item tabs 2\ntap Create\nanswer Action create intervention\nitem CustomersListView 1\ntap Validate\nanswer Action nothing\n");
+                             "item tabs 2\ntap Create\nanswer Action create intervention\nitem CustomersListView 1\ntap Validate\nanswer Action nothing\n", server);
 
             var started = After(screen, "answer Action start an appointment");
             Assert.Contains("[snackbar] Intervention created", started);
@@ -42,6 +43,9 @@ namespace Velvivio.Tests
             Assert.Contains("[snackbar] Intervention created", created);
             Assert.Contains("== PlanningToScheduleView", created);
             Assert.Contains("Mr Bernard Hugo | INT-", created);
+            // The server numbers it as the app does.
+            using var http = server.SignedIn("lmartin", "Martin-2026");
+            Assert.Contains("\"display_id\":\"INT-0009\"", http.GetStringAsync("query/api/v6/mobile/interventions").Result);
         }
 
         [Fact]

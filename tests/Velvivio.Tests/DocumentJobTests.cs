@@ -1,5 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using UglyToad.PdfPig;
 using Xunit;
 
 namespace Velvivio.Tests
@@ -22,6 +27,16 @@ namespace Velvivio.Tests
             File.WriteAllBytes(photo, Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAABgAAAAYCAIAAABvFaqvAAAALElEQVR42mM4oaGBhv5jAGLUMIwaREeDyNOGqWbUIHoaNJqyR/PaqEF0MQgAfiCX3WEgMsYAAAAASUVORK5CYII="));
             return photo;
+        }
+
+        /// <summary>The words of the PDF the server prints for INT-1003's "report" or "invoice".</summary>
+        private static string ServerPdf(ServerProcess server, string document)
+        {
+            using var http = server.SignedIn("lmartin", "Martin-2026");
+            var doc = JObject.Parse(http.GetStringAsync("query/api/v6/mobile/intervention/10000000-0000-4000-8000-000000000003/" + document).Result)["data"];
+            var print = document == "report" ? "intervention/report/print/" + doc["intervention_report_id"] : "invoice/print/" + doc["invoice_id"];
+            using var pdf = PdfDocument.Open(http.GetByteArrayAsync("query/api/v1/" + print).Result);
+            return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         }
 
         /// <summary>Job 26 and 29: customer requests, internal notes and a custom field are saved and a later session reads them back; an over-long text is refused.</summary>
@@ -95,11 +110,12 @@ namespace Velvivio.Tests
             Assert.Contains("RadPdfViewer PdfViewer PDF, 1 page(s)", screen);
         }
 
-        /// <summary>Job 35–39 and 30: the signed report becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, printed, shared and mailed, then paid by check, which the thumbnail shows.</summary>
+        /// <summary>Job 35–39 and 30: the report validated by the repairman becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, printed, shared and mailed, then paid by check, which the thumbnail shows and the server's PDFs print.</summary>
         [Fact]
         public void ReportBecomesAPaidInvoice()
         {
             var photo = Photo();
+            using var server = new ServerProcess();
             var screen = HostSession.Run(EndInterventionInProgress
                 + "answer Action create intervention report\ntap Actions\ntap Validate\nanswer Action validation by repairman\nback\n"
                 + "item tabs 4\nitem ScheduledTasksList 1\nanswer Action transfer to invoice\nanswer Yes\n"
@@ -109,7 +125,7 @@ namespace Velvivio.Tests
                 + "item tabs 2\npick " + photo + "\ntap Take picture\ntype Entry#1 Compteur\ntap Ok\nback\n"
                 + "item tabs 1\ntap Validate\nanswer Action validation by repairman\n"
                 + "tap Share\ntap Send mail\nanswer No\ntap Print\nanswer Yes\nanswer Action validate invoice with check\n"
-                + "back\nback\nitem tabs 4\ntap Intervention paid\nquit\n");
+                + "back\nback\nitem tabs 4\ntap Intervention paid\nquit\n", server);
 
             Assert.Contains("[Intervention waiting for payment]", screen);
             Assert.Contains("[snackbar] Total amount cannot be negative", screen);
@@ -120,6 +136,16 @@ namespace Velvivio.Tests
             Assert.Contains("[mail] hugo.bernard@exemple.fr", screen);
             Assert.Contains("[print] ", screen);
             Assert.Contains("Invoice paid with check", screen);
+
+            // The labour line's minutes are printed as the app shows them, and priced by the hour.
+            var labour = Regex.Match(screen, @"Main d'œuvre technicien \|[^|]*\| (\d+) h (\d\d)");
+            var report = ServerPdf(server, "report");
+            Assert.Contains($"Main d'œuvre technicien {int.Parse(labour.Groups[1].Value)} h {labour.Groups[2].Value}", report);
+            Assert.Contains("Rapport validé.", report);
+            var invoice = ServerPdf(server, "invoice");
+            var total = double.Parse(Regex.Matches(screen, "incl tax :\"\\s+Label Label#2 \"[^\"]* ([\\d.]+) €\"").Last().Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.InRange(double.Parse(Regex.Match(invoice, @"Total TTC ([\d,]+) €").Groups[1].Value, CultureInfo.GetCultureInfo("fr-FR")), total - 0.01, total + 0.01);
+            Assert.Contains("Statut : payée", invoice);
         }
     }
 }

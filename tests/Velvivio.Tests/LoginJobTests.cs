@@ -1,10 +1,13 @@
+using System;
+using System.Net.Http;
+using System.Text;
 using Xunit;
 
 namespace Velvivio.Tests
 {
     /// <summary>
     /// Job 1, log in: from the login page to the technician's planning, and the messages for
-    /// missing and wrong credentials.
+    /// missing and wrong credentials; a deactivated account and a server in maintenance.
     /// </summary>
     public class LoginJobTests
     {
@@ -26,6 +29,35 @@ namespace Velvivio.Tests
             Assert.Contains("\"Missing credentials\"", screen);
             Assert.Contains("\"Identifiant ou mot de passe incorrect.\"", screen);
             Assert.DoesNotContain("== PlanningTodoView", screen);
+        }
+
+        /// <summary>The back office deactivates lmartin while the phone is signed in: its next command logs it out, and it cannot log in again.</summary>
+        [Fact]
+        public void DeactivatedAccountIsLoggedOut()
+        {
+            var folder = TestApp.NewFolder();
+            using var server = new ServerProcess();
+            HostSession.Run(HostSession.LogIn + "quit\n", server, folder);
+            using var backOffice = server.SignedIn("jdumont", "Dumont-2026");
+            backOffice.PutAsync("command/v1/user/01000000-0000-4000-8000-000000000002/activation",
+                new StringContent("{\"value\":false}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            var screen = HostSession.Run("item tabs 3\nitem ScheduledTasksList 1\nanswer Action end of intervention\nanswer Yes\ntap Login\nquit\n", server, folder);
+
+            var answered = screen.Substring(screen.IndexOf("> answer Yes", StringComparison.Ordinal));
+            Assert.StartsWith("== LoginView", answered.Substring(answered.IndexOf("== ", StringComparison.Ordinal)));
+            Assert.Contains("\"Ce compte est désactivé.\"", answered);
+        }
+
+        /// <summary>In maintenance the log-in says so and the phone stays read-only: an intervention in progress offers no action that changes it.</summary>
+        [Fact]
+        public void MaintenanceKeepsThePhoneReadOnly()
+        {
+            using var server = new ServerProcess(maintenance: true);
+            var screen = HostSession.Run(HostSession.LogIn + "answer Ok\nitem tabs 3\nitem ScheduledTasksList 1\nquit\n", server);
+
+            Assert.Contains("alert: Maintenance in progress\n  You can use velvivio in readonly only", screen);
+            Assert.Contains("action sheet: Mr Bernard Hugo", screen);
+            Assert.DoesNotContain("Action end of intervention", screen);
         }
     }
 }

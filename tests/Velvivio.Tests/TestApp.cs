@@ -3,9 +3,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Velvivio.Host.Platform;
 using Xamarin.Forms;
 
@@ -91,10 +94,13 @@ namespace Velvivio.Tests
         private readonly Process _process;
 
         /// <param name="dataFile">The data file the server loads; the example data when none is given.</param>
-        public ServerProcess(string dataFile = null)
+        /// <param name="maintenance">Started in maintenance (VELVIVIO_MAINTENANCE).</param>
+        public ServerProcess(string dataFile = null, bool maintenance = false)
         {
             Url = $"http://127.0.0.1:{TestApp.FreePort()}";
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            if (maintenance)
+                start.Environment["VELVIVIO_MAINTENANCE"] = "1";
             foreach (var arg in new[] { TestApp.Built("Velvivio.Server"), "--urls", Url, dataFile ?? Path.Combine(TestApp.Root, "stubs/Velvivio.Server/data/example.json") })
                 start.ArgumentList.Add(arg);
             _process = Process.Start(start);
@@ -118,6 +124,16 @@ namespace Velvivio.Tests
         }
 
         public string Url { get; }
+
+        /// <summary>An HTTP client logged in to this server, as the back office or another phone.</summary>
+        public HttpClient SignedIn(string username, string password)
+        {
+            var http = new HttpClient { BaseAddress = new Uri(Url) };
+            var login = http.PostAsync("command/auth/mobile/login",
+                new StringContent($"{{\"username\":\"{username}\",\"password\":\"{password}\"}}", Encoding.UTF8, "application/json")).Result;
+            http.DefaultRequestHeaders.Add("Authorization", "Bearer " + (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["data"]["token"]);
+            return http;
+        }
 
         public void Dispose()
         {
