@@ -39,6 +39,13 @@ namespace Velvivio.Server
         {
             Cmd("command/auth/mobile/login", Login, anon: true);
             Cmd("command/auth/register", Register, anon: true);
+            // Back office: an account (de)activated while its phone is signed in, {"value": false}.
+            Cmd("command/v1/user/{id}/activation", r =>
+            {
+                var user = S["users"].Need(r["id"]);
+                user["is_activated"] = (bool?)V(Body(r), "value") ?? throw new ApiError(400, "Valeur manquante.");
+                return Saved("users", user);
+            });
 
             // Customers and their equipment.
             Cmd("command/v1/client/{type}", r => SaveCustomer(r, (string)Body(r)["id"]));
@@ -145,7 +152,11 @@ namespace Velvivio.Server
             // Invoices and intervention reports share their item, attachment and validation commands.
             Cmd("command/v1/invoice", CreateInvoice);
             Cmd("command/v1/invoice/{id}/status", r => SetField("invoices", r["id"], "status", Str(Body(r), "value")));
-            Cmd("command/v1/invoice/{id}/payment", r => SetField("invoices", r["id"], "payment_method", Str(Body(r), "value")));
+            Cmd("command/v1/invoice/{id}/payment", r =>
+            {
+                SetField("invoices", r["id"], "payment_method", Str(Body(r), "value"));
+                return SetField("invoices", r["id"], "status", "paid");
+            });
             Cmd("command/v1/intervention/report", CreateReport);
             Cmd("command/v1/mobile/intervention/report/{id}/transfer", Transfer);
             foreach (var d in new[] { Invoice, Report })
@@ -179,7 +190,7 @@ namespace Velvivio.Server
                 return Envelope(403, null, "Ce compte est désactivé.", httpStatus: 200);
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
             S.Tokens[token] = (string)user["user_id"];
-            return new JObject { ["token"] = token, ["is_readonly"] = false };
+            return new JObject { ["token"] = token, ["is_readonly"] = Maintenance };
         }
 
         private static object Register(Req r)
@@ -341,10 +352,11 @@ namespace Velvivio.Server
             var prefix = (string)settings["prefix_intervention_display_id"] ?? "";
             // The setting is the number's least count of digits (the app pads with zeros to it).
             var digits = (int?)settings["minimum_number_intervention_display_id"] ?? 1;
-            var next = 1;
-            foreach (var iv in S["interventions"].All)
-                if (((string)iv["display_id"])?.StartsWith(prefix) == true && int.TryParse(((string)iv["display_id"]).Substring(prefix.Length), out var n))
-                    next = Math.Max(next, n + 1);
+            // The app does not send the id it shows; it numbers it as the count of interventions plus one
+            // (InterventionService.GetNextDisplayId), and so does this, skipping a number already taken.
+            var next = S["interventions"].All.Count() + 1;
+            while (S["interventions"].All.Any(iv => (string)iv["display_id"] == prefix + next.ToString().PadLeft(digits, '0')))
+                next++;
             return prefix + next.ToString().PadLeft(digits, '0');
         }
 
@@ -677,7 +689,7 @@ namespace Velvivio.Server
             return Saved(kind.Table, doc);
         }
 
-        /// <summary>Company or client validation; a client signature validates a report.</summary>
+        /// <summary>Company or client validation; either validates a report.</summary>
         private static object Validate(DocKind kind, string id, string who, JObject b)
         {
             var doc = S[kind.Table].Need(id);
@@ -686,7 +698,7 @@ namespace Velvivio.Server
             meta[who + "_validation"] = new JObject { ["at"] = Store.Date(b["at"]), ["by"] = by };
             if (Str(b, "signature_content_file") is { Length: > 0 } signature)
                 S.Files["signature:" + id] = signature;
-            if (kind == Report && who == "client")
+            if (kind == Report)
                 doc["is_validated"] = true;
             Saved(kind.Table, doc);
             if (kind == Invoice)
@@ -775,7 +787,7 @@ namespace Velvivio.Server
             var vat = new SortedDictionary<double, double>();
             foreach (var i in items.Where(i => !Is(i["item_type"], "comment")))
             {
-                var line = ((double?)i["quantity"] ?? 0) * ((double?)i["unit_price"] ?? 0);
+                var line = Amount(i);
                 if (Is(i["item_type"], "discount"))
                     line = -Math.Abs(line);
                 var rate = (double?)i["tax_rate"] ?? 0;
@@ -784,6 +796,10 @@ namespace Velvivio.Server
             }
             return (Math.Round(net, 2), vat, Math.Round(net + vat.Values.Sum(), 2));
         }
+
+        /// <summary>Quantity times unit price; a labour quantity is minutes at an hourly price.</summary>
+        public static double Amount(JObject i) =>
+            ((double?)i["quantity"] ?? 0) / (Is(i["item_type"], "labor_price") ? 60 : 1) * ((double?)i["unit_price"] ?? 0);
 
         // ----- Customer history follows interventions and invoices -----
 
