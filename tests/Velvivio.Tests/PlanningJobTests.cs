@@ -141,9 +141,10 @@ namespace Velvivio.Tests
         public void ScheduledInterventionShowsOnTomorrowsToDo()
         {
             var screen = HostSession.Run(HostSession.LogIn + "item tabs 1\nitem ScheduledTasksList 1\nanswer Action schedule appointment\n"
-                + $"tap New appointment\ntype DatePicker#1 {Tomorrow}\ntype TimePicker#1 14:00\ntap Validate\nitem tabs 2\ntap Next\nquit\n");
+                + $"tap New appointment\ntype DatePicker#1 {Tomorrow}\ntype TimePicker#1 14:00\ntap Validate\nitem tabs 2\nitem tabs 1\nitem tabs 2\ntap Next\nquit\n");
 
             Assert.Contains("INT-1001 | Dépannage | 14:00 - 15:00", After(screen, "tap Next"));
+            Assert.DoesNotContain("[badge] 1", screen);
         }
 
         [Fact]

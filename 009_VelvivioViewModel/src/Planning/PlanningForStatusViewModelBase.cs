@@ -423,9 +423,8 @@ namespace Velvivio.ViewModel.Planning
                     Error = string.Empty;
                 });
 
-                // This path never flags tasks as new, so the callback always gets an empty list,
-                // together with the date that was loaded.
-                CallbackWhenScheduledTasksUpdated?.Invoke(new List<IScheduledTaskNewed>(), Date);
+                // This path flags no task as new, so CallbackWhenScheduledTasksUpdated is not
+                // called: the tasks already seen stay as they are.
             }
         }
 
