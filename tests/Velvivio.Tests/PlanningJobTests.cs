@@ -129,12 +129,15 @@ namespace Velvivio.Tests
         public void EndedInterventionOpensItsReportWithDefaultLines()
         {
             var screen = HostSession.Run(HostSession.LogIn + "item tabs 3\nitem ScheduledTasksList 1\nanswer Action end of intervention\nanswer Yes\n"
-                + "answer Action create intervention report\nquit\n");
+                + "answer Action create intervention report\nback\nitem tabs 4\nitem ScheduledTasksList 1\nanswer Action create invoice\nanswer Yes\nquit\n");
 
             var report = After(screen, "answer Action create intervention report");
             Assert.Contains("== InterventionReportItemsView", report);
             Assert.Contains("Déplacement zone 1", report);
             Assert.Contains("Main d'œuvre technicien", report);
+            var invoice = After(screen, "answer Yes");
+            Assert.Contains("== InvoiceItemsView", invoice);
+            Assert.Contains("2. Main d'œuvre technicien | ", invoice);
         }
 
         [Fact]
