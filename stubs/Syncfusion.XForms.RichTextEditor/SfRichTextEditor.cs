@@ -92,7 +92,8 @@ namespace Syncfusion.XForms.RichTextEditor
         {
             base.OnPropertyChanged(propertyName);
 
-            if (propertyName == TextProperty.PropertyName)
+            // Written back only when it differs, so a one-way binding that set it stays.
+            if (propertyName == TextProperty.PropertyName && HtmlText != Text)
                 HtmlText = Text;
         }
 

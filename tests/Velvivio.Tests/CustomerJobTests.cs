@@ -95,12 +95,13 @@ namespace Velvivio.Tests
         [Fact]
         public void ActivityOfADayListsItsEndedAppointmentsAndTotal()
         {
-            var screen = Run("tap menu\nitem MenuListView 3\ntap Previous\ntap Previous\ntap Previous\ntap Previous\n");
+            var screen = Run("tap menu\nitem MenuListView 3\ntap Previous\ntap Previous\ntap Previous\ntap Previous\nitem Activities 1\nanswer Action summary\n");
 
             Assert.Contains("No intervention available", After(screen, "item MenuListView 3"));
             var day = screen.Substring(screen.LastIndexOf("> tap Previous", StringComparison.Ordinal));
             Assert.Contains("Total time spent : 01 h 15", day);
             Assert.Contains("Boulangerie Lemoine | INT-1004 | Entretien annuel | 13:10 - 14:25", day);
+            Assert.Contains("RichEditor \"Total time spent : <b>01 h 15</b><br><br>Number appointments : <b>1</b>", After(screen, "answer Action summary"));
         }
 
         [Fact]

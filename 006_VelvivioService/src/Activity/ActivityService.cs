@@ -139,7 +139,7 @@ namespace Velvivio.Service.Activity
             {
                 // A failed intervention lookup yields null instead of an error, as does a hidden
                 // appointment, so the built list can hold null entries.
-                var intervention = await _interventionService.Get(interventionId, false).ConfigureAwait(false);
+                var intervention = await _interventionService.Get(interventionId, true).ConfigureAwait(false);
                 if (intervention.IsLeft)
                     return null;
 
