@@ -51,7 +51,7 @@ namespace Velvivio.Tests
         {
             var photo = Photo();
             var screen = HostSession.Run(HostSession.LogIn
-                + "tap Road route\nanswer No\ntap Call customer\nanswer 1\n"
+                + "tap Road route\nanswer No\ntap Call customer\nanswer Action nothing\ntap Call customer\nanswer 1\n"
                 + "tap Details\nitem tabs 4\npick " + photo + "\ntap Add file\nanswer Action from file explorer\ntype Entry#1 Plaque chaudière\ntap Ok\n"
                 + "item AttachmentsListView 1\nanswer Action show attachment\n"
                 + "item tabs 3\nitem ListView#1 1\nanswer Action unlink equipment\nanswer Yes\nshow\n"
@@ -60,6 +60,7 @@ namespace Velvivio.Tests
 
             Assert.Contains("[map] 12 rue des Lilas, 69003 Lyon", screen);
             Assert.Contains("[dial] 04 78 60 12 34", screen);
+            Assert.DoesNotContain("Unknown phone number", screen);
             Assert.Contains("[open] Plaque chaudière:", screen);
             Assert.Contains("== InterventionDetailEquipmentsPopup \"Equipments \" ==", screen);
             Assert.EndsWith("Equipment reference : F 25 - 0020183", screen.Substring(0, screen.IndexOf("> back", StringComparison.Ordinal)).TrimEnd());

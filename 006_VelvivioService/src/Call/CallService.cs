@@ -62,9 +62,10 @@ namespace Velvivio.Service.Call
                     var actionHandled = ActionSheetHelper.Convert(action);
                     switch (actionHandled)
                     {
-                        case ActionSheetEnum.Cancel:
-                        // Dismissing the sheet dials nothing and shows no message.
-                        case ActionSheetEnum.OutsideTapped:
+                        // Dismissing the sheet, by its cancel text (Nothing) or back (Null),
+                        // dials nothing and shows no message.
+                        case ActionSheetEnum.Nothing:
+                        case ActionSheetEnum.Null:
                             break;
                         default:
                             //find phone number
