@@ -29,11 +29,13 @@ namespace Velvivio.Tests
         [Fact]
         public void TechnicianPicksAPartAndALabourPriceForAReportLine()
         {
-            var screen = HostSession.Run(HostSession.LogIn + Report + "answer Action part\ntype SearchField joint\ntap Search\nitem PartsFoundListView 1\nback\nback\ntap Add item\nanswer Action labor price\nshow\nitem LaborPricesListView 2\nquit\n");
+            var screen = HostSession.Run(HostSession.LogIn + Report + "answer Action part\ntype SearchField joint\ntap Search\nitem PartsFoundListView 1\nback\nback\ntap Add item\nanswer Action labor price\nshow\nitem LaborPricesListView 2\n"
+                + "tap 01 h 00\ntype Entry#2 2\ntap Ok\ntap Validate\nquit\n");
 
             Assert.Contains("Entry Entry#1 \"Joint de brûleur\"", screen);
             Assert.Contains("2. Main d'œuvre urgence (soir et week-end) | 85.00", screen);
             Assert.Contains("Entry Entry#1 \"Main d'œuvre urgence (soir et week-end)\"", screen);
+            Assert.Contains(" | 02 h 00 | [Details]", screen.Substring(screen.LastIndexOf("> tap Validate")));
         }
 
         [Fact]

@@ -11,5 +11,10 @@ namespace Velvivio.View.InterventionReport
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Runs after the button's command; hiding the fields writes IsOpen back through its binding.
+        /// </summary>
+        private void CloseTimeSpentPicker(object sender, System.EventArgs e) => TimeSpentPicker.IsVisible = false;
     }
 }
