@@ -126,6 +126,9 @@ namespace Velvivio.Tests
             var zip = Directory.GetFiles(Path.Combine(folder, "data", "mail"), "*.zip", SearchOption.AllDirectories).Single();
             using var archive = ZipFile.OpenRead(zip);
             Assert.Equal("Velvivio.db3", archive.Entries.Single().Name);
+            archive.Entries.Single().ExtractToFile(Path.Combine(folder, "sent.db3"));
+            using var sent = new SQLite.SQLiteConnection(Path.Combine(folder, "sent.db3"));
+            Assert.True(sent.ExecuteScalar<int>("SELECT COUNT(*) FROM InterventionRaw") > 0);
         }
 
         [Fact]

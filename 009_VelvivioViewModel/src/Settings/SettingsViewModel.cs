@@ -296,12 +296,16 @@ namespace Velvivio.ViewModel.Settings
 
         /// <summary>
         /// Zips on a worker thread so the UI spinner keeps turning. The caller receives the stream
-        /// and takes ownership of it.
+        /// and takes ownership of it. The cache runs in write-ahead-log mode, so the log is first
+        /// written back into the database file, which alone is zipped.
         /// </summary>
         private static async Task<Stream> ZipDatabase(string path)
         {
             return await Task.Run(() =>
             {
+                using (var connection = new SQLite.SQLiteConnection(path))
+                    connection.ExecuteScalar<int>("PRAGMA wal_checkpoint(TRUNCATE)");
+
                 var archive = new Syncfusion.Compression.Zip.ZipArchive
                 {
                     DefaultCompressionLevel = Syncfusion.Compression.CompressionLevel.Normal
