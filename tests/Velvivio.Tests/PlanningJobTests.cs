@@ -129,21 +129,25 @@ namespace Velvivio.Tests
         public void EndedInterventionOpensItsReportWithDefaultLines()
         {
             var screen = HostSession.Run(HostSession.LogIn + "item tabs 3\nitem ScheduledTasksList 1\nanswer Action end of intervention\nanswer Yes\n"
-                + "answer Action create intervention report\nquit\n");
+                + "answer Action create intervention report\nback\nitem tabs 4\nitem ScheduledTasksList 1\nanswer Action create invoice\nanswer Yes\nquit\n");
 
             var report = After(screen, "answer Action create intervention report");
             Assert.Contains("== InterventionReportItemsView", report);
             Assert.Contains("Déplacement zone 1", report);
             Assert.Contains("Main d'œuvre technicien", report);
+            var invoice = After(screen, "answer Yes");
+            Assert.Contains("== InvoiceItemsView", invoice);
+            Assert.Contains("2. Main d'œuvre technicien | ", invoice);
         }
 
         [Fact]
         public void ScheduledInterventionShowsOnTomorrowsToDo()
         {
             var screen = HostSession.Run(HostSession.LogIn + "item tabs 1\nitem ScheduledTasksList 1\nanswer Action schedule appointment\n"
-                + $"tap New appointment\ntype DatePicker#1 {Tomorrow}\ntype TimePicker#1 14:00\ntap Validate\nitem tabs 2\ntap Next\nquit\n");
+                + $"tap New appointment\ntype DatePicker#1 {Tomorrow}\ntype TimePicker#1 14:00\ntap Validate\nitem tabs 2\nitem tabs 1\nitem tabs 2\ntap Next\nquit\n");
 
             Assert.Contains("INT-1001 | Dépannage | 14:00 - 15:00", After(screen, "tap Next"));
+            Assert.DoesNotContain("[badge] 1", screen);
         }
 
         [Fact]
