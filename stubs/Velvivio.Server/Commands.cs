@@ -689,7 +689,7 @@ namespace Velvivio.Server
             return Saved(kind.Table, doc);
         }
 
-        /// <summary>Company or client validation; either validates a report.</summary>
+        /// <summary>Company or client validation; either validates a report, and leaves an invoice to send as the app does.</summary>
         private static object Validate(DocKind kind, string id, string who, JObject b)
         {
             var doc = S[kind.Table].Need(id);
@@ -700,6 +700,8 @@ namespace Velvivio.Server
                 S.Files["signature:" + id] = signature;
             if (kind == Report)
                 doc["is_validated"] = true;
+            else
+                doc["status"] = "tosend";
             Saved(kind.Table, doc);
             if (kind == Invoice)
                 InvoiceHistory(doc);

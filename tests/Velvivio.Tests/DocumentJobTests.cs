@@ -111,7 +111,7 @@ namespace Velvivio.Tests
             Assert.Contains("RadPdfViewer PdfViewer PDF, 1 page(s)", screen);
         }
 
-        /// <summary>Job 35–39 and 30: the report validated by the repairman becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, printed, shared and mailed, then paid by check, which the thumbnail shows and the server's PDFs print.</summary>
+        /// <summary>Job 35–39 and 30: the report validated by the repairman becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, kept validated through a sync, printed, shared and mailed, then paid by check, which the thumbnail shows and the server's PDFs print.</summary>
         [Fact]
         public void ReportBecomesAPaidInvoice()
         {
@@ -125,8 +125,10 @@ namespace Velvivio.Tests
                 + "type Entry#2 20\ntap Validate\n"
                 + "item tabs 2\npick " + photo + "\ntap Take picture\ntype Entry#1 Compteur\ntap Ok\nback\n"
                 + "item tabs 1\ntap Validate\nanswer Action validation by repairman\n"
+                + "back\ntap menu\nitem MenuListView 6\nitem SettingsListView 9\nanswer Action update only\ntap menu\nitem MenuListView 1\n"
+                + "item tabs 4\nitem ScheduledTasksList 1\nanswer Action nothing\nitem ScheduledTasksList 1\nanswer Action show invoice\n"
                 + "tap Share\ntap Send mail\nanswer No\ntap Print\nanswer Yes\nanswer Action validate invoice with check\n"
-                + "back\nback\nitem tabs 4\ntap Intervention paid\nquit\n", server);
+                + "back\nitem tabs 4\ntap Intervention paid\nquit\n", server);
 
             Assert.Contains("[Intervention waiting for payment]", screen);
             Assert.Contains("[snackbar] Total amount cannot be negative", screen);
@@ -136,6 +138,7 @@ namespace Velvivio.Tests
             Assert.Contains("[share] FA_BER_", screen);
             Assert.Contains("[mail] hugo.bernard@exemple.fr", screen);
             Assert.Contains("[print] ", screen);
+            Assert.DoesNotContain("Feature not yet implemented", screen);
             Assert.Contains("Invoice paid with check", screen);
 
             // The labour line's minutes are printed as the app shows them, and priced by the hour.

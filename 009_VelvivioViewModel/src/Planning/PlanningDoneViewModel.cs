@@ -416,6 +416,8 @@ namespace Velvivio.ViewModel.Planning
                     }
                     case ActionSheetEnum.SetEventDoneWithComment:
                     case ActionSheetEnum.SetEventCancelWithComment:
+                    case ActionSheetEnum.Nothing:
+                    case ActionSheetEnum.None:
                         break;
                     default:
                         await UserMessageManager.Dialog.DisplayAlert(actionChoice, AppResources.FeatureNotYetImplemented, AppResources.Ok);
