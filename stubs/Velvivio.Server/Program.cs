@@ -119,7 +119,7 @@ namespace Velvivio.Server
                         if (!S.Tokens.TryGetValue(token, out var userId) || S["users"].Get(userId) is not JObject user)
                             return Envelope(401, null, "Jeton d'authentification absent ou expiré.");
                         if ((bool?)user["is_activated"] == false)
-                            return Envelope(403, null, "Ce compte est désactivé.");
+                            return Envelope(403, null, "Ce compte est désactivé.", httpStatus: 200);
                         req.User = user;
                     }
                     if (Maintenance && verb != "GET" && !route.Segs.Contains("login"))

@@ -31,18 +31,26 @@ namespace Velvivio.Tests
             Assert.DoesNotContain("== PlanningTodoView", screen);
         }
 
-        /// <summary>The back office deactivates lmartin while the phone is signed in: its next command logs it out, and it cannot log in again.</summary>
+        /// <summary>The back office deactivates lmartin while the phone is signed in: its next sync logs it out; signed in again once reactivated, so does its next command, and it cannot log in again.</summary>
         [Fact]
         public void DeactivatedAccountIsLoggedOut()
         {
-            var folder = TestApp.NewFolder();
             using var server = new ServerProcess();
-            HostSession.Run(HostSession.LogIn + "quit\n", server, folder);
-            using var backOffice = server.SignedIn("jdumont", "Dumont-2026");
-            backOffice.PutAsync("command/v1/user/01000000-0000-4000-8000-000000000002/activation",
-                new StringContent("{\"value\":false}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-            var screen = HostSession.Run("item tabs 3\nitem ScheduledTasksList 1\nanswer Action end of intervention\nanswer Yes\ntap Login\nquit\n", server, folder);
+            void Activation(bool value)
+            {
+                using var backOffice = server.SignedIn("jdumont", "Dumont-2026");
+                backOffice.PutAsync("command/v1/user/01000000-0000-4000-8000-000000000002/activation",
+                    new StringContent($"{{\"value\":{value.ToString().ToLowerInvariant()}}}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            }
 
+            var synced = HostSession.Run(HostSession.LogIn + "midway\ntap menu\nitem MenuListView 6\nitem SettingsListView 9\nanswer Action update only\nquit\n",
+                server, midway: () => Activation(false));
+            Activation(true);
+            var screen = HostSession.Run(HostSession.LogIn + "midway\nitem tabs 3\nitem ScheduledTasksList 1\nanswer Action end of intervention\nanswer Yes\ntap Login\nquit\n",
+                server, midway: () => Activation(false));
+
+            var afterSync = synced.Substring(synced.IndexOf("> answer Action update only", StringComparison.Ordinal));
+            Assert.StartsWith("== LoginView", afterSync.Substring(afterSync.IndexOf("== ", StringComparison.Ordinal)));
             var answered = screen.Substring(screen.IndexOf("> answer Yes", StringComparison.Ordinal));
             Assert.StartsWith("== LoginView", answered.Substring(answered.IndexOf("== ", StringComparison.Ordinal)));
             Assert.Contains("\"Ce compte est désactivé.\"", answered);

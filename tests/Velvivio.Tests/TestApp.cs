@@ -149,7 +149,8 @@ namespace Velvivio.Tests
     /// </summary>
     public static class HostSession
     {
-        public static string Run(string script, ServerProcess server = null, string dataFolder = null)
+        /// <param name="midway">Run while the app is still open, once the script's lines before a "midway" line are done.</param>
+        public static string Run(string script, ServerProcess server = null, string dataFolder = null, Action midway = null)
         {
             var own = server == null ? new ServerProcess() : null;
             try
@@ -161,9 +162,33 @@ namespace Velvivio.Tests
                 start.Environment["VELVIVIO_DATA"] = Path.Combine(folder, "data");
                 start.Environment["XDG_DATA_HOME"] = Path.Combine(folder, "xdg");
                 using var process = Process.Start(start);
-                var output = process.StandardOutput.ReadToEndAsync();
+                var printed = new StringBuilder();
+                var output = Task.Run(() =>
+                {
+                    int c;
+                    while ((c = process.StandardOutput.Read()) >= 0)
+                        lock (printed)
+                            printed.Append((char)c);
+                    return printed.ToString();
+                });
                 var errors = process.StandardError.ReadToEndAsync();
-                process.StandardInput.Write(script.Replace("\r", ""));
+                var parts = script.Replace("\r", "").Split("midway\n");
+                process.StandardInput.Write(parts[0]);
+                if (parts.Length > 1)
+                {
+                    // The host echoes "> show" only once every line before it is done.
+                    process.StandardInput.Write("show\n");
+                    process.StandardInput.Flush();
+                    while (!output.IsCompleted)
+                    {
+                        lock (printed)
+                            if (printed.ToString().Contains("> show"))
+                                break;
+                        Thread.Sleep(100);
+                    }
+                    midway();
+                    process.StandardInput.Write(parts[1]);
+                }
                 process.StandardInput.Close();
                 if (!process.WaitForExit(180_000))
                     process.Kill();
