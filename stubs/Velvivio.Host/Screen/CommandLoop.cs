@@ -108,11 +108,22 @@ namespace Velvivio.Host.Screen
         private static TimeSpan SettleLimit =>
             TimeSpan.FromSeconds(int.TryParse(Environment.GetEnvironmentVariable("VELVIVIO_SETTLE_SECONDS"), out var seconds) && seconds > 0 ? seconds : 60);
 
+        /// <summary>Thread-pool threads at work and work items queued, such as a fired timer's callback or a search off the main thread.</summary>
+        private static long PoolWork
+        {
+            get
+            {
+                ThreadPool.GetMaxThreads(out var max, out _);
+                ThreadPool.GetAvailableThreads(out var free, out _);
+                return max - free + ThreadPool.PendingWorkItemCount;
+            }
+        }
+
         /// <summary>
         /// Waits until the main thread has been idle for a while, no HTTP request is in flight, the
-        /// async work the command started has finished (or waits on a dialog, or has been quiet a few
-        /// seconds), the timers it started have fired (or a few seconds have passed), and showing the
-        /// pages brought nothing new.
+        /// async work the command started, on the main thread or the thread pool, has finished (or
+        /// waits on a dialog, or has been quiet a few seconds), the timers it started have fired (or
+        /// a few seconds have passed), and showing the pages brought nothing new.
         /// </summary>
         private static bool Settle(long timers)
         {
@@ -126,7 +137,7 @@ namespace Velvivio.Host.Screen
                 {
                     continue;
                 }
-                if (dispatcher.PendingOperations > 0 && !Dialogs.HasPending && dispatcher.SinceLastWork < PendingGrace)
+                if ((dispatcher.PendingOperations > 0 || PoolWork > 0) && !Dialogs.HasPending && dispatcher.SinceLastWork < PendingGrace)
                 {
                     continue;
                 }
