@@ -91,11 +91,12 @@ namespace Velvivio.Tests
         public void StartedAppointmentsMoveToOnGoing()
         {
             using var server = new ServerProcess();
-            HostSession.Run(HostSession.LogIn + "item ScheduledTasksList 1\nanswer Action start the appointment\n"
+            var first = HostSession.Run(HostSession.LogIn + "item ScheduledTasksList 1\nanswer Action nothing\nitem ScheduledTasksList 1\nanswer Action start the appointment\n"
                 + "item tabs 1\nitem ScheduledTasksList 1\nanswer Action start an appointment\nanswer Yes\nshow\nquit\n", server);
             var second = HostSession.Run(HostSession.LogIn + "item tabs 3\nquit\n", server);
 
             var onGoing = After(second, "item tabs 3");
+            Assert.DoesNotContain("Feature not yet implemented", first);
             Assert.Contains("(3 items)", onGoing);
             Assert.Contains("INT-1001", onGoing);
             Assert.Contains("INT-1002", onGoing);

@@ -51,10 +51,11 @@ namespace Velvivio.Tests
         [Fact]
         public void SynchroniseUpdatesThenResetsTheCache()
         {
-            var screen = HostSession.Run(HostSession.LogIn + Settings + "item SettingsListView 9\nanswer Action update only\nitem SettingsListView 9\nanswer Action reset\ntap menu\nitem MenuListView 4\nquit\n");
+            var screen = HostSession.Run(HostSession.LogIn + Settings + "item SettingsListView 9\nanswer Action nothing\nitem SettingsListView 9\nanswer Action update only\nitem SettingsListView 9\nanswer Action reset\ntap menu\nitem MenuListView 4\nquit\n");
 
             Assert.Equal(2, screen.Split("[spinner] Synchronization progress").Length - 1);
             Assert.DoesNotContain("Update cache failed", screen);
+            Assert.DoesNotContain("Feature not yet implemented", screen);
             Assert.Contains("RadTreeView RadTreeView#1 (2 items)", screen);
         }
 

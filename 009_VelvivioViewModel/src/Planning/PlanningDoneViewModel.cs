@@ -201,6 +201,8 @@ namespace Velvivio.ViewModel.Planning
                 // These actions are accepted and do nothing here.
                 case ActionSheetEnum.SetEventDoneWithComment:
                 case ActionSheetEnum.SetEventCancelWithComment:
+                case ActionSheetEnum.Nothing:
+                case ActionSheetEnum.None:
                     break;
 
                 default:

@@ -480,6 +480,8 @@ namespace Velvivio.ViewModel.Planning
                         }
                         break;
 
+                    case ActionSheetEnum.Nothing:
+                    case ActionSheetEnum.None:
                     case ActionSheetEnum.Delete:
                         break;
                     default:
@@ -565,6 +567,8 @@ namespace Velvivio.ViewModel.Planning
 
                 case ActionSheetEnum.Cancel:
                 case ActionSheetEnum.Delete:
+                case ActionSheetEnum.Nothing:
+                case ActionSheetEnum.None:
                     break;
 
                 default:

@@ -152,9 +152,11 @@ namespace Velvivio.ViewModel.Settings
                             break;
                         case ActionSheetEnum.Historique:
                             break;
+                        // The action sheet also returns the cancel text or null; these do nothing.
+                        case ActionSheetEnum.Nothing:
+                        case ActionSheetEnum.None:
+                            break;
                         default:
-                            // The action sheet also returns the cancel text or null; these fall
-                            // through to this alert.
                             await _userMessageManager.Dialog.DisplayAlert(actionSelected, AppResources.FeatureNotYetImplemented, AppResources.Ok);
                             break;
                     }
