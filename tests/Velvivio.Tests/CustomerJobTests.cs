@@ -86,7 +86,7 @@ namespace Velvivio.Tests
         [Fact]
         public void CalendarShowsTheAppointmentsInEachViewAndOffersToAdd()
         {
-            var screen = Run("tap menu\nitem MenuListView 2\ntap ViewModeButton\ntap ViewModeButton\ntap Next\ntap Today\ntap New appointment\n");
+            var screen = Run("tap menu\nitem MenuListView 2\ntap ViewModeButton\ntap ViewModeButton\ntap Next\ntap Today\ntap New appointment\nanswer Action nothing\n");
 
             Assert.Contains("Agenda shows", After(screen, "item MenuListView 2"));
             Assert.Contains("13:30-15:00 Mrs Fontaine Claire", After(screen, "item MenuListView 2"));
@@ -94,6 +94,7 @@ namespace Velvivio.Tests
             Assert.Contains("1. Mr Bernard Hugo | 08:05 - 10:00", After(screen, "tap Today"));
             Assert.DoesNotContain("Mr Bernard Hugo | 08:05 - 10:00", After(screen, "tap Next").Split("> tap Today")[0]);
             Assert.Contains("Action create intervention", After(screen, "tap New appointment"));
+            Assert.DoesNotContain("Feature not yet implemented", After(screen, "answer Action nothing"));
         }
 
         [Fact]

@@ -967,10 +967,11 @@ namespace Velvivio.ViewModel.Appointment
                         break;
                     case ActionSheetEnum.EditIntervention:
                     case ActionSheetEnum.EditEvent:
+                    case ActionSheetEnum.Nothing:
+                    case ActionSheetEnum.None:
                         break;
                     default:
-                        // Any answer not handled above, including the cancel button, is reported
-                        // as not implemented.
+                        // Any other answer is reported as not implemented.
                         await _userMessageManager.Dialog.DisplayAlert(action, AppResources.FeatureNotYetImplemented, AppResources.Ok);
                         break;
                 }
