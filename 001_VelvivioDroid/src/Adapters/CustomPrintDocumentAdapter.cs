@@ -56,11 +56,13 @@ namespace Velvivio.Droid.Adapters
                 callback.OnWriteFinished(new PageRange[] { PageRange.AllPages });
 
             }
-            catch (FileNotFoundException)
+            catch (FileNotFoundException e)
             {
+                callback.OnWriteFailed(e.Message);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                callback.OnWriteFailed(e.Message);
             }
             finally
             {
