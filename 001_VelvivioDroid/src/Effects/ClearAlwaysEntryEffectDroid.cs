@@ -44,9 +44,9 @@ namespace Velvivio.Droid.Effects
                 if (editText == null || e.Action != MotionEventActions.Up)
                     return false;
 
-                // RawX is screen-relative while Right is relative to the parent, so the hit test
-                // matches only when the parent starts at the screen's left edge.
-                if (e.RawX >= editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width())
+                // GetX() and Width are both relative to the EditText itself, so the hit test
+                // matches wherever the parent is placed on screen.
+                if (e.GetX() >= editText.Width - editText.GetCompoundDrawables()[2].Bounds.Width())
                 {
                     editText.Text = string.Empty;
 
