@@ -78,10 +78,10 @@ namespace Velvivio.Droid.Effects
                 return false;
             }
 
-            // The hit test takes the strip from Right to Right plus the icon width in screen
-            // coordinates, so it depends on where the parent sits on screen.
-            if (editText.Right <= e.RawX &&
-                e.RawX <= editText.Right + editText.GetCompoundDrawables()[2].Bounds.Width())
+            // The hit test takes the right-hand strip holding the icon and its padding, in the
+            // view's own coordinates, so it does not depend on where the parent sits on screen.
+            if (editText.Width - editText.TotalPaddingRight <= e.GetX() &&
+                e.GetX() <= editText.Width)
             {
                 // A null transformation means the text is visible: a tap masks it and shows the
                 // eye, otherwise it unmasks and shows the slashed eye.
