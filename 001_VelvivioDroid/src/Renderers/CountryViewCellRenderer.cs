@@ -1,6 +1,7 @@
 using Android.Content;
 using Android.Views;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -9,12 +10,15 @@ namespace Velvivio.Droid.Renderers
     public class CountryViewCellRenderer : ViewCellRenderer
     {
         private Android.Views.View _cell;
+        private readonly ConditionalWeakTable<Cell, Android.Views.View> _cellViews = new ConditionalWeakTable<Cell, Android.Views.View>();
 
         protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, ViewGroup parent, Context context)
         {
-            // Only the most recently created or recycled view is kept, so a property change may
-            // repaint a different row than the one whose cell raised it.
+            // Each cell is mapped to its own view, so a property change repaints the row
+            // whose cell raised it.
             _cell = base.GetCellCore(item, convertView, parent, context);
+            _cellViews.Remove(item);
+            _cellViews.Add(item, _cell);
             return _cell;
         }
 
@@ -26,11 +30,14 @@ namespace Velvivio.Droid.Renderers
             {
                 try
                 {
-                    if (_cell != null)
+                    Android.Views.View cellView = null;
+                    if (sender is Cell changedCell)
+                        _cellViews.TryGetValue(changedCell, out cellView);
+                    if (cellView != null)
                     {
                         // Every selection change resets the background to white, covering the
                         // default selection highlight.
-                        _cell.SetBackgroundColor(Xamarin.Forms.Color.White.ToAndroid());
+                        cellView.SetBackgroundColor(Xamarin.Forms.Color.White.ToAndroid());
                     }
                 }
                 catch
