@@ -38,9 +38,9 @@ namespace Velvivio.Droid.Services
                         // First write the stream as a file in the root directory.
                         var path = Path.Combine(root.AbsolutePath, fileStream.Name);
 
-                        // OpenWrite does not truncate, so a shorter new file over an older, longer
-                        // one keeps trailing old bytes.
-                        using (var fileOnDroid = File.OpenWrite(path))
+                        // Create truncates any existing file, so no trailing bytes of an older,
+                        // longer one remain.
+                        using (var fileOnDroid = File.Create(path))
                         {
                             // Rewinds each stream so a previously read stream is copied in full;
                             // the source stream is closed afterwards.
