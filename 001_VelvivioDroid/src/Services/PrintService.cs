@@ -23,7 +23,7 @@ namespace Velvivio.Droid.Services
                 var filePath = Path.Combine(root, fileStream.Name);
                 // The document is copied to a local file because CustomPrintDocumentAdapter reads
                 // from a path.
-                using (var fileOnDroid = File.OpenWrite(filePath))
+                using (var fileOnDroid = File.Create(filePath))
                 {
                     fileStream.Stream.Position = 0;
                     fileStream.Stream.CopyTo(fileOnDroid);
