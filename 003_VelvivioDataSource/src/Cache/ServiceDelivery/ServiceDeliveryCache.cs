@@ -51,9 +51,9 @@ public class ServiceDeliveryCache : IServiceDeliveryCache
 						.OrderBy(order, cancellationTokenSource)
 						.Select(builder, cancellationTokenSource);
 
-					// The sequence stays lazy, so filtering, ordering and building run when the
-					// caller enumerates it.
-					return Tuple.Create(search, serviceDeliveries);
+					// The sequence is materialised here, so filtering, ordering and building run
+					// before the result is handed back.
+					return Tuple.Create(search, serviceDeliveries.ToList().AsEnumerable());
 				}
 				catch (ObjectDisposedException)
 				{
