@@ -53,9 +53,10 @@ namespace Velvivio.DataSource.Cache.Travel
                         (await _sqliteCache.GetAllAsync<TravelPackageRaw>().ConfigureAwait(continueOnCapturedContext: false))
                             .Where(predicate, cancellationTokenSource)
                                 .OrderBy(order, cancellationTokenSource)
-                                    .Select(builder, cancellationTokenSource);
+                                    .Select(builder, cancellationTokenSource)
+                                        .ToList();
 
-                        return Tuple.Create(search, items);
+                        return Tuple.Create(search, items.AsEnumerable());
                     }
                     // Called disposed object like cancellation.
                     catch (ObjectDisposedException)
