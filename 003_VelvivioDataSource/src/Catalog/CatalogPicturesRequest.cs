@@ -10,6 +10,7 @@ using Velvivio.Toolkit.Http;
 using Velvivio.Toolkit.Http.Factory;
 using Velvivio.Toolkit.Messaging.Application;
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using Velvivio.Model;
@@ -52,7 +53,7 @@ namespace Velvivio.DataSource.Catalog
                         var query = $"?page={page}";
                         // MinValue asks for every picture; otherwise only those changed after the
                         // date, e.g. 2024-03-05 14:30:00 encoded for the query string.
-                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/categories/pictures{query}").ConfigureAwait(false);
                         return await ParseResponse<PaginateData<PartCategoryPictureInfoRaw>>(response).ConfigureAwait(false);
                     }, BuildPolicyContext(token)).ToR();
@@ -119,7 +120,7 @@ namespace Velvivio.DataSource.Catalog
                         httpClient.AddAccept("application/json");
                         if (context.TryGetValue("token", out var tk)) httpClient.SetAuthorization("Bearer", tk.ToString());
                         var query = $"?page={page}";
-                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/parts/pictures{query}").ConfigureAwait(false);
                         return await ParseResponse<PaginateData<PartPictureInfoRaw>>(response).ConfigureAwait(false);
                     }, BuildPolicyContext(token)).ToR();
