@@ -16,6 +16,7 @@ using Polly;
 using System;
 using Velvivio.Resource;
 using System.Net;
+using System.Globalization;
 using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
 using Velvivio.Model.HttpRequest.Extensions;
@@ -62,7 +63,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         var parameter = string.Format("?page={0}", page);
                         if(fromDate != DateTime.MinValue)
                         {
-                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                         }
                         using (var response = await httpClient.GetAsync("query/api/v6/mobile/equipments/attachments" + parameter).ConfigureAwait(false))
                         {
