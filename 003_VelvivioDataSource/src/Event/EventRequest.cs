@@ -92,7 +92,7 @@ namespace Velvivio.DataSource.Event
                                 // The format string has no offset and no conversion, so the value
                                 // is sent in whatever Kind the caller passed; the space and colons
                                 // are URL-encoded.
-                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                             }
 
                             using (var response = await httpClient.GetAsync($"query/api/v6/mobile/events{query}").ConfigureAwait(false))
