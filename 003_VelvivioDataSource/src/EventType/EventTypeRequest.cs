@@ -62,7 +62,7 @@ namespace Velvivio.DataSource.EventType
 
                 // Only a 401 leads to a token refresh and one more attempt; other failure codes
                 // are returned as Left at once.
-                return await RequestPolicy.RefreshTokenPolicy<IEither<int, PaginateData<EventTypeJson>>>(
+                return (await RequestPolicy.RefreshTokenPolicy<IEither<int, PaginateData<EventTypeJson>>>(
                     r => r.IsLeft && r.L == 401,
                     () => RefreshToken(serverUri))
                     .ExecuteAsync(async context =>
@@ -93,7 +93,7 @@ namespace Velvivio.DataSource.EventType
                             }
                         }
                     },
-                    BuildPolicyContext(token)).ToR();
+                    BuildPolicyContext(token))).ToR();
             }
             catch (Exception e)
             {
