@@ -85,7 +85,7 @@ namespace Velvivio.DataSource.Intervention
 						// and it is URL-encoded because it contains a space and colons.
 						if (fromDate != System.DateTime.MinValue)
 						{
-							apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+							apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
 						}
 
 						using var response = await httpClient.GetAsync($"query/api/v6/mobile/interventions{apiUrl}")
