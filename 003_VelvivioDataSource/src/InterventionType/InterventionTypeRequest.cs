@@ -12,6 +12,7 @@ using Velvivio.Toolkit.Network;
 using Velvivio.Toolkit.UserMessage;
 using Polly;
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -70,7 +71,7 @@ namespace Velvivio.DataSource.InterventionType
                                               // The date is formatted to the second with a space,
                                               // for example 2023-04-05 14:30:00, and URL-encoded
                                               // because of the space and the colons.
-                                              query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                              query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture))}";
                                           }
 
                                           using IHttpResponseMessage response = await httpClient.GetAsync($"query/api/v6/mobile/intervention-types{query}")
