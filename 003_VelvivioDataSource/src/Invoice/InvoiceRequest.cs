@@ -20,6 +20,7 @@ namespace Velvivio.DataSource.Invoice
     using Velvivio.Toolkit.UserMessage;
     using Newtonsoft.Json;
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Net;
     using System.Threading.Tasks;
@@ -74,7 +75,7 @@ namespace Velvivio.DataSource.Invoice
                             // The date is sent as local wall-clock text with no zone, and is
                             // URL-encoded because of the space and colons. For example, 2024-03-05
                             // 14:07:09 is sent as 2024-03-05+14%3A07%3A09.
-                            queryString = $"{queryString}&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                            queryString = $"{queryString}&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture))}";
                         }
 
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/invoices{queryString}").ConfigureAwait(false);
