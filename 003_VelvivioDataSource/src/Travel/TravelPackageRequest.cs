@@ -72,7 +72,7 @@ namespace Velvivio.DataSource.Travel
                                     // read it in the same zone the caller used.
                                     queryString = queryString + "&fromDate=" +
                                                   System.Net.WebUtility.UrlEncode(
-                                                      fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                      fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                                 }
                                 using (var response = await httpClient.GetAsync($"query/api/v6/mobile/travel-packages{queryString}").ConfigureAwait(false))
                                     return await ParseResponse<PaginateData<TravelPackageRaw>>(response).ConfigureAwait(false);
