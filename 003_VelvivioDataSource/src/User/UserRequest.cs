@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using Velvivio.DataSource.Authentication;
@@ -113,7 +114,7 @@ namespace Velvivio.DataSource.User
                                     // 2020-03-05+14%3A07%3A09; the server has to read it in the
                                     // same zone the caller used.
                                     queryString = "?fromDate=" +
-                                                  WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                  WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                                 }
                                 using (var response = await httpClient.GetAsync($"query/api/v6/mobile/users{queryString}").ConfigureAwait(false))
                                     return await ParseResponse<UsersJson>(response).ConfigureAwait(false);
