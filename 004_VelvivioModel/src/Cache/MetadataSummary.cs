@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 
 namespace Velvivio.Model.Cache
@@ -232,7 +233,7 @@ namespace Velvivio.Model.Cache
             if (dt != DateTime.MinValue)
             {
                 // UrlEncode turns the space into '+' and the colons into %3A.
-                parameters.Add(name + "=" + WebUtility.UrlEncode(dt.ToString("yyyy-MM-dd HH:mm:ss")));
+                parameters.Add(name + "=" + WebUtility.UrlEncode(dt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
             }
         }
     }
