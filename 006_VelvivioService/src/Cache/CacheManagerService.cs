@@ -206,6 +206,7 @@ namespace Velvivio.Service.Cache
                 await _sqliteCache.DeleteAllAsync();
                 await _networkRequestCacheService.RemoveAll();
                 await _metadataCacheService.UpdateMetadataCache();
+                withReset = true;
             }
             else
             {
