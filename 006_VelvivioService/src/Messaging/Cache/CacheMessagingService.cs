@@ -61,7 +61,7 @@ namespace Velvivio.Service.Messaging.Cache
 
         private void UnbindRefreshCache(object subscriber)
         {
-            _messagingService.Unsubscribe<object>(subscriber, "REFRESH_CACHE");
+            _messagingService.Unsubscribe<object, PlanningViewEnum>(subscriber, "REFRESH_CACHE");
         }
 
         /// <summary>
