@@ -114,8 +114,7 @@ namespace Velvivio.Toolkit.Extensions
         public static void AddSorted<TSource, TKey>(this ObservableCollection<TSource> collection, List<TSource> items, Func<TSource, TKey> keySelector, bool isAscending)
         {
             // Each index is computed from the merged and sorted list built before any insertion,
-            // so inserting items in order of appearance can offset later ones when several are
-            // added.
+            // so items are inserted in the order they take in that list.
             var tempList = collection.ToList();
 
             tempList.AddRange(items);
@@ -124,7 +123,7 @@ namespace Velvivio.Toolkit.Extensions
                                 ? tempList.OrderBy(keySelector).ToList()
                                 : tempList.OrderByDescending(keySelector).ToList();
 
-            foreach (var item in items)
+            foreach (var item in items.OrderBy(i => orderedView.IndexOf(i)))
             {
                 var newIndex = orderedView.IndexOf(item);
 
@@ -156,7 +155,7 @@ namespace Velvivio.Toolkit.Extensions
                                 ? tempList.OrderBy(keySelector1).ThenBy(keySelector2).ToList()
                                 : tempList.OrderByDescending(keySelector1).ThenByDescending(keySelector2).ToList();
 
-            foreach (var item in items)
+            foreach (var item in items.OrderBy(i => orderedView.IndexOf(i)))
             {
                 var newIndex = orderedView.IndexOf(item);
 
