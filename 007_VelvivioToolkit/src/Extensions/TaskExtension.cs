@@ -14,7 +14,7 @@ namespace Velvivio.Toolkit.Extensions
         public static async Task<T> WithCancellation<T>(this Task<T> task, CancellationTokenSource? cancellationTokenSource)
         {
             TaskCompletionSource<T> taskCompletionSource = new TaskCompletionSource<T>();
-            cancellationTokenSource?.Token.Register(() => taskCompletionSource.TrySetCanceled());
+            using CancellationTokenRegistration registration = cancellationTokenSource?.Token.Register(() => taskCompletionSource.TrySetCanceled()) ?? default;
             // A fault in the task is rethrown by the await in the next branch.
             Task<T> completedTask = await Task.WhenAny(task, taskCompletionSource.Task);
             if (completedTask == task)
