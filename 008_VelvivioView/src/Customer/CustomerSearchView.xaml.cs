@@ -124,7 +124,7 @@ namespace Velvivio.View.Customer
                     return;
                 }
             }
-            await _callbackCustomerSelected?.Invoke(customerSelected.CustomerInfo);
+            await (_callbackCustomerSelected?.Invoke(customerSelected.CustomerInfo) ?? Task.CompletedTask);
         }
         
         #endregion
