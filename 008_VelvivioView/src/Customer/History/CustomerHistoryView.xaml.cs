@@ -34,6 +34,7 @@ namespace Velvivio.View.Customer.History
             // reset must run before loading so that StartItems 0 requests the first page.
             return CustomInitialization.CreatePostInit(async () =>
             {
+                var resetDone = new System.Threading.Tasks.TaskCompletionSource<bool>();
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _customerHistoryViewModel.IsResultFound = true;
@@ -41,7 +42,9 @@ namespace Velvivio.View.Customer.History
                     _customerHistoryViewModel.IsActionRunning = true;
                     _customerHistoryViewModel.StartItems = 0;
                     Container.Children.Clear();
+                    resetDone.SetResult(true);
                 });
+                await resetDone.Task;
 
                 var (count, items) = await _customerHistoryViewModel.LoadHistory(customerId);
 
