@@ -80,14 +80,14 @@ namespace Velvivio.View.Intervention.Detail
                 {
                     if (e.IsCompletedSuccessfully)
                     {
-                        _equipmentsPopup.SetBadge(e.Result.Count);
+                        Device.BeginInvokeOnMainThread(() => _equipmentsPopup.SetBadge(e.Result.Count));
                     }
                 });
                 _attachmentService.GetByInterventionId(intervention.Id).ContinueWith(a =>
                 {
                     if (a.IsCompletedSuccessfully)
                     {
-                        _attachmentsPopup.SetBadge(a.Result.Count);
+                        Device.BeginInvokeOnMainThread(() => _attachmentsPopup.SetBadge(a.Result.Count));
                     }
                 });
                 _customFieldService.GetByInterventionId(intervention.Id).ContinueWith(e =>
@@ -96,7 +96,7 @@ namespace Velvivio.View.Intervention.Detail
                     {
                         // Only fields shown on mobile are counted. For example, 5 fields with 2
                         // displayed on mobile give a badge of 2.
-                        _customFieldsPopup.SetBadge(e.Result.Count(f => f.IsDisplayedOnMobile));
+                        Device.BeginInvokeOnMainThread(() => _customFieldsPopup.SetBadge(e.Result.Count(f => f.IsDisplayedOnMobile)));
                     }
                 });
             }
