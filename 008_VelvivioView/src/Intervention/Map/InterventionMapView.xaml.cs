@@ -181,7 +181,7 @@ namespace Velvivio.View.Intervention.Map
                 {
                     var mRectList = eventArgs.Pins.Select(x => x.Position.ToMapsui().MRect);
                     InterventionsMap.Map.Navigator.ZoomToBox(new MRect(mRectList));
-                    InterventionsMap.Map.Navigator.ZoomTo(resolution);
+                    InterventionsMap.Map.Navigator.ZoomTo(InterventionsMap.Map.Navigator.Viewport.Resolution * 1.15);
                 }
             }
         }
