@@ -436,11 +436,16 @@ namespace Velvivio.ViewModel.Activity
             try {
                 IsActionRunning = true;
                 
-                // The offset moves forward before the request and is not rolled back on failure,
-                // so a failed page is skipped.
+                // The offset moves forward before the request and is rolled back on failure,
+                // so a failed page is requested again on the next scroll.
                 ActivityCountStart += ACTIVITY_COUNT;
                 var activities = await _activityService.Get(Date, Either.Right(Tuple.Create(ActivityCountStart, ACTIVITY_COUNT)));
-                if (activities.IsRight == false) return;
+                if (activities.IsRight == false) {
+                    ActivityCountStart -= ACTIVITY_COUNT;
+                    IsError = true;
+                    Error = activities.L;
+                    return;
+                }
 
                 var activitiesViewModel = activities.R.Item2.Select(a => _activityThumbnailViewModelFactory.CreateViewModel(_connectedUser, a)).ToList();
                 await TaskExtension.WhenAll(activitiesViewModel.Select(x => x.Initialize()));
