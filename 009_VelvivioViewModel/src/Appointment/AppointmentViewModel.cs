@@ -782,6 +782,7 @@ namespace Velvivio.ViewModel.Appointment
             // month again.
             _fetchedWeeks = new List<string>();
             _fetchedMonths = new List<string>();
+            _appointments = new List<CalendarScheduledTask>();
 
             var user = await _userService
                 .GetConnectedUser()
