@@ -670,11 +670,11 @@ namespace Velvivio.ViewModel.Catalog
                 {
                     // The page is built only when the service call ran to completion. On a fault,
                     // the second continuation clears the busy flag and the token instead.
-                    _partService.Search(Catalog.Id, search, this.Manufacturer, _startParts, COUNT_PARTS, _searchCancellationToken)
-                        .WithCancellation(_searchCancellationToken)
-                        .ContinueWith(task => BuildPartGroups(task.Result.Item1, task.Result.Item2, task.Result.Item3, reset),
-                            TaskContinuationOptions.OnlyOnRanToCompletion)
-                        .ContinueWith(_ =>
+                    var searchTask = _partService.Search(Catalog.Id, search, this.Manufacturer, _startParts, COUNT_PARTS, _searchCancellationToken)
+                        .WithCancellation(_searchCancellationToken);
+                    searchTask.ContinueWith(task => BuildPartGroups(task.Result.Item1, task.Result.Item2, task.Result.Item3, reset),
+                            TaskContinuationOptions.OnlyOnRanToCompletion);
+                    searchTask.ContinueWith(_ =>
                         {
                             // A failed service call clears the busy flag on the UI thread and
                             // frees the token, so more pages can be requested later.
@@ -700,6 +700,8 @@ namespace Velvivio.ViewModel.Catalog
         [SuppressMessage("Major Security Vulnerability", "S3396: Code contracts should always be obeyed")]
         private void BuildPartGroups(string search, int totalParts, IEnumerable<IPart> parts, bool reset)
         {
+            var searchToken = _searchCancellationToken;
+
             try
             {
                 Task.Run(() => parts.Select(p => _partViewModelFactory.Create(p, _userHasInvoiceRights)).ToList())
@@ -711,6 +713,15 @@ namespace Velvivio.ViewModel.Catalog
                         // one.
                         if (_search != search)
                         {
+                            // The busy state is still released when no newer search has started.
+                            lock (_lockCancellation)
+                            {
+                                if (_searchCancellationToken != searchToken)
+                                    return;
+                            }
+
+                            Device.BeginInvokeOnMainThread(() => IsActionRunning = false);
+                            ResetSearchCancellationToken();
                             return;
                         }
 
