@@ -133,6 +133,7 @@ namespace Velvivio.ViewModel.Customer
           // sort covers only this page, not the whole result set.
           var customers = await Task.Run(() => customersFound.Where(x => x is not null).OrderBy(x => x.SortableName).Select(_customerInfoCardViewModelFactory.CreateViewModel).ToList());
           CustomersFound.AddRange(customers, true);
+          RaisePropertyChanged(nameof(IsResultFound));
           _startCustomers += COUNT_CUSTOMERS;
           CustomersCount = customersCount;
           // The end is reached when the loaded count equals the server total. For example, a total
@@ -228,6 +229,7 @@ namespace Velvivio.ViewModel.Customer
 
         _search = value;
         RaisePropertyChanged();
+        RaisePropertyChanged(nameof(IsResultFound));
 
         // After the view is loaded, an event of the search bar manage the execution of the search (avoid multiple research the time of the page loading)
         if (!IsAppeared)
@@ -306,9 +308,9 @@ namespace Velvivio.ViewModel.Customer
             {
               // On success the page is built. On fault the busy flag and the token are cleared so
               // paging can resume.
-              _customerService.Search(search, _startCustomers, COUNT_CUSTOMERS, _searchCancellationToken).WithCancellation(_searchCancellationToken)
-                              .ContinueWith(t => { BuildCustomers(t.Result.Item1, t.Result.Item2, t.Result.Item3, reset); }, TaskContinuationOptions.OnlyOnRanToCompletion)
-                              .ContinueWith(_ => { IsActionRunning = false; ResetSearchCancellationToken(); }, TaskContinuationOptions.OnlyOnFaulted);
+              var searchTask = _customerService.Search(search, _startCustomers, COUNT_CUSTOMERS, _searchCancellationToken).WithCancellation(_searchCancellationToken);
+              searchTask.ContinueWith(t => { BuildCustomers(t.Result.Item1, t.Result.Item2, t.Result.Item3, reset); }, TaskContinuationOptions.OnlyOnRanToCompletion);
+              searchTask.ContinueWith(_ => { IsActionRunning = false; ResetSearchCancellationToken(); }, TaskContinuationOptions.OnlyOnFaulted);
             }
           }
           catch (ObjectDisposedException) { /* Task execution cancelled */ }
@@ -357,6 +359,7 @@ namespace Velvivio.ViewModel.Customer
                 // it's safer to reset the list, on the other hand, if we doesn't reset the list, we continue the pagination on the last search executed :
                 // For exemple, if the user was at the 3rd page on the first search and on the seconde page for the seconde search, the customers for the seconde search are at the 6th page.
                 CustomersFound.AddRange(t.Result, reset);
+                RaisePropertyChanged(nameof(IsResultFound));
 
                 CustomersCount = totalCustomers;
                 // Compared after the add, so it uses the list size that includes this page.
