@@ -149,6 +149,10 @@ namespace Velvivio.ViewModel.Customer
       RaisePropertyChanged(nameof(ReadableName));
       RaisePropertyChanged(nameof(Phone));
       RaisePropertyChanged(nameof(PhoneIcon));
+      RaisePropertyChanged(nameof(CustomerIcon));
+      RaisePropertyChanged(nameof(CustomerColor));
+      RaisePropertyChanged(nameof(CustomerTextColor));
+      RaisePropertyChanged(nameof(CustomerInfo));
     }
 
     #endregion Public Method
