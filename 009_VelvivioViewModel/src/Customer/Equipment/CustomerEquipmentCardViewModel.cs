@@ -233,7 +233,6 @@ namespace Velvivio.ViewModel.Customer.Equipment
             {
                 // Only leading whitespace is removed while typing. Saving trims both ends.
                 _name = value.TryTrimStart();
-                _oldName = _name;
                 RaisePropertyChanged(nameof(Name));
                 RaisePropertyChanged(nameof(NameBackgroundColor));
             }
@@ -534,9 +533,10 @@ namespace Velvivio.ViewModel.Customer.Equipment
                     IsCreateMode = false;
                     IsEditing = isEditing.GetValueOrDefault();
 
-                    // Setting Name also sets _oldName, so a later change of mark, type or category
-                    // regenerates the name only while the user has not typed their own.
+                    // The loaded name is also stored in _oldName, so a later change of mark, type or
+                    // category regenerates the name only while the user has not typed their own.
                     Name = EquipmentInfo.Name;
+                    _oldName = Name;
                     Power = EquipmentInfo.Power.ToString();
                     Reference = EquipmentInfo.Reference;
                     IsInstalledByAccount = EquipmentInfo.IsInstalledByAccount;
@@ -1020,10 +1020,15 @@ namespace Velvivio.ViewModel.Customer.Equipment
             }
 
             // Keeps the user's own name unless it is empty, a rename is forced, or it still equals
-            // _oldName. The Name setter always copies the new value into _oldName, so
-            // Name.Equals(_oldName) holds whenever Name was set through the property, and an
-            // automatic rename then replaces it.
-            return string.IsNullOrEmpty(Name) || forceRename ? name : Name.Equals(_oldName) ? name : Name;
+            // _oldName. _oldName holds the last generated or loaded name, so a name the user typed
+            // differs from it and is kept.
+            var result = string.IsNullOrEmpty(Name) || forceRename ? name : Name.Equals(_oldName) ? name : Name;
+            if (result == name)
+            {
+                _oldName = name;
+            }
+
+            return result;
         }
 
         private DecomposedDate GetInstallationDateValue()
