@@ -493,6 +493,11 @@ namespace Velvivio.ViewModel.Customer.History
                 await _navigationManager.ShowInterventionReportPdf(InterventionReportId.Value);
                 return;
             }
+            if (!(CanShowInvoice && InvoiceId.HasValue && CanShowInterventionReport && InterventionReportId.HasValue))
+            {
+                await _userMessageManager.Dialog.DisplayAlert(AppResources.Error, AppResources.ForbiddenViewDocuments, AppResources.Ok);
+                return;
+            }
             // The tapped label comes back as text and is mapped to an action. A label that maps to
             // no handled action falls through to the "not yet implemented" alert.
             var labels = CreateButtonsActionForDocuments();
