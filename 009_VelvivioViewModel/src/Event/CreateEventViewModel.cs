@@ -261,6 +261,11 @@ namespace Velvivio.ViewModel.Event
                     return false;
                 }
             }
+            catch (Exception)
+            {
+                await _userMessageManager.Dialog.DisplayAlert(AppResources.NewEvent, AppResources.NewEventFailed, AppResources.Ok);
+                return false;
+            }
             finally
             {
                 _actionInProgressMessagingService.OnAction(this, false);
