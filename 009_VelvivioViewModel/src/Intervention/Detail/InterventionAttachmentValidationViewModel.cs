@@ -68,7 +68,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
             {
                 _isActionRunning = value;
                 RaisePropertyChanged(nameof(IsActionRunning));
-                ConfirmNameCommand?.ChangeCanExecute();
+                (ConfirmNameCommand as Command)?.ChangeCanExecute();
                 ClosePopupCommand?.ChangeCanExecute();
             }
         }
@@ -91,7 +91,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
                 _name = value.TryTrimStart();
                 RaisePropertyChanged();
                 RaisePropertyChanged(nameof(IsNameAlreadyUsed));
-                ConfirmNameCommand?.ChangeCanExecute();
+                (ConfirmNameCommand as Command)?.ChangeCanExecute();
             }
         }
 
