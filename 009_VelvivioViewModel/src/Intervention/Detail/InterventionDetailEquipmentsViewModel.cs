@@ -331,6 +331,7 @@ namespace Velvivio.ViewModel.Intervention.Detail
 
                     // Displays the section header
                     this.HasEquipments = viewModels.Any();
+                    this.CountEquipments = viewModels.Count > 0 ? viewModels.Count.ToString() : string.Empty;
                 }
             }
             finally
