@@ -209,12 +209,12 @@ namespace Velvivio.ViewModel.Intervention
                         if (repairman == null)
                         {
                             summary.AppendFormat(AppResources.MultiDayAppointmentWithoutRepairmanDate.WrapTag("li"),
-                                startDate.ToString("dd/MM/yyyy"), endDate.ToString("dd/MM/yyyy"));
+                                startDate.ToString("dd/MM/yyyy"), string.Empty, endDate.ToString("dd/MM/yyyy"), string.Empty);
                         }
                         else
                         {
                             summary.AppendFormat(AppResources.MultiDayAppointmentDate.WrapTag("li"),
-                                startDate.ToString("dd/MM/yyyy"), endDate.ToString("dd/MM/yyyy"), repairman.Trigram.WrapTag("b"));
+                                startDate.ToString("dd/MM/yyyy"), string.Empty, endDate.ToString("dd/MM/yyyy"), string.Empty, repairman.Trigram.WrapTag("b"));
                         }
                     }
                 }
