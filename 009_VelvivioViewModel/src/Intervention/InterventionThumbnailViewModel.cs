@@ -517,7 +517,7 @@ namespace Velvivio.ViewModel.Intervention
             _actionInProgressMessagingService.OnAction(this, true);
             try
             {
-                if (Intervention.Contact.Location is not null)
+                if (Intervention.Contact?.Location is not null)
                 {
                     // With the setting on, stored coordinates are used without asking. Otherwise
                     // the user chooses between coordinates and the street address.
@@ -534,9 +534,13 @@ namespace Velvivio.ViewModel.Intervention
                     }
                     await _navigationMapService.Launch(Intervention.Contact.Address);
                 }
-                else
+                else if (Intervention.Contact is not null)
                 {
                     await _navigationMapService.Launch(Intervention.Contact.Address);
+                }
+                else
+                {
+                    await _navigationMapService.Launch(Intervention.Customer.Address);
                 }
             }
             finally
