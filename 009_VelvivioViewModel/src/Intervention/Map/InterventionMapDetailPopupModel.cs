@@ -192,7 +192,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                                 await Task.WhenAll(
                                     _interventionService.UpdateCache(_intervention.ToRaw()),
                                     _appointmentService.UpdateCache(e.L)
-                                ).ConfigureAwait(false);
+                                );
 
                                 // Send update message
                                 _interventionMessagingService.OnUpdateIntervention(this, _intervention);
@@ -221,7 +221,7 @@ namespace Velvivio.ViewModel.Intervention.Map
                                         _appointmentService.UpdateCache(response.R.Appointments.Select(m => m.ToRaw(response.R.Id))),
                                         _attachmentService.UpdateCache(response.R.Attachments.Select(p => p.ToRaw(response.R.Id))),
                                         _equipmentService.UpdateCache(response.R.Equipments.Select(e => e.ToRaw(response.R.Id)))
-                                    ).ConfigureAwait(false);
+                                    );
 
                                     // Display appropriate message to end-user
                                     switch (InterventionStatusHelper.ToEnum(response.R.Status.Value))
