@@ -109,7 +109,7 @@ namespace Velvivio.ViewModel.InterventionReport.Item
 
         private void Validate()
         {
-            if (!float.TryParse(Quantity, NumberStyles.Number, CultureInfo.InvariantCulture, out var qty)
+            if (!float.TryParse(Quantity.Replace(",", "."), NumberStyles.Number, CultureInfo.InvariantCulture, out var qty)
                 || qty <= 0
                 || Designation.IsNullOrEmpty())
             {
