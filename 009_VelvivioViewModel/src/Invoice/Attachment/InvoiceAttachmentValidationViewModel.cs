@@ -64,7 +64,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
             {
                 _isActionRunning = value;
                 RaisePropertyChanged(nameof(IsActionRunning));
-                ConfirmNameCommand?.ChangeCanExecute();
+                (ConfirmNameCommand as Xamarin.Forms.Command)?.ChangeCanExecute();
                 CancelNameCommand?.ChangeCanExecute();
             }
         }
@@ -80,7 +80,7 @@ namespace Velvivio.ViewModel.Invoice.Attachment
                 RaisePropertyChanged(nameof(Name));
                 // IsNameAlreadyUsed is computed from Name, so it is raised here along with Name.
                 RaisePropertyChanged(nameof(IsNameAlreadyUsed));
-                ConfirmNameCommand?.ChangeCanExecute();
+                (ConfirmNameCommand as Xamarin.Forms.Command)?.ChangeCanExecute();
             }
         }
 
