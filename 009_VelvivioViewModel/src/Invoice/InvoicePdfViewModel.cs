@@ -384,9 +384,9 @@ namespace Velvivio.ViewModel.Invoice
 
             // Reflects the outcome of the status change. A successful move goes straight on to the
             // payment prompt.
-            CanValidatePayment = beOk;
+            CanValidatePayment = CanManageInvoice && beOk;
 
-            if (!beOk) return;
+            if (!CanValidatePayment) return;
             await ValidatePayment();
 
         }
@@ -467,9 +467,9 @@ namespace Velvivio.ViewModel.Invoice
 
                         var beOk = await _invoiceService.BecomesWaitingForPayment(invoice.R).RunOnThread();
 
-                        CanValidatePayment = beOk;
+                        CanValidatePayment = CanManageInvoice && beOk;
 
-                        if (!beOk) break;
+                        if (!CanValidatePayment) break;
 
                         await ValidatePayment();
 
