@@ -166,6 +166,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                 // Works on a copy so a rate added for one loaded item does not stay in the shared
                 // default list.
                 _taxRatesDictionary = _defaultTaxRatesDictionary.ToDictionary();
+                TaxRates = _taxRatesDictionary.Values.ToList();
                 // An existing item whose rate is not offered gets it added (for example 7.7 shown
                 // as "7.7 %"), re-sorted by rate, so it can still be selected.
                 if (!isNewItem && !_taxRatesDictionary.ContainsKey(item.TaxRate))
