@@ -141,12 +141,8 @@ namespace Velvivio.ViewModel.Invoice.Item
                 Designation = arg.Designation;
                 UnitPrice = arg.UnitPrice.ToString(CultureInfo.InvariantCulture);
 
-                // Here the current tax rate is looked up, not the rate carried by the catalogue
-                // pick, and the index stays unchanged when no rate is found.
-                if (TryGetTaxRate(out float taxRate))
-                {
-                    TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.Part, taxRate);
-                }
+                // The tax rate carried by the catalogue pick selects the index.
+                TaxRateSelectedIndex = GetIndexOfTaxRate(InterventionType, InvoiceItemTypeEnum.Part, arg.TaxRate);
 
                 _partId = arg.ItemTypeAssocId;
                 await _navigationManager.ShowPrevious();
