@@ -59,6 +59,8 @@ namespace Velvivio.ViewModel.Invoice.Item
                 RaisePropertyChanged(nameof(TypeIcon));
                 RaisePropertyChanged(nameof(Detail));
                 RaisePropertyChanged(nameof(Color));
+                RaisePropertyChanged(nameof(TotalPriceExcludingTax));
+                RaisePropertyChanged(nameof(TotalTax));
             }
         }
 
@@ -162,7 +164,7 @@ namespace Velvivio.ViewModel.Invoice.Item
                 RaisePropertyChanged(nameof(IsDetailVisible));
                 // The null check is needed because the constructor sets IsDetailVisible before it
                 // creates the command.
-                UpdateDisplayDetailCommand?.ChangeCanExecute();
+                (UpdateDisplayDetailCommand as Command)?.ChangeCanExecute();
             }
         }
 
