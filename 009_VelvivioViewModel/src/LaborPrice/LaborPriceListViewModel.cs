@@ -143,17 +143,17 @@ namespace Velvivio.ViewModel.LaborPrice
                         {
                             lock (_searchCancellationToken)
                             {
-                                _laborPriceService.Search(search, _searchCancellationToken)
-                                    .WithCancellation(_searchCancellationToken)
-                                    .ContinueWith(
+                                var searchTask = _laborPriceService.Search(search, _searchCancellationToken)
+                                    .WithCancellation(_searchCancellationToken);
+                                searchTask.ContinueWith(
                                         (t) =>
                                         {
                                             // Item1 is the search text the results belong to and
                                             // Item2 is the matching rates.
                                             BuildLaborPriceGroup(t.Result.Item1, t.Result.Item2);
                                         },
-                                        TaskContinuationOptions.OnlyOnRanToCompletion)
-                                    .ContinueWith(
+                                        TaskContinuationOptions.OnlyOnRanToCompletion);
+                                searchTask.ContinueWith(
                                         (_) =>
                                         {
                                             IsActionRunning = false;
