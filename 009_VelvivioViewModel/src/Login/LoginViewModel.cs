@@ -185,9 +185,9 @@ namespace Velvivio.ViewModel.Login
             get => _serverTypeSelectedIndex;
             set
             {
-                // Only indexes past the end fall back to 0. With 3 types, 5 becomes 0 and 2 is
-                // kept.
-                _serverTypeSelectedIndex = value > ServerTypeHelper.Types.Count - 1 ? 0 : value;
+                // Indexes past the end or below 0 fall back to 0. With 3 types, 5 and -1 become 0
+                // and 2 is kept.
+                _serverTypeSelectedIndex = value > ServerTypeHelper.Types.Count - 1 || value < 0 ? 0 : value;
                 RaisePropertyChanged();
             }
         }
