@@ -268,9 +268,8 @@ namespace Velvivio.ViewModel.Planning
 
                         try
                         {
-                            // The busy flag is set before the confirmation. It is cleared only
-                            // when the user confirms and the start fails or throws. A No answer
-                            // leaves it set.
+                            // The busy flag is set before the confirmation. It is cleared when
+                            // the user answers No, or when the start fails or throws.
                             if (await UserMessageManager.Dialog.DisplayAlert(AppResources.StartIntervention, AppResources.ConfirmStartNowIntervention, 
                                                                              AppResources.Yes, AppResources.No))
                             {
@@ -279,6 +278,10 @@ namespace Velvivio.ViewModel.Planning
                                     IsActionRunning = false;
                                 }
                                 
+                            }
+                            else
+                            {
+                                IsActionRunning = false;
                             }
                         }
                         catch
