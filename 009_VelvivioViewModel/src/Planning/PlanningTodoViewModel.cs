@@ -315,7 +315,7 @@ namespace Velvivio.ViewModel.Planning
                         }
                         catch
                         {
-                            IsActionRunning = true;
+                            IsActionRunning = false;
                         }
 
                         break;
