@@ -87,6 +87,10 @@ namespace Velvivio.ViewModel.Register
                 _isActionRunning = value;
 
                 RaisePropertyChanged(nameof(IsActionRunning));
+                // Reading CanRegister rewrites Error, so the current message is kept across it.
+                var error = _error;
+                RaisePropertyChanged("CanRegister");
+                Error = error;
                 // The command's enabled state depends on IsActionRunning, so it must be re-queried
                 // on every change.
                 ShowPhoneCountrySelectionPopupCommand?.ChangeCanExecute();
