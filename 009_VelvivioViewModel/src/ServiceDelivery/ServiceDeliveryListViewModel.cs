@@ -123,6 +123,7 @@ namespace Velvivio.ViewModel.ServiceDelivery
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    CancellationTokenSource searchCancellationToken;
                     lock (_lockCancellation)
                     {
                         // The old source is always disposed and cleared, even if Cancel throws, so
@@ -141,23 +142,40 @@ namespace Velvivio.ViewModel.ServiceDelivery
                         }
 
                         _searchCancellationToken = new CancellationTokenSource();
+                        searchCancellationToken = _searchCancellationToken;
                     }
 
                     try
                     {
-                        lock (_searchCancellationToken)
+                        lock (searchCancellationToken)
                         {
-                            _serviceDeliveryService.Search(search, _searchCancellationToken)
-                                                   .WithCancellation(_searchCancellationToken)
-                                                   .ContinueWith(t => BuildServiceDeliveryGroup(t.Result.Item1, t.Result.Item2), TaskContinuationOptions.OnlyOnRanToCompletion)
+                            _serviceDeliveryService.Search(search, searchCancellationToken)
+                                                   .WithCancellation(searchCancellationToken)
+                                                   .ContinueWith(t =>
+                                                   {
+                                                       lock (_lockCancellation)
+                                                       {
+                                                           if (_searchCancellationToken == searchCancellationToken)
+                                                           {
+                                                               BuildServiceDeliveryGroup(t.Result.Item1, t.Result.Item2);
+                                                           }
+                                                       }
+                                                   }, TaskContinuationOptions.OnlyOnRanToCompletion)
                                                    .ContinueWith(_ =>
                                                    {
                                                        // This runs only when the search or its result
-                                                       // handling faults; that path must clear the busy
-                                                       // flag itself.
-                                                       IsActionRunning = false;
-                                                       ResetSearchCancellationToken();
-                                                   }, TaskContinuationOptions.OnlyOnFaulted);
+                                                       // handling faults or is cancelled; that path must
+                                                       // clear the busy flag itself unless a newer search
+                                                       // has taken over.
+                                                       lock (_lockCancellation)
+                                                       {
+                                                           if (_searchCancellationToken == searchCancellationToken)
+                                                           {
+                                                               IsActionRunning = false;
+                                                               ResetSearchCancellationToken();
+                                                           }
+                                                       }
+                                                   }, TaskContinuationOptions.NotOnRanToCompletion);
                         }
                     }
                     catch (ObjectDisposedException)
