@@ -259,13 +259,13 @@ namespace Velvivio.ViewModel.TravelPackage
 
                     try
                     {
-                        // With OnlyOnRanToCompletion, the first continuation is cancelled when the
-                        // search fails; the second continuation expects that state to clear the
-                        // busy flag and token.
+                        // Both continuations hang off the search task: the first builds the list on
+                        // success, the second clears the busy flag and token when the search fails.
                         lock (_searchCancellationToken)
                         {
                             // WithCancellation: we do nothing after the cancelling action (standard stopping)
-                            _travelPackageService.Search(search, _searchCancellationToken).WithCancellation(_searchCancellationToken)
+                            var searchTask = _travelPackageService.Search(search, _searchCancellationToken).WithCancellation(_searchCancellationToken);
+                            searchTask
                                 .ContinueWith(t =>
                                     {
                                         // Item1 is passed as the searched text, which
@@ -273,7 +273,8 @@ namespace Velvivio.ViewModel.TravelPackage
                                         // search.
                                         BuildTravelPackageGroup(t.Result.Item1, t.Result.Item2);
                                     },
-                                    TaskContinuationOptions.OnlyOnRanToCompletion).ContinueWith(_ =>
+                                    TaskContinuationOptions.OnlyOnRanToCompletion);
+                            searchTask.ContinueWith(_ =>
                                 {
                                     IsActionRunning = false;
                                     ResetSearchCancellationToken();
