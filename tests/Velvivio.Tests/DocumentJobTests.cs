@@ -121,7 +121,7 @@ namespace Velvivio.Tests
                 + "answer Action create intervention report\ntap Actions\ntap Validate\nanswer Action validation by repairman\nback\n"
                 + "item tabs 4\nitem ScheduledTasksList 1\nanswer Action transfer to invoice\nanswer Yes\n"
                 + "back\nitem tabs 4\ntap Intervention waiting for payment\n"
-                + "tap Actions\ntap Add item\nanswer Action discount\ntype Entry#1 Remise fidélité\ntype Entry#2 500\ntap Validate\n"
+                + "tap Actions\ntap Add item\nanswer Action discount\ntype Entry#1 Remise fidélité\ntype Entry#2 5000\ntap Validate\n"
                 + "type Entry#2 20\ntap Validate\n"
                 + "item tabs 2\npick " + photo + "\ntap Take picture\ntype Entry#1 Compteur\ntap Ok\nback\n"
                 + "item tabs 1\ntap Validate\nanswer Action validation by repairman\n"
