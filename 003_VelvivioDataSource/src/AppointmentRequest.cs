@@ -78,7 +78,7 @@ namespace Velvivio.DataSource.Appointment
                             // DateTime.MinValue means no lower bound, and the fromDate parameter
                             // is then left out.
                             if (fromDate != DateTime.MinValue)
-                                extra += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                extra += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                             using (var response = await httpClient.GetAsync("query/api/v6/mobile/appointments" + extra).ConfigureAwait(false))
                             {

@@ -53,7 +53,7 @@ namespace Velvivio.DataSource.Catalog
                         var query = $"?page={page}";
                         // With DateTime.MinValue the whole catalog list is requested; any other
                         // date limits it to changes since then.
-                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         using var response = await httpClient.GetAsync($"query/api/{IRequestVersion.V6}/mobile/catalogs{query}").ConfigureAwait(false);
                         return await ParseResponse<PaginateData<CatalogRaw>>(response).ConfigureAwait(false);
                     }, BuildPolicyContext(token)).ToR();

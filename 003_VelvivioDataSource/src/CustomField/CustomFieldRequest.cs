@@ -84,7 +84,7 @@ namespace Velvivio.DataSource.CustomField
                             // after the page, as in "?page=2&fromDate=...".
                             if (fromDate != DateTime.MinValue)
                             {
-                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                             }
 
                             using (var response = await httpClient.GetAsync($"query/api/v6/mobile/custom-fields{query}").ConfigureAwait(false))

@@ -133,7 +133,7 @@ namespace Velvivio.DataSource.Customer
                             var query = $"?page={page}";
                             if (fromDate != DateTime.MinValue)
                             {
-                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                             }
 
                             using (var response = await httpClient.GetAsync($"query/api/v6/mobile/clients{query}").ConfigureAwait(false))

@@ -83,7 +83,7 @@ namespace Velvivio.DataSource.Data
                             // bound.
                             if (fromDate != DateTime.MinValue)
                             {
-                                query = $"?fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                query = $"?fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                             }
 
                             using (var response = await httpClient.GetAsync($"query/api/v6/mobile/deleted/rows{query}").ConfigureAwait(false))

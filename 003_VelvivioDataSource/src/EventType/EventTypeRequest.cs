@@ -84,7 +84,7 @@ namespace Velvivio.DataSource.EventType
                             // in local format, for example "2020-01-31 08:00:00", URL-encoded.
                             if (fromDate != DateTime.MinValue)
                             {
-                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                             }
 
                             using (var response = await httpClient.GetAsync($"query/api/v6/mobile/event-types{query}").ConfigureAwait(false))

@@ -71,7 +71,7 @@ namespace Velvivio.DataSource.InterventionReport
                                           {
                                               // Seconds precision, space separator, URL-encoded,
                                               // for example 2023-04-05 14:30:00.
-                                              query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                                              query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                                           }
 
                                           using IHttpResponseMessage response = await httpClient.GetAsync($"query/api/v6/mobile/intervention/reports/items{query}")

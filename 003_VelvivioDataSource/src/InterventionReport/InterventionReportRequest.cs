@@ -100,7 +100,7 @@ namespace Velvivio.DataSource.InterventionReport
                     // Example: 2024-03-05 14:07:09 becomes 2024-03-05+14%3a07%3a09.
                     if (fromDate != DateTime.MinValue)
                     {
-                        query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                        query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                     }
 
                     using var response = await httpClient

@@ -89,7 +89,7 @@ namespace Velvivio.DataSource.Invoice
                                           query +=
                                               "&fromDate=" +
                                               WebUtility.UrlEncode(
-                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                                       using (var response =
                                           await httpClient.GetAsync($"query/api/v6/mobile/invoices/items{query}")

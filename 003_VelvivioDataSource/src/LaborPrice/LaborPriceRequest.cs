@@ -79,7 +79,7 @@ namespace Velvivio.DataSource.LaborPrice
                                           query +=
                                               "&fromDate=" +
                                               WebUtility.UrlEncode(
-                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                                       using (var response =
                                           await httpClient.GetAsync($"query/api/v6/mobile/labor-prices{query}")

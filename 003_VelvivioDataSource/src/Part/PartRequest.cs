@@ -71,7 +71,7 @@ namespace Velvivio.DataSource.Part
                                     // read it in the same zone the caller used.
                                     queryString = queryString + "&fromDate=" +
                                                   System.Net.WebUtility.UrlEncode(
-                                                      fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                      fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                                 }
                                 using (var response = await httpClient.GetAsync($"query/api/v6/mobile/parts{queryString}").ConfigureAwait(false))
                                     return await ParseResponse<PaginateData<PartRaw>>(response).ConfigureAwait(false);

@@ -90,7 +90,7 @@ namespace Velvivio.DataSource.PartCategory
                                           query +=
                                               "&fromDate=" +
                                               WebUtility.UrlEncode(
-                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                                                  fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                                       using (var response =
                                           await httpClient.GetAsync($"query/api/v6/mobile/categories{query}")

@@ -63,7 +63,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         // wall-clock time in its own convention.
                         if(fromDate != DateTime.MinValue)
                         {
-                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         }
                         using (var response = await httpClient.GetAsync("query/api/v6/mobile/equipments/categories" + parameter).ConfigureAwait(false))
                         {

@@ -62,7 +62,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         // those since a date.
                         if(fromDate != DateTime.MinValue)
                         {
-                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         }
                         using (var response = await httpClient.GetAsync("query/api/v6/mobile/equipments/energies" + parameter).ConfigureAwait(false))
                         {

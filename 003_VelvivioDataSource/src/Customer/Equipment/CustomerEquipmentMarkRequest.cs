@@ -63,7 +63,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         {
                             // Example: 1 January 2024 at midnight is sent as "2024-01-01
                             // 00:00:00", URL-encoded, so the space becomes "+".
-                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         }
                         using (var response = await httpClient.GetAsync("query/api/v6/mobile/equipments/marks" + parameter).ConfigureAwait(false))
                         {

@@ -57,7 +57,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         var query = $"?page={page}";
                         // DateTime.MinValue means a full download; any other date asks only for
                         // records changed since then, sent as text such as 2024-03-05 14:30:00.
-                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/equipments{query}").ConfigureAwait(false);
                         return await ParseResponse<PaginateData<CustomerEquipmentInfoRaw>>(response).ConfigureAwait(false);
                     }, BuildPolicyContext(token)).ToR();

@@ -50,7 +50,7 @@ namespace Velvivio.DataSource.Customer.Equipment
                         var query = $"?page={page}";
                         // Without this filter the whole list comes back; the date is formatted to
                         // the second and URL-encoded because it contains a space and colons.
-                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                        if (fromDate != DateTime.MinValue) query += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/equipments/types{query}").ConfigureAwait(false);
                         return await ParseResponse<PaginateData<CustomerEquipmentTypeInfoRaw>>(response).ConfigureAwait(false);
                     }, BuildPolicyContext(token)).ToR();

@@ -67,7 +67,7 @@ namespace Velvivio.DataSource.Customer.History
                         // 14:07:09", URL-encoded.
                         if(fromDate != DateTime.MinValue)
                         {
-                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                            parameter += "&fromDate=" + WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         }
                         using (var response = await httpClient.GetAsync("query/api/v6/mobile/clients/history" + parameter).ConfigureAwait(false))
                         {

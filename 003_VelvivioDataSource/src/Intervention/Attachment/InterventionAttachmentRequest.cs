@@ -64,7 +64,7 @@ namespace Velvivio.DataSource.Intervention.Attachment
                         // because it contains a space and colons.
                         if (fromDate != DateTime.MinValue)
                         {
-                            apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                            apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                         }
 
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/interventions/attachments{apiUrl}")

@@ -66,7 +66,7 @@ namespace Velvivio.DataSource.Intervention.Equipment
                         // URL-encoded because of its space and colons.
                         if (fromDate != DateTime.MinValue)
                         {
-                            apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                            apiUrl += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                         }
 
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/interventions/equipments{apiUrl}")

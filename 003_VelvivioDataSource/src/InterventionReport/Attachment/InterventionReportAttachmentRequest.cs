@@ -89,7 +89,7 @@ namespace Velvivio.DataSource.InterventionReport.Attachment
                     {
                         // The date contains a space and colons, so it is URL-encoded before it
                         // goes into the query string.
-                        query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                        query += $"&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                     }
 
                     using var response = await httpClient

@@ -60,7 +60,7 @@ namespace Velvivio.DataSource.Invoice.Attachment
                         {
                             // Same local, zone-less format as the invoice list, URL-encoded for
                             // the space and colons.
-                            queryString = $"{queryString}&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss"))}";
+                            queryString = $"{queryString}&fromDate={WebUtility.UrlEncode(fromDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture))}";
                         }
 
                         using var response = await httpClient.GetAsync($"query/api/v6/mobile/invoices/attachments{queryString}").ConfigureAwait(false);
