@@ -62,7 +62,7 @@ namespace Velvivio.DataSource.Cache.LaborPrice
                                             .OrderBy(order, cancellationTokenSource)
                                             .Select(builder, cancellationTokenSource);
 
-                                return Tuple.Create(search, result);
+                                return Tuple.Create(search, result.ToList().AsEnumerable());
                             }
                             catch (ObjectDisposedException)
                             {

@@ -49,7 +49,7 @@ public class PartCache : IPartCache
 
 					// The count is taken from every match, not the page. For example, 120 matches
 					// with skip 40 and take 20 give 120 and 20 parts.
-					return Tuple.Create<string, int, IEnumerable<IPart>?>(search, parts.Count(), pagedResult);
+					return Tuple.Create<string, int, IEnumerable<IPart>?>(search, parts.Count(), pagedResult.ToList());
 				}
 				catch (ObjectDisposedException)
 				{
