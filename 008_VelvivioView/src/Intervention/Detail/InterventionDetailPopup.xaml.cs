@@ -66,9 +66,12 @@ namespace Velvivio.View.Intervention.Detail
             {
                 if (e.IsCompletedSuccessfully && e.Result.IsRight)
                 {
-                    _customerRequestsPopup.ViewModel.Initialize(e.Result.R, intervention);
-                    _internalNotesPopup.ViewModel.Initialize(e.Result.R, intervention);
-                    _customFieldsPopup.ViewModel.Initialize(e.Result.R, intervention);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        _customerRequestsPopup.ViewModel.Initialize(e.Result.R, intervention);
+                        _internalNotesPopup.ViewModel.Initialize(e.Result.R, intervention);
+                        _customFieldsPopup.ViewModel.Initialize(e.Result.R, intervention);
+                    });
                 }
             });
             // Android sets the badges here, while iOS sets them in OnAppearing. The two blocks do
@@ -116,21 +119,21 @@ namespace Velvivio.View.Intervention.Detail
                 {
                     if (e.IsCompletedSuccessfully)
                     {
-                        _equipmentsPopup.SetBadge(e.Result.Count);
+                        Device.BeginInvokeOnMainThread(() => _equipmentsPopup.SetBadge(e.Result.Count));
                     }
                 });
                 _attachmentService.GetByInterventionId(_intervention.Id).ContinueWith(a =>
                 {
                     if (a.IsCompletedSuccessfully)
                     {
-                        _attachmentsPopup.SetBadge(a.Result.Count);
+                        Device.BeginInvokeOnMainThread(() => _attachmentsPopup.SetBadge(a.Result.Count));
                     }
                 });
                 _customFieldService.GetByInterventionId(_intervention.Id).ContinueWith(e =>
                 {
                     if (e.IsCompletedSuccessfully)
                     {
-                        _customFieldsPopup.SetBadge(e.Result.Count(f => f.IsDisplayedOnMobile));
+                        Device.BeginInvokeOnMainThread(() => _customFieldsPopup.SetBadge(e.Result.Count(f => f.IsDisplayedOnMobile)));
                     }
                 });
             }
