@@ -317,7 +317,7 @@ namespace Velvivio.ViewModel.Invoice
                     // A copy is written so the position of _pdfStream is left alone for later
                     // copies. The copy is rewound before use and closed once written.
                     var copy = _pdfStream.Copy();
-                    using (var fileStream = File.OpenWrite(Path.Combine(_environment.PersonalFolder, fileName)))
+                    using (var fileStream = File.Create(Path.Combine(_environment.PersonalFolder, fileName)))
                     {
                         copy.Position = 0;
 
