@@ -189,6 +189,14 @@ namespace Velvivio.Tests
         }
 
         [Fact]
+        public void TypedEquipmentNameIsKeptWhenTheMarkAndTypeArePicked()
+        {
+            var screen = Run(Fontaine + "item tabs 2\ntap CreateEquipmentButton\ntype NameEntry Chaudière du sous-sol\ntype Marks Atlantic\ntype Types Calypso\n");
+
+            Assert.Contains("NameEntry \"Chaudière du sous-sol\"", After(screen, "type Types Calypso"));
+        }
+
+        [Fact]
         public void PickedPictureIsNamedThenAttachedToTheEquipment()
         {
             var picture = Path.Combine(TestApp.NewFolder(), "plaque.png");

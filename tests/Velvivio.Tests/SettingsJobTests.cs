@@ -30,12 +30,15 @@ namespace Velvivio.Tests
         public void TechnicianPicksAPartAndALabourPriceForAReportLine()
         {
             var screen = HostSession.Run(HostSession.LogIn + Report + "answer Action part\ntype SearchField joint\ntap Search\nitem PartsFoundListView 1\nback\nback\ntap Add item\nanswer Action labor price\nshow\nitem LaborPricesListView 2\n"
-                + "tap 01 h 00\ntype Entry#2 2\ntap Ok\ntap Validate\nquit\n");
+                + "tap 01 h 00\ntype Entry#2 2\ntap Ok\ntap Validate\n"
+                + "tap Add item\nanswer Action travel package\nitem TravelPackagesListView 3\ntype Entry#2 1,5\ntap Validate\nitem InterventionReportList 2\nanswer Action update travel package\nquit\n");
 
             Assert.Contains("Entry Entry#1 \"Joint de brûleur\"", screen);
             Assert.Contains("2. Main d'œuvre urgence (soir et week-end) | 85.00", screen);
             Assert.Contains("Entry Entry#1 \"Main d'œuvre urgence (soir et week-end)\"", screen);
             Assert.Contains(" | 02 h 00 | [Details]", screen.Substring(screen.LastIndexOf("> tap Validate")));
+            // A decimal comma is read as a decimal point, not as a thousands separator.
+            Assert.Contains("Entry Entry#2 \"1.5\"", screen.Substring(screen.LastIndexOf("> answer Action update travel package")));
         }
 
         [Fact]
