@@ -30,6 +30,8 @@ namespace Velvivio.Tests
                 + "type Entry#6 secret1\ntap Button#2\nanswer Accept\nanswer Accept\nanswer Ok\n"
                 + "type UsernameField mcurie\ntype PasswordField secret1\ntap Login\nquit\n");
 
+            // While the agreements are asked, the button cannot send a second registration.
+            Assert.Contains("Button#2 [Register] (disabled)", After(screen, "tap Button#2"));
             Assert.Contains("Le compte mcurie a été créé.", screen);
             Assert.Contains("== PlanningTodoView", After(screen, "tap Login"));
         }
