@@ -8,7 +8,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Jobs 14 to 25 from the technician's log-in: creating interventions and events, events'
+    /// From the technician's log-in: creating interventions and events, events'
     /// comment and cancel, the calendar, the day's activity, and the customers (search, create, card,
     /// map, equipment, attachments, history).
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Jobs 26–39 through the app on the host: the intervention details popup (requests, notes,
+    /// Through the app on the host: the intervention details popup (requests, notes,
     /// attachments, equipment, custom fields), the thumbnail's quick actions, then a report written,
     /// signed and printed, transferred to an invoice that is discounted, printed, mailed and paid.
     /// </summary>
@@ -39,7 +39,7 @@ namespace Velvivio.Tests
             return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
         }
 
-        /// <summary>Job 26 and 29: customer requests, internal notes and a custom field are saved and a later session reads them back; an over-long text is refused.</summary>
+        /// <summary>Customer requests, internal notes and a custom field are saved and a later session reads them back; an over-long text is refused.</summary>
         [Fact]
         public void DetailsEditsAreKept()
         {
@@ -60,7 +60,7 @@ namespace Velvivio.Tests
             Assert.Contains("1. Code d'accès | 4589B", later);
         }
 
-        /// <summary>Job 30, 27 and 28: road route and call from the thumbnail; a file attached and opened; equipment unlinked and linked again; a server-side attachment downloaded and opened.</summary>
+        /// <summary>Road route and call from the thumbnail; a file attached and opened; equipment unlinked and linked again; a server-side attachment downloaded and opened.</summary>
         [Fact]
         public void QuickActionsAttachmentsAndEquipment()
         {
@@ -83,7 +83,7 @@ namespace Velvivio.Tests
             Assert.Contains("/24000000-0000-4000-8000-000000000001.png (101 bytes)", screen);
         }
 
-        /// <summary>Job 31–34: the report gets its default lines, a part (a zero quantity refused), a comment (then edited and moved first) and an attachment; a blank signature is refused, the client signs and its PDF is shown.</summary>
+        /// <summary>The report gets its default lines, a part (a zero quantity refused), a comment (then edited and moved first) and an attachment; a blank signature is refused, the client signs and its PDF is shown.</summary>
         [Fact]
         public void ReportIsWrittenSignedAndShown()
         {
@@ -111,7 +111,7 @@ namespace Velvivio.Tests
             Assert.Contains("RadPdfViewer PdfViewer PDF, 1 page(s)", screen);
         }
 
-        /// <summary>Job 35–39 and 30: the report validated by the repairman becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, kept validated through a sync, printed, shared and mailed, then paid by check, which the thumbnail shows and the server's PDFs print.</summary>
+        /// <summary>The report validated by the repairman becomes an invoice, which the thumbnail's left button opens again; a discount beyond the total is refused, a smaller one kept; a picture attached; validated, kept validated through a sync, printed, shared and mailed, then paid by check, which the thumbnail shows and the server's PDFs print.</summary>
         [Fact]
         public void ReportBecomesAPaidInvoice()
         {

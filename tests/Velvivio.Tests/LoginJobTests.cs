@@ -6,7 +6,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Job 1, log in: from the login page to the technician's planning, and the messages for
+    /// Log in: from the login page to the technician's planning, and the messages for
     /// missing and wrong credentials; a deactivated account and a server in maintenance.
     /// </summary>
     public class LoginJobTests

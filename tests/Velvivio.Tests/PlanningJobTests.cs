@@ -6,7 +6,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Jobs 2 to 13: register, developer mode, log out, and the planning's tabs and actions, each
+    /// Register, developer mode, log out, and the planning's tabs and actions, each
     /// from the login page through the host; where a job changes server data, a second session on
     /// the same server reads it back.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// Jobs 40–52: catalogues, line-item pickers, the map, and the settings and support items, each
+    /// Catalogues, line-item pickers, the map, and the settings and support items, each
     /// done on the host stand-in as the technician would.
     /// </summary>
     public class SettingsJobTests

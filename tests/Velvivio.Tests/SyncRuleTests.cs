@@ -40,8 +40,8 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, the periodic run
-    /// (jobs 51–56), through the app's own RequestBase, NetworkRequestCacheService,
+    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, the periodic run,
+    /// through the app's own RequestBase, NetworkRequestCacheService,
     /// CacheManagerService, PeriodicBackgroundService and NewTodoTasksNotifier in the in-process
     /// app. Codes the server stand-in never sends come from a loopback listener.
     /// </summary>
