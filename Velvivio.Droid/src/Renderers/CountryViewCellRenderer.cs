@@ -9,17 +9,16 @@ namespace Velvivio.Droid.Renderers
 {
     public class CountryViewCellRenderer : ViewCellRenderer
     {
-        private Android.Views.View _cell;
         private readonly ConditionalWeakTable<Cell, Android.Views.View> _cellViews = new ConditionalWeakTable<Cell, Android.Views.View>();
 
         protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, ViewGroup parent, Context context)
         {
             // Each cell is mapped to its own view, so a property change repaints the row
             // whose cell raised it.
-            _cell = base.GetCellCore(item, convertView, parent, context);
+            var cell = base.GetCellCore(item, convertView, parent, context);
             _cellViews.Remove(item);
-            _cellViews.Add(item, _cell);
-            return _cell;
+            _cellViews.Add(item, cell);
+            return cell;
         }
 
         protected override void OnCellPropertyChanged(object sender, PropertyChangedEventArgs e)
