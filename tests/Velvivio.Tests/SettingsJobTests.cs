@@ -27,7 +27,7 @@ namespace Velvivio.Tests
         }
 
         [Fact]
-        public void TechnicianPicksAPartAndALabourPriceForAReportLine()
+        public void TechnicianPicksAPartALabourPriceAndATravelPackageForReportLines()
         {
             var screen = HostSession.Run(HostSession.LogIn + Report + "answer Action part\ntype SearchField joint\ntap Search\nitem PartsFoundListView 1\nback\nback\ntap Add item\nanswer Action labor price\nshow\nitem LaborPricesListView 2\n"
                 + "tap 01 h 00\ntype Entry#2 2\ntap Ok\ntap Validate\n"
