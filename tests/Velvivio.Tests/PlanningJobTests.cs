@@ -154,6 +154,23 @@ namespace Velvivio.Tests
         }
 
         [Fact]
+        public void ToScheduleLoadsMoreAndShowsItsFirstPageAgainOnReturn()
+        {
+            using var server = new ServerProcess();
+            using (var backOffice = server.SignedIn("jdumont", "Dumont-2026"))
+                for (var i = 1; i <= 6; i++)
+                    backOffice.PostAsync("command/v1/intervention", new System.Net.Http.StringContent(
+                        $"{{\"intervention_id\":\"09000000-0000-4000-8000-00000000000{i}\",\"owner_id\":\"01000000-0000-4000-8000-000000000002\",\"client_id\":\"02000000-0000-4000-8000-000000000001\",\"creation_date\":\"2026-12-04T16:20:00Z\","
+                        + "\"type\":{\"name\":\"Dépannage\",\"color\":\"#E74C3C\",\"category\":\"reparation\"}}",
+                        System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            var screen = HostSession.Run(HostSession.LogIn + "item tabs 1\ntap Load more\nitem tabs 2\nitem tabs 1\nquit\n", server);
+
+            Assert.Contains("(5 items)", After(screen, "item tabs 1", first: true));
+            Assert.Contains("(7 items)", After(screen, "tap Load more"));
+            Assert.Contains("(5 items)", After(screen, "item tabs 1"));
+        }
+
+        [Fact]
         public void CancelledInterventionLeavesThePlanningAndCancelledAppointmentGoesBackToSchedule()
         {
             using var server = new ServerProcess();

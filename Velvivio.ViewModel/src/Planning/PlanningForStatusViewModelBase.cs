@@ -369,7 +369,7 @@ namespace Velvivio.ViewModel.Planning
 
         public async Task RefreshScheduledTasks()
         {
-            Device.BeginInvokeOnMainThread(() => InterventionCountStart = 0);
+            InterventionCountStart = 0;
 
             // iOS sends a Left interval, so the whole day is asked for in one call with no paging.
             // Other platforms ask for the first page: start at InterventionCountStart, take
@@ -457,7 +457,7 @@ namespace Velvivio.ViewModel.Planning
             }
 
             // Paging restarts at zero on every full refresh. LoadOnDemand then advances from here.
-            Device.BeginInvokeOnMainThread(() => InterventionCountStart = 0);
+            InterventionCountStart = 0;
 
             // Same interval rule as the parameterless refresh: no interval on iOS, otherwise a
             // page of INTERVENTION_COUNT starting at InterventionCountStart.
