@@ -63,6 +63,9 @@ namespace Velvivio.Server
             Cmd("command/v1/client/{cid}/equipment/{id}", r => SaveEquipment(r, r["id"]));
             Del("command/v1/client/{cid}/equipment/{id}", r =>
             {
+                // Equipment named on an intervention is refused, as the app reads a 421.
+                if ((bool?)S["equipments"].Need(r["id"])["is_used"] == true)
+                    throw new ApiError(421, "L'équipement est utilisé.");
                 foreach (var a in ChildrenOf("equipment_attachments", "equipment_id", r["id"]))
                     S["equipment_attachments"].Delete((string)a["attachment_id"]);
                 return Remove("equipments", r["id"]);

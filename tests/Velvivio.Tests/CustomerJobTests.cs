@@ -17,6 +17,10 @@ namespace Velvivio.Tests
         private const string MyCustomers = "tap menu\nitem MenuListView 5\n";
         private const string Fontaine = MyCustomers + "item CustomersListView 3\n";
 
+        /// <summary>A picture of one pixel.</summary>
+        private static readonly byte[] Png = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC");
+
         private static string Run(string script, ServerProcess server = null) => HostSession.Run(HostSession.LogIn + script + "quit\n", server);
 
         /// <summary>The text printed after the given command line.</summary>
@@ -200,8 +204,7 @@ namespace Velvivio.Tests
         public void PickedPictureIsNamedThenAttachedToTheEquipment()
         {
             var picture = Path.Combine(TestApp.NewFolder(), "plaque.png");
-            File.WriteAllBytes(picture, Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+            File.WriteAllBytes(picture, Png);
             var notice = Path.Combine(Path.GetDirectoryName(picture), "notice.pdf");
             File.WriteAllText(notice, "%PDF-1.4\n1 0 obj <</Type/Catalog/Pages 2 0 R>> endobj\n2 0 obj <</Type/Pages/Kids[3 0 R]/Count 1>> endobj\n" +
                 "3 0 obj <</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]/Contents 4 0 R/Resources<</Font<</F1 5 0 R>>>>>> endobj\n" +
@@ -222,6 +225,29 @@ namespace Velvivio.Tests
             Assert.Contains("NameEntry \"notice\"", After(screen, "answer Action from file explorer"));
             Assert.Contains("Confirm delete attachment", After(screen, "answer Action delete attachment"));
             Assert.Contains("AttachmentsListView (1 item)", After(screen, "answer Ok"));
+        }
+
+        [Fact]
+        public void EquipmentTheServerRefusesToDeleteKeepsItsAttachments()
+        {
+            var picture = Path.Combine(TestApp.NewFolder(), "plaque.png");
+            File.WriteAllBytes(picture, Png);
+            using var server = new ServerProcess();
+            const string Heater = "tap Chauffe-eau thermodynamique 200 L\n";
+            var screen = HostSession.Run(HostSession.LogIn + MyCustomers + "item CustomersListView 4\nitem tabs 2\n" + Heater + "answer Action show equipment\n" +
+                                         $"tap AttachmentsButton\npick {picture}\ntap PickFileButton\nanswer Action from file explorer\ntap ConfirmButton\nback\nback\nmidway\n" +
+                                         Heater + "answer Action delete equipment\nanswer Yes\n" + Heater + "answer Action show equipment\ntap AttachmentsButton\nquit\n",
+                server, midway: () =>
+                {
+                    // Meanwhile the back office names the equipment on an intervention.
+                    using var backOffice = server.SignedIn("jdumont", "Dumont-2026");
+                    backOffice.PostAsync("command/v1/intervention/10000000-0000-4000-8000-000000000001/equipment", new StringContent(
+                        "{\"id\":\"0e000000-0000-4000-8000-000000000001\",\"equipment_id\":\"04000000-0000-4000-8000-000000000004\"}",
+                        Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                });
+
+            Assert.Contains("[snackbar] Cannot delete used equipment", After(screen, "answer Yes"));
+            Assert.Contains("AttachmentsListView (1 item)", After(screen, "tap AttachmentsButton"));
         }
 
         [Fact]

@@ -88,12 +88,11 @@ namespace Velvivio.Service.Customer.Equipment
         public async Task<bool> Update(ICustomerEquipmentInfo equipmentInfo) => await InternalAction(equipmentInfo, _equipmentRequest.Update);
 
         /// <summary>
-        /// Attachments are removed locally before the server call, so a refused delete still leaves
-        /// the equipment without its local attachments.
+        /// Attachments are removed locally only once the server confirms the delete, so a refused
+        /// delete keeps the equipment with its local attachments.
         /// </summary>
         public async Task<ILeft<string>> Delete(ICustomerEquipmentInfo equipmentInfo)
         {
-            await _equipmentAttachmentService.DeleteAll(equipmentInfo.ClientId, equipmentInfo.Id);
             var server = await _settingsService.GetServerUri();
             var result = await _equipmentRequest.Delete(server, equipmentInfo);
             switch (result)
@@ -103,7 +102,8 @@ namespace Velvivio.Service.Customer.Equipment
                 case RequestResultEnum.BusinessRuleFailure:
                     return Either.Left(AppResources.CannotDeleteUsedEquipment);
                 case RequestResultEnum.Success:
-                    // The cache row is removed only when the server confirms the delete.
+                    // The attachments and the cache row are removed only when the server confirms the delete.
+                    await _equipmentAttachmentService.DeleteAll(equipmentInfo.ClientId, equipmentInfo.Id);
                     await _equipmentCache.Remove(equipmentInfo.Id);
                     return Either.Right<string>();
                 default:
