@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Velvivio.ViewModel.TravelPackage
 {
-    public interface ITravelPackageListViewModel
+    public partial interface ITravelPackageListViewModel
     {
         string Search { get; }
 

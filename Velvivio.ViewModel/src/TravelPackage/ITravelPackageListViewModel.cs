@@ -1,11 +1,12 @@
 using System.Windows.Input;
+using Velvivio.Toolkit.ViewModel;
 
 namespace Velvivio.ViewModel.TravelPackage
 {
     /// <summary>
     /// The view model of travel package list 
     /// </summary>
-    public interface ITravelPackageListViewModel : IViewModel, IInitializable<bool, bool>
+    public partial interface ITravelPackageListViewModel : IViewModel, IInitializable<bool, bool>
     {
         /// <summary>
         /// Command executed when the user choice a travel package in the list
