@@ -31,6 +31,7 @@ using Velvivio.Toolkit.UserMessage;
 using Velvivio.Model.ScheduledTask;
 using Velvivio.Service.Background;
 using Velvivio.Service.Intervention.Notifier;
+using Velvivio.Service.Part;
 using Velvivio.Service.User;
 using Plugin.LocalNotification;
 using Xamarin.Essentials;
@@ -40,7 +41,7 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, the periodic run,
+    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, a synced part read back, the periodic run,
     /// through the app's own RequestBase, NetworkRequestCacheService,
     /// CacheManagerService, PeriodicBackgroundService and NewTodoTasksNotifier in the in-process
     /// app. Codes the server stand-in never sends come from a loopback listener.
@@ -74,6 +75,17 @@ namespace Velvivio.Tests
             Assert.Single(server.Received);
             Assert.Equal(new[] { "busy" }, (await InProcessApp.Queue.Get()).Select(r => r.Content));
             await InProcessApp.Queue.RemoveAll();
+        }
+
+        /// <summary>A part read back from its synced row keeps its catalog and its own category.</summary>
+        [Fact]
+        public async Task SyncedPartKeepsItsCatalogAndCategory()
+        {
+            InProcessApp.LogIn();
+            var part = Assert.Single(await Resolver.Resolve<IPartService>().GetBy(p => p.Designation == "Joint de brûleur", p => p.Designation, 0, 1));
+
+            Assert.Equal(Guid.Parse("19000000-0000-4000-8000-000000000001"), part.CatalogId);
+            Assert.Equal(Guid.Parse("20000000-0000-4000-8000-000000000001"), part.CategoryId);
         }
 
         [Fact]

@@ -146,13 +146,13 @@ namespace Velvivio.Service.Part
 
         /// <summary>
         /// Id and CatalogId go through Guid.Parse and throw on a malformed value. The category slot
-        /// is filled by TryParse of CatalogId, so it is null only when that value does not parse.
+        /// is filled by TryParse of CategoryId, so it is null when the part sits in no category.
         /// </summary>
         private IPart BuildPart(PartRaw part)
         {
             var id         = Guid.Parse(part.Id);
             var catalogId  = Guid.Parse(part.CatalogId);
-            var isParsed   = Guid.TryParse(part.CatalogId, out Guid parsedCategoryId);
+            var isParsed   = Guid.TryParse(part.CategoryId, out Guid parsedCategoryId);
             var buyingPrice   = part.BuyingPrice.ConvertToFloat();
             var publicPrice   = part.PublicPrice.ConvertToFloat();
             var ecoTax        = part.EcoTax.ConvertToFloat();
