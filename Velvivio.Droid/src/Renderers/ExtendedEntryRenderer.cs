@@ -24,9 +24,9 @@ namespace Velvivio.Droid.Renderers
             }
 
             // Accepts digits plus the current culture's decimal separator, so comma cultures can
-            // type decimals.
-            Control.KeyListener = DigitsKeyListener.GetInstance($"1234567890{CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}");
+            // type decimals. The listener is set after the input type, which would replace it.
             Control.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal;
+            Control.KeyListener = DigitsKeyListener.GetInstance($"1234567890{CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator}");
         }
     }
 }
