@@ -102,7 +102,8 @@ namespace Velvivio.Service.Customer.Equipment
                 case RequestResultEnum.BusinessRuleFailure:
                     return Either.Left(AppResources.CannotDeleteUsedEquipment);
                 case RequestResultEnum.Success:
-                    // The attachments and the cache row are removed only when the server confirms the delete.
+                    // The attachments and the cache row are removed only when the server confirms
+                    // the delete.
                     await _equipmentAttachmentService.DeleteAll(equipmentInfo.ClientId, equipmentInfo.Id);
                     await _equipmentCache.Remove(equipmentInfo.Id);
                     return Either.Right<string>();
