@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Xunit;
 
 namespace Velvivio.Tests
@@ -159,10 +161,10 @@ namespace Velvivio.Tests
             using var server = new ServerProcess();
             using (var backOffice = server.SignedIn("jdumont", "Dumont-2026"))
                 for (var i = 1; i <= 6; i++)
-                    backOffice.PostAsync("command/v1/intervention", new System.Net.Http.StringContent(
+                    backOffice.PostAsync("command/v1/intervention", new StringContent(
                         $"{{\"intervention_id\":\"10000000-0000-4000-8000-00000000010{i}\",\"owner_id\":\"01000000-0000-4000-8000-000000000002\",\"client_id\":\"02000000-0000-4000-8000-000000000001\",\"creation_date\":\"2026-12-04T16:20:00Z\","
                         + "\"type\":{\"name\":\"Dépannage\",\"color\":\"#E74C3C\",\"category\":\"reparation\"}}",
-                        System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                        Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
             var screen = HostSession.Run(HostSession.LogIn + "item tabs 1\ntap Load more\nitem tabs 2\nitem tabs 1\nquit\n", server);
 
             Assert.Contains("(5 items)", After(screen, "item tabs 1", first: true));

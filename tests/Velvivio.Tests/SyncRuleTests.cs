@@ -41,8 +41,8 @@ using Xunit;
 namespace Velvivio.Tests
 {
     /// <summary>
-    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, a synced part read back, the periodic run,
-    /// through the app's own RequestBase, NetworkRequestCacheService,
+    /// The offline queue, its replay, the 401/403/423 answers, the incremental sync, a synced part
+    /// read back, the periodic run, through the app's own RequestBase, NetworkRequestCacheService,
     /// CacheManagerService, PeriodicBackgroundService and NewTodoTasksNotifier in the in-process
     /// app. Codes the server stand-in never sends come from a loopback listener.
     /// </summary>
